@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class AchievementShowButton : MonoBehaviour 
+{
+
+	/// <summary>
+	/// Opens the GameCircle leaderboards overlay.
+	/// </summary>
+	void OnClick()
+	{
+		AGSLeaderboardsClient.ShowLeaderboardsOverlay();
+	}
+
+}

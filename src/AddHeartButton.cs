@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class AddHeartButton : MonoBehaviour
+{
+	void OnClick()
+	{		
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class AtlasLoader : MonoBehaviour
+{
+
+    public UIAtlas atlas;
+    public UIAtlas commonAtlas;
+    public UIFont forText;
+
+    public static AtlasLoader Loader
+    {
+        get
+        {
+            AtlasLoader loader = UnityEngine.Object.FindObjectOfType(typeof(AtlasLoader)) as AtlasLoader;
+
+            return loader;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour yet.
+/// </summary>
+public class ItemViewGridMaker : MonoBehaviour
+{
+    void Start()
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class LevelResetButton : MonoBehaviour
+{
+
+    void OnClick()
+    {
+        // Resets level and exp with no confirmation.
+        UserDataManager.Instance.resetLevelExp();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StaminaResetButton : MonoBehaviour
+{
+    void OnClick()
+    {
+        UserDataManager.Instance.resetHeartData();
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Has only empty Unity callbacks.
+/// </summary>
+public class TutorialBombFingerLayer : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}
