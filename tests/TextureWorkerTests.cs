@@ -40,6 +40,47 @@ public class TextureWorkerTests
 	}
 
 	[Fact]
+	public void HslTurnsRedToGreenWithHue120()
+	{
+		var info = new TextureInfo(1, 1);
+		info.TargetHue = 120 + 360;
+		var result = Run(new HSLTextureWorker(), new[] { new Color(1f, 0f, 0f, 1f) }, info).GetPixels();
+		Assert.Equal(0f, result[0].r, 2);
+		Assert.Equal(1f, result[0].g, 2);
+		Assert.Equal(0f, result[0].b, 2);
+	}
+
+	[Fact]
+	public void InstaRetroTintsBlack()
+	{
+		var result = Run(new InstaRetroPhotoFilter(), new[] { new Color(0f, 0f, 0f, 0.5f) }, new TextureInfo(1, 1)).GetPixels();
+		// 1 - fc2 * fc3 per channel
+		Assert.Equal(0.18683f, result[0].r, 3);
+		Assert.Equal(0.12367f, result[0].g, 3);
+		Assert.Equal(0.27284f, result[0].b, 3);
+		Assert.Equal(0.5f, result[0].a, 3);
+	}
+
+	[Fact]
+	public void Warm70LiftsBlack()
+	{
+		var result = Run(new Warm70PhotoFilter(), new[] { new Color(0f, 0f, 0f, 1f) }, new TextureInfo(1, 1)).GetPixels();
+		Assert.Equal(0.05685f, result[0].r, 3);
+		Assert.Equal(0.15518f, result[0].g, 3);
+		Assert.Equal(0.00980f, result[0].b, 3);
+	}
+
+	[Fact]
+	public void NoiseOnAnEvenGreyDependsOnlyOnTheGrey()
+	{
+		var grey = new Color(0.5f, 0.5f, 0.5f, 1f);
+		var result = Run(new NoisePhotoFilter(), new[] { grey, grey, grey, grey }, new TextureInfo(4, 1)).GetPixels();
+		// (0.333 c + c * c) * c * c for c = 0.5
+		foreach (var pixel in result)
+			Assert.Equal(0.104125f, pixel.r, 3);
+	}
+
+	[Fact]
 	public void BigEndianWriterAndReaderRoundTrip()
 	{
 		var stream = new MemoryStream();
