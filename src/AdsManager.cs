@@ -55,6 +55,22 @@ public class AdsManager : MonoBehaviour
 
     public bool isOutOfFocusForAds = false;
 
+    /// <summary>
+    /// Reward type of the last ShowVideoAd, so the watch listeners can tell whose video finished.
+    /// </summary>
+    public EAdRewardType currentAdRewardType = EAdRewardType.Invalid;
+
+    /// <summary>
+    /// Ad network order sent by the server, kept as given; the platforms are tried in the order of
+    /// priority above.
+    /// </summary>
+    public List<object> listADCompanyPriority = null;
+
+    /// <summary>
+    /// Set by the reward of the video on screen, so the close that follows is not posted as a cancel.
+    /// </summary>
+    private bool currentVideoRewarded = false;
+
     private static AdsManager __instance = null;
 
     public static AdsManager Instance
@@ -70,7 +86,7 @@ public class AdsManager : MonoBehaviour
                 if (__instance == null)
                 {
                     GameObject go = new GameObject("AdsManager");
-                    __instance = go.AddComponent<AdsManager>();
+                    __instance = go.AddComponent<ADManager>();
                 }
 
                 DontDestroyOnLoad(__instance.gameObject);
@@ -102,10 +118,46 @@ public class AdsManager : MonoBehaviour
         dicUserAccceptReward = Utility.loadDictionary<string, int>(accecptRewardHistoryFile);
     }
 
+    void Start()
+    {
+        // The first video is loaded at once, so the ad buttons find it ready.
+        LoadAd(EAdRewardType.FreeHeart);
+    }
+
     void OnDestroy()
     {
         if (__instance != null && __instance == this)
             __instance = null;
+    }
+
+    /// <summary>
+    /// Money, Heart and Stamina have no placement of their own and play the FreeHeart video.
+    /// </summary>
+    private EAdRewardType placementRewardType(EAdRewardType type)
+    {
+        if (type == EAdRewardType.Money || type == EAdRewardType.Heart || type == EAdRewardType.Stamina)
+            return EAdRewardType.FreeHeart;
+        return type;
+    }
+
+    public bool IsVideoAdAvailable(EAdRewardType type)
+    {
+        return IsReady(placementRewardType(type));
+    }
+
+    public void ShowVideoAd(EAdRewardType type)
+    {
+        currentAdRewardType = type;
+        ShowAds(placementRewardType(type));
+    }
+
+    /// <summary>
+    /// Loads the type's video unless one is ready; named after the ad network the callers had before.
+    /// </summary>
+    public void AudienceNetworkInterstitialAdLoadAd(EAdRewardType type)
+    {
+        if (IsReady(placementRewardType(type)) == false)
+            LoadAd(placementRewardType(type));
     }
 
     /// <summary>
@@ -385,7 +437,7 @@ public class AdsManager : MonoBehaviour
             dict.Add("zoneId", currentZoneId);
             // Posted with a 0.1 second delay and reports currentZoneId, not the zone that actually
             // loaded.
-            SceneSingleton<NotificationCenter>.Instance.PostNotification(Message.AdsManager_Ads_RequestFinished, dict, 0.1f);
+            SceneSingleton<NotificationCenter>.Instance.PostNotification(Message.ADAvailableStautsChanged, dict, 0.1f);
         }
     }
 
@@ -398,13 +450,14 @@ public class AdsManager : MonoBehaviour
         var dict = new Dictionary<string, object>();
         dict.Add("state", EAdsReadyState.NotReady );
         dict.Add("zoneId", currentZoneId);
-        SceneSingleton<NotificationCenter>.Instance.PostNotification(Message.AdsManager_Ads_RequestFinished, dict, 0.1f);
+        SceneSingleton<NotificationCenter>.Instance.PostNotification(Message.ADAvailableStautsChanged, dict, 0.1f);
     }
 
     [Conditional("USE_AD")]
     public void AdsCallbackhandler(EAdsResult result)
     {
-        // Only logs; the outcome is passed on unchanged to the watch-finished observers.
+        // Logs, then posts ADVideoFinished for a watched video and ADVideoCanceled for one closed
+        // before its reward; the close after a reward is no cancel, and it loads the next video.
         switch (result)
         {
             case EAdsResult.Finished:
@@ -423,7 +476,17 @@ public class AdsManager : MonoBehaviour
         dict.Add("zoneId", currentZoneId);
         dict.Add("watchCountDict", adsWatchCountDict);
 
-        SceneSingleton<NotificationCenter>.Instance.PostNotification(Message.AdsManager_Ads_WatchFinished, dict);
+        if (result == EAdsResult.Finished)
+        {
+            currentVideoRewarded = true;
+            SceneSingleton<NotificationCenter>.Instance.PostNotification(Message.ADVideoFinished, dict);
+            return;
+        }
+
+        if (currentVideoRewarded == false)
+            SceneSingleton<NotificationCenter>.Instance.PostNotification(Message.ADVideoCanceled, dict);
+        currentVideoRewarded = false;
+        LoadAd(currentZoneId);
     }
 
     /// <summary>

@@ -102,7 +102,7 @@ public class BossBattleManager : MonoBehaviour {
 		if (_t.DwarfCount <= 0) {
 			GameSceneSound.Instance.playSound(EGameSceneSound.BreakIce);
 			dwarfGetAnimation(_t);
-			// Negating the ID keeps the type but makes later calls return false.
+			// Negating the ID closes the crown (ClosedCrown) and makes later calls return false.
 			_t.DwarfID *= -1;
 		}
 		return true;

@@ -57,6 +57,9 @@ public class GameDataManager
 
     private List<int> stageScoreBonusValueList;
 
+    private Dictionary<int, EventStageData> eventStageDataDic;
+    private Dictionary<int, MapData> eventMapDataDic;
+
     public GameDataManager()
     {
         setSrcList();
@@ -87,6 +90,8 @@ public class GameDataManager
         adRewardDataDic = new Dictionary<int, AdRewardData>();
         mapBalanceDataDic = new Dictionary<MapBalanceKey, MapBalanceData>();
         stageScoreBonusValueList = new List<int>();
+        eventStageDataDic = new Dictionary<int, EventStageData>();
+        eventMapDataDic = new Dictionary<int, MapData>();
 
         // Must run after setSrcList and the collection setup but before loading, because
         // SaveStageNumber writes through the file names this sets.
@@ -211,6 +216,8 @@ public class GameDataManager
         fileSrcList.Add("drop-obstacle-table");
         fileSrcList.Add("map-balance-tier-table");
         fileSrcList.Add("tier-select-table");
+        //event-stage-table
+        fileSrcList.Add("eventstage-table");
     }
 
     public List<string> allDataSrcList {
@@ -397,6 +404,9 @@ public class GameDataManager
             BalanceAutomationManager.Instance.loadAllMapBalanceTierData(_nodeList);
         } else if (dataType == ELoadingDataType.TierSelectData) {
             BalanceAutomationManager.Instance.loadAllMapBalanceTierSelectData(_nodeList);
+        //event-stage-table
+        } else if (dataType == ELoadingDataType.EventStageData) {
+            loadAllEventStageData(_nodeList);
         }
     }
 
@@ -784,6 +794,15 @@ public class GameDataManager
         }
     }
 
+    private void loadAllEventStageData(XmlNodeList _nodeList) {
+        eventStageDataDic.Clear();
+        foreach (XmlNode node in _nodeList) {
+            EventStageData tdata = new EventStageData(node);
+            int tKey = tdata.INDEX;
+            eventStageDataDic.Add(tKey, tdata);
+        }
+    }
+
     public MapData getMapData(int _chapter, int _level) {
         MapKey tKey = new MapKey(_chapter, _level);
         if(!mapDataTable.ContainsKey(tKey)) {
@@ -1017,6 +1036,10 @@ public class GameDataManager
         return stageEventDataDic[_mapID];
     }
 
+    public List<StageEventData> getAllStageEventData() {
+        return stageEventDataDic.Values.ToList<StageEventData>();
+    }
+
     public List<TicketData> getAllTicketDatas() {
         return ticketDataDic.Values.ToList<TicketData>();
     }
@@ -1135,6 +1158,45 @@ public class GameDataManager
         foreach (StageEventData data in stageEventDataDic.Values) {
             data.translate();
         }
+    }
+
+    /// <summary>
+    /// Event chapters in table order; EventStageManager counts cleared chapters into this list.
+    /// </summary>
+    public List<EventStageData> GetAllEventStageData() {
+        return eventStageDataDic.Values.ToList<EventStageData>();
+    }
+
+    public EventStageData GetEventStageData(int _index) {
+        if (!eventStageDataDic.ContainsKey(_index)) {
+            return null;
+        }
+        return eventStageDataDic[_index];
+    }
+
+    /// <summary>
+    /// An event stage plays a row of the map table. It gets its own copy of that row, kept per
+    /// index, because the event map marks it as an event stage and numbers it, which must not
+    /// change the stage on the normal map.
+    /// </summary>
+    public MapData GetEventMapData(int _index) {
+        if (eventMapDataDic.ContainsKey(_index)) {
+            return eventMapDataDic[_index];
+        }
+        MapData origin = getMapData(_index);
+        if (origin == null) {
+            return null;
+        }
+        MapData tData = new MapData(origin);
+        eventMapDataDic.Add(_index, tData);
+        return tData;
+    }
+
+    /// <summary>
+    /// Event rewards are rows of the daily table, found by their index.
+    /// </summary>
+    public DailyBonusData GetEventRewardData(int _index) {
+        return getDailyBonusData(_index);
     }
 
     public MapData getWickedStageMapData(int _chapter, int _level)

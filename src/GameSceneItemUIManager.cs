@@ -242,7 +242,7 @@ public class GameSceneItemUIManager : MonoBehaviour
 		
 		GameManager.Instance.continueGame();
 		
-		tManager.continuePopupClosed( true, bonusItem.bonusBombTileType );
+		tManager.continuePopupClosed( true, bonusItem != null ? bonusItem.bonusBombTileType : ETileType.Normal );
 	}
 	
 	private void gameFailed()

@@ -62,7 +62,7 @@ public class GameScenePopupManager : PopupManager {
 			return tipPopup;
 		}
 
-		GameObject obj = NGUITools.AddChild(this.gameObject, tipPopupSample);
+		GameObject obj = NGUITools.AddChild(this.gameObject, tipPopupSample.gameObject);
 		TutorialTipPopup tp = obj.GetComponent<TutorialTipPopup>();
 		if (tp != null) {
 			tp.animationStartFromTile(_t, this.gameObject);

@@ -122,7 +122,7 @@ public class GameSceneTargetManager : MonoBehaviour {
 	}
 
 	//add to target
-	public bool getTarget(EGameSuccessType _type, Tile _target, int _count, bool chageBomb = false) {
+	public bool getTarget(EGameSuccessType _type, Tile _target, int _count = 1, bool chageBomb = false) {
 		// Gains for any goal other than the current one are ignored and return false.
 		if (_type != targetSuccessType) {
 			return false;

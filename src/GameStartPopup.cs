@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using Facebook.Unity;
 
 /// <summary>
 /// Level-start popup: shows the goal, earned stars, score bonus and stage number, and can suggest
@@ -252,8 +253,6 @@ public class GameStartPopup : PopupNormalBig {
 	private void RecommandComponentOkButtonClicked() {
 		Notification notification = Pool<Notification>.Instantiate();
 		notification.message = Message.RecommandItemSelected;
-		// Notifications come from a pool, so the posted one may carry userInfo left over from
-		// earlier use.
 		notification.userInfo.Add("item_type", mData.recommandItem);
 
 		SceneSingleton<NotificationCenter>.Instance.PostNotification(notification, 0.1f);

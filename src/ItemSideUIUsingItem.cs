@@ -116,7 +116,7 @@ public class ItemSideUIUsingItem : ItemSideUIComponent
             Vector3 pos = new Vector3(posX, posY, 0f);
             thisButton.transform.localPosition = pos;
             thisButton.buyComponent = buyComponent;
-            thisButton.plateUIType = sceneType == EItemSideUISceneType.Game ? EItemSideUIType.InGame : EItemSideUIType.BGame;
+            thisButton.plateUIType = sceneType == EItemSideUISceneType.Game ? EItemSideUIType.GameItem : EItemSideUIType.StageItem;
             thisButton.isBossStage = (_m.bossID >= 0);
             // Always four slots: list entries past the fourth are ignored, and missing or Invalid
             // entries show an empty button.

@@ -84,6 +84,8 @@ public class MapData
 
 	private XmlNode originalXmlNode;
 
+	private int mEventStageNum;
+
 	/// <summary>
 	/// Builds the built-in test stage. row, col and colorCount are set first because every set*
 	/// call below sizes its lists by row * col and filters tile colors by colorCount.
@@ -179,6 +181,13 @@ public class MapData
 	{
 		originalXmlNode = _n;
 		LoadFromXml(_n);
+	}
+
+	/// <summary>
+	/// A separate copy of a loaded stage, parsed again from its node (an event stage's own copy).
+	/// </summary>
+	public MapData(MapData _origin) : this(_origin.originalXmlNode, _origin.index)
+	{
 	}
 
 	/// <summary>
@@ -782,7 +791,7 @@ public class MapData
 		{
 			returnType = ETileType.Bomb_Explosive_7COMBO;
 		}
-		else if (_c == 'y')
+		else if (_c == 'Y')
 		{
 			returnType = ETileType.Bomb_Explosive_Clear;
 		}
@@ -1683,6 +1692,13 @@ public class MapData
 	public EItemType recommandItem
 	{
 		get{	return mRecommandItem;	}
+	}
+
+	// Stage number on the event map, from 1.
+	public int EVENT_STAGE_NUM
+	{
+		get{	return mEventStageNum;	}
+		set{	mEventStageNum = value;	}
 	}
 
 	class AlienMaker{

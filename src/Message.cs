@@ -52,6 +52,7 @@ public class Message
     public static string RemoveMessageItem = "RemoveMessageItem";
 
     public static string UpdateNotificationAlert = "UpdateNotificationAlert";
+    public static string UpdateStoryBookNotificationAlert = "UpdateStoryBookNotificationAlert";
 
     public static string OptionBundleShow = "OptionBundleShow";
     public static string OptionBundleHide = "OptionBundleHide";

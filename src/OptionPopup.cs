@@ -17,15 +17,15 @@ public class OptionPopup : PopupNormalBig {
 	/// the shared off sprite.
 	/// </summary>
 	private void resetBanSprites() {
-		bool isSfxOn = OptionManager.sharedManager.bgm;
-		bool isBgmOn = OptionManager.sharedManager.sfx;
+		bool isSfxOn = OptionManager.sharedManager.sfx;
+		bool isBgmOn = OptionManager.sharedManager.bgm;
 		bool isPushOn = OptionManager.sharedManager.push;
 
 		string offSpriteName = "option_icon_6";
-		string newOnOffStateBgm = isSfxOn ? "sfx_on" : offSpriteName;
+		string newOnOffStateBgm = isBgmOn ? "bgm_on" : offSpriteName;
 		bgmIconSprite.spriteName = newOnOffStateBgm;
 
-		string newOnOffStateSfx = isBgmOn ? "bgm_on" : offSpriteName;
+		string newOnOffStateSfx = isSfxOn ? "sfx_on" : offSpriteName;
 		sfxIconSprite.spriteName = newOnOffStateSfx;
 
 		string newOnOffStatePush = isPushOn ? "option_icon_4" : offSpriteName;

@@ -57,7 +57,7 @@ public class OutGamePopup : PopupSideAppear {
 			bool isWickedStage = ( GameManager.mapData.getStageType() == EStageType.WickedStage );
 			int useHeart = GameManager.Instance.getMapUseHeartCount();
 			// Any result from one star upward counts as cleared.
-			bool cleared = ( GameManager.Instance.clearedStatus >= EGamePlayResult.Success1Star );
+			bool cleared = ( GameManager.Instance.clearedStatus >= (EGameClearedStatus)EGamePlayResult.Success1Star );
 
 			SceneSingleton<NetworkHandlerEx>.Instance.afterGame(
 				cleared
@@ -115,7 +115,7 @@ public class OutGamePopup : PopupSideAppear {
 
 			bool isWickedStage = ( GameManager.mapData.getStageType() == EStageType.WickedStage );
 			int useHeart = GameManager.Instance.getMapUseHeartCount();
-			bool cleared = ( GameManager.Instance.clearedStatus >= EGamePlayResult.Success1Star );
+			bool cleared = ( GameManager.Instance.clearedStatus >= (EGameClearedStatus)EGamePlayResult.Success1Star );
 
 			SceneSingleton<NetworkHandlerEx>.Instance.afterGame(
 				cleared

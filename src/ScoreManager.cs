@@ -30,6 +30,7 @@ public class ScoreManager {
 		addScoreOnDic( "match6big" , EScoreAddType.Match6Big );
 
 		addScoreOnDic( "m4shoot" , EScoreAddType.ShootM4 );
+		addScoreOnDic( "m5shoot" , EScoreAddType.ShootM5 );
 		addScoreOnDic( "m6shoot" , EScoreAddType.ShootM6 );
 		addScoreOnDic( "m6big_shoot" , EScoreAddType.ShootM6Big );
 
@@ -61,6 +62,8 @@ public class ScoreManager {
 		addScoreOnDic("stone" , EScoreAddType.RemoveStone );
 		addScoreOnDic("wire" , EScoreAddType.RemoveWire );
 		addScoreOnDic("timebomb_hit", EScoreAddType.TimeBomb);
+		addScoreOnDic("lizard" , EScoreAddType.Make_Lizard);
+		addScoreOnDic("egg_lizard" , EScoreAddType.Make_EggLizard);
 	}
 
 	/// <summary>

@@ -54,6 +54,13 @@ public class TicketBuyPopup : PopupNormalBig
         ticketSenderIds = new List<string>();
         base.initPopup();
         originEpisodeString = episodeLabel.text;
+        SceneSingleton<NotificationCenter>.Instance.AddObserver(OnFacebookConnected, Message.FacebookConnected);
+    }
+
+    void OnDestroy()
+    {
+        if (SceneSingleton<NotificationCenter>.Instance != null)
+            SceneSingleton<NotificationCenter>.Instance.RemoveObserver(OnFacebookConnected);
     }
 
     /// <summary>

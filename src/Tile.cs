@@ -625,18 +625,21 @@ public class Tile : MonoBehaviour {
 		}
 
 		set {
-			// An ID of 0 or less removes the component and turns the tile back to Normal.
-			if(value <= 0) {
+			// An ID of 0 removes the component and turns the tile back to Normal; a negative ID marks
+			// the crown cleared (ClosedCrown) until removeClearedDwarf takes it off.
+			if(value == 0) {
 				Destroy (dwarfComponent);
 				SetTileType(ETileType.Normal);
 			}else if(value > 0 && dwarfComponent == null) {
 				dwarfComponent = gameObject.AddComponent<TileDwarfComponent>();
 				dwarfComponent.dwarfCount = 1;
 				dwarfComponent.dwarfID = value;
-				// value is always above 0 here, so a new crown always starts as ClosedCrown with a
-				// count of 1.
-				ETileType targetType =  value <= 0 ? ETileType.DWARF : ETileType.ClosedCrown;
+				// A new crown starts as DWARF with a count of 1.
+				ETileType targetType =  value > 0 ? ETileType.DWARF : ETileType.ClosedCrown;
 				SetTileType(targetType);
+			}else if(value < 0 && dwarfComponent != null) {
+				dwarfComponent.dwarfID = value;
+				SetTileType(ETileType.ClosedCrown);
 			}
 		}
 	}

@@ -49,7 +49,7 @@ public class TileAnimationObjectCheck : TileAnimationObject{
                     float baseTime = 0.05f;
                     // The delay grows with each tile found, so gaps on the board add no pause.
                     float time = baseTime*(++count);
-                    Invoke("playTileAnimation",t,time);
+                    this.Invoke("playTileAnimation",t,time);
                 }
             }
         }

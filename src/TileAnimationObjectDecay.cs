@@ -55,10 +55,10 @@ public class TileAnimationObjectDecay : TileAnimationObject {
             // The launch delay is proportional to distance: 500 units gives 1.2 s.
             float distance =Vector3.Distance(t.transform.localPosition, effectStartPos) * 0.0024f;
             maxTime = Mathf.Max(distance, maxTime);
-            Invoke(playFlyingEffect.Method.Name, t, distance);
+            this.Invoke(playFlyingEffect.Method.Name, t, distance);
         }
         // The target itself is processed 0.3 s after the farthest launch.
-        Invoke(playFlyingEffect.Method.Name, targetTile, maxTime+0.3f);
+        this.Invoke(playFlyingEffect.Method.Name, targetTile, maxTime+0.3f);
         StartCoroutine(CheckDecayAnimationEnd());
     }
 

@@ -44,7 +44,7 @@ public class TileAnimationObjectM5 : TileAnimationObject{
                 maxTime = Mathf.Max(time,maxTime);
                 minTime = Mathf.Min(time, minTime);
                 System.Action<Tile> playParticle = EffectStart;
-                Invoke(playParticle.Method.Name, t, time);
+                this.Invoke(playParticle.Method.Name, t, time);
                 shootingEffectList.Add(t);
             }
         }

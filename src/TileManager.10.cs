@@ -61,7 +61,7 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 			gsEffectManager.ShowEffect( gsEffectManager.rock, tPos );
 		}
 		
-		ImageShaker.Shake( 6, 2.6f, 1.4f );
+		ImageShaker.Shake( 6, 2.6f, 1.4f, 0f );
 		
 		// The tile is removed 0.15 s after the impact effect and shake so the hit shows before the
 		// board changes.
@@ -133,7 +133,7 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 			&& _t.DwarfID == 0
 			&& tType != ETileType.Wire
 			&& tType != ETileType.Bubble
-			&& !_t.isTileBombCanShoot()
+			&& !_t.isTileBombCanShoot( false )
 			&& !_t.isTileExplosive )
 			return false;
 		

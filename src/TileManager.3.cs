@@ -171,6 +171,7 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 		makeBasketNMarble();
 		makeGravityBomb();
 		makeMirrors();
+		if(torchTileList != null) resetBlackDensity();
 
 		// DWARF START
 		// 튜토리얼에서 Block 이 생기지 않도록..

@@ -424,8 +424,9 @@ public partial class TileManager : MonoBehaviour , IGameManager , IUserDataManag
     public void tileMoveEnded()
     {
         EGameStatus gStatus = GameManager.Instance.gameStatus;
+        if (torchTileList != null) resetBlackDensity();
 
-        if (removeClearedDwarf() || removeMarbleIfPossible())
+        if (removeClearedDwarf() || removeMarbleIfPossible() || removeGravityChangingBlock())
         {
             CGLog.Normal("REMOVE SOMETHING");
             moveTileDown();

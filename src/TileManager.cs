@@ -572,6 +572,9 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
             case EItemType.BGame_M5:
                 bombType = ETileType.Bomb_M5;
                 break;
+            case EItemType.BGame_M4:
+                bombType = ETileType.Bomb_M4;
+                break;
             case EItemType.BGame_RandomBomb:
                 // Random.Range with int arguments excludes the upper bound. That gives 0–10, so
                 // each of the eleven bomb types has a 1 in 11 chance.

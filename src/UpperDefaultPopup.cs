@@ -59,7 +59,7 @@ public class UpperDefaultPopup : MonoBehaviour {
 	private void moveUp () {
 		TweenPosition tPos	= TweenPosition.Begin(gameObject, 0.45f, upperPosition);
 		tPos.method = UITweener.Method.EaseInOut;
-		tPos.callWhenFinished = "removePopup";
+		tPos.callWhenFinished = "popupClosed";
 		tPos.eventReceiver = gameObject;				
 	}
 	

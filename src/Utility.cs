@@ -1208,6 +1208,18 @@ public class Utility : MonoBehaviour
 		return uuid;
 	}
 
+	public static bool IsIPhoneXDevice()
+	{
+		// The iPhone X reports itself as model iPhone10,3 or iPhone10,6.
+		string model = SystemInfo.deviceModel;
+		return model == "iPhone10,3" || model == "iPhone10,6";
+	}
+
+	public static void InvokeProgress(MonoBehaviour _behaviour, string _method, object _argument, float _delay)
+	{
+		_behaviour.Invoke(_method, _argument, _delay);
+	}
+
 	public static bool IS_CANVAS_VERSION 
 	{
 		get

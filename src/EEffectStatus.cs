@@ -1,0 +1,7 @@
+/// <summary>
+/// Whether an Effect is running.
+/// </summary>
+public enum EEffectStatus {
+	Stopped = 0,
+	Playing,
+}

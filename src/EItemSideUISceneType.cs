@@ -1,0 +1,7 @@
+/// <summary>
+/// Scene an item side bar is in.
+/// </summary>
+public enum EItemSideUISceneType {
+	Map,
+	Game,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// What a ResetButton resets.
+/// </summary>
+public enum EResetType {
+	MapString,
+	HeartString,
+}

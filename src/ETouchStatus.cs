@@ -1,0 +1,8 @@
+/// <summary>
+/// Phase of the current touch.
+/// </summary>
+public enum ETouchStatus {
+	TouchEnded = 0,
+	TouchBegan,
+	TouchMoving,
+}

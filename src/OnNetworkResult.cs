@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives the reply of a request sent by NetworkHandlerEx.
+/// </summary>
+public delegate void OnNetworkResult(NetworkResult _result);
