@@ -86,7 +86,8 @@ public class SceneEffectManager : MonoBehaviour {
 
 	/// <summary>
 	/// Makes a pooled copy of an effect prefab at _pos under _parent. With _selfDestroy it
-	/// goes back to the pool by its SelfDestroyTimer; otherwise the caller removes it.
+	/// goes back to the pool by its SelfDestroyTimer (the prefab's own, or one added with the
+	/// default time); otherwise the caller removes it.
 	/// </summary>
 	public GameObject makeEffectObj(GameObject _obj, Vector3 _pos, GameObject _parent, bool _selfDestroy = true, bool _loop = false) {
 		if(_obj == null) {
@@ -102,10 +103,8 @@ public class SceneEffectManager : MonoBehaviour {
 		setObjectLoop(go, _loop);
 
 		if(_selfDestroy) {
-			SelfDestroyTimer timer = go.GetComponent<SelfDestroyTimer>();
-			if(timer == null) {
-				timer = go.AddComponent<SelfDestroyTimer>();
-				timer.time = effectLifeTime;
+			if(go.GetComponent<SelfDestroyTimer>() == null) {
+				go.AddComponent<SelfDestroyTimer>();
 			}
 		}
 		keepEffectObject(go);

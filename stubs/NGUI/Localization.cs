@@ -1,5 +1,5 @@
-// NGUI stand-in (Localization): Get(key) gives the key's text in the current language when a table
-// is found in Resources ("Localization" CSV: KEY,English,Korean,...; or "<language>" lines key = text),
+// NGUI stand-in (Localization): Get(key) gives the key's text in the current language when the
+// table is found (Resources "Localization", CSV as NGUI's: KEY,English,Korean,... then key,text,...),
 // else the key itself.
 using System.Collections.Generic;
 using UnityEngine;
@@ -42,22 +42,11 @@ public static class Localization
 		mLoaded = true;
 		mTable.Clear();
 		TextAsset csv = Resources.Load("Localization", typeof(TextAsset)) as TextAsset;
-		if (csv != null)
-		{
-			LoadCsv(csv.text);
-			return;
-		}
-		TextAsset lines = Resources.Load(mLanguage, typeof(TextAsset)) as TextAsset;
-		if (lines == null) return;
-		foreach (string line in lines.text.Split('\n'))
-		{
-			int eq = line.IndexOf('=');
-			if (eq <= 0 || line.StartsWith("//")) continue;
-			mTable[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim().Replace("\\n", "\n");
-		}
+		if (csv != null) LoadCsv(csv.text);
 	}
 
-	// First row names the languages; the current language's column (or English's when empty) is used.
+	// First row names the languages ("KEY,English,Korean,..."); the current language's column (or the
+	// first language's when missing or empty) is used; "\n" in a text is a line break.
 	static void LoadCsv(string text)
 	{
 		List<List<string>> rows = ParseCsv(text);
@@ -69,7 +58,7 @@ public static class Localization
 			if (row.Count < 2 || string.IsNullOrEmpty(row[0])) continue;
 			string val = col > 0 && col < row.Count ? row[col] : "";
 			if (string.IsNullOrEmpty(val)) val = row[1];
-			mTable[row[0]] = val;
+			mTable[row[0]] = val.Replace("\\n", "\n");
 		}
 	}
 

@@ -23,7 +23,6 @@ public class UICamera : MonoBehaviour
 	public class MouseOrTouch
 	{
 		public Vector2 pos;
-		public Vector2 lastPos;
 		public Vector2 delta;
 		public Vector2 totalDelta;
 		public GameObject pressed;
@@ -44,7 +43,7 @@ public class UICamera : MonoBehaviour
 	{
 		GameObject target = ObjectAt(screen);
 		if (target == null) target = fallThrough;
-		mTouch = new MouseOrTouch { pos = screen, lastPos = screen, pressed = target, current = target };
+		mTouch = new MouseOrTouch { pos = screen, pressed = target, current = target };
 		lastTouchPosition = screen;
 		hoveredObject = target;
 		Notify(mTouch, target, "OnPress", true);
@@ -73,7 +72,7 @@ public class UICamera : MonoBehaviour
 	{
 		if (target == null || !target.activeInHierarchy || !TakesEvents(target)) return false;
 		Vector2 screen = WorldToScreen(target.transform.position);
-		MouseOrTouch touch = new MouseOrTouch { pos = screen, lastPos = screen, pressed = target, current = target };
+		MouseOrTouch touch = new MouseOrTouch { pos = screen, pressed = target, current = target };
 		lastTouchPosition = screen;
 		hoveredObject = target;
 		Notify(touch, target, "OnPress", true);
@@ -84,7 +83,6 @@ public class UICamera : MonoBehaviour
 
 	static void MoveTo(Vector2 screen)
 	{
-		mTouch.lastPos = mTouch.pos;
 		mTouch.delta = screen - mTouch.pos;
 		mTouch.pos = screen;
 		mTouch.totalDelta += mTouch.delta;

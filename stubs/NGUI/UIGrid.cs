@@ -6,11 +6,7 @@ public class UIGrid : UIWidgetContainer
 {
 	public enum Arrangement { Horizontal, Vertical }
 
-	public enum Sorting { None, Alphabetic, Horizontal, Vertical }
-
 	public Arrangement arrangement = Arrangement.Horizontal;
-	public Sorting sorting = Sorting.None;
-	public UIWidget.Pivot pivot = UIWidget.Pivot.TopLeft;
 	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
@@ -32,7 +28,7 @@ public class UIGrid : UIWidgetContainer
 		enabled = false;
 	}
 
-	// The children in layout order: active ones only (hideInactive), sorted as asked.
+	// The children in order: active ones only (hideInactive).
 	public List<Transform> GetChildList()
 	{
 		Transform myTrans = transform;
@@ -42,9 +38,6 @@ public class UIGrid : UIWidgetContainer
 			Transform t = myTrans.GetChild(i);
 			if (!hideInactive || (t != null && t.gameObject.activeInHierarchy)) list.Add(t);
 		}
-		if (sorting == Sorting.Alphabetic) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-		else if (sorting == Sorting.Horizontal) list.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
-		else if (sorting == Sorting.Vertical) list.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
 		return list;
 	}
 
@@ -68,42 +61,17 @@ public class UIGrid : UIWidgetContainer
 
 	protected void ResetPosition(List<Transform> list)
 	{
-		int x = 0, y = 0, maxX = 0, maxY = 0;
+		int x = 0, y = 0;
 		foreach (Transform t in list)
 		{
 			float depth = t.localPosition.z;
 			t.localPosition = arrangement == Arrangement.Horizontal
 				? new Vector3(cellWidth * x, -cellHeight * y, depth)
 				: new Vector3(cellWidth * y, -cellHeight * x, depth);
-			if (x > maxX) maxX = x;
-			if (y > maxY) maxY = y;
 			if (++x >= maxPerLine && maxPerLine > 0)
 			{
 				x = 0;
 				++y;
-			}
-		}
-
-		if (pivot != UIWidget.Pivot.TopLeft)
-		{
-			Vector2 po = UIWidget.PivotOffset(pivot);
-			float fx, fy;
-			if (arrangement == Arrangement.Horizontal)
-			{
-				fx = Mathf.Lerp(0f, maxX * cellWidth, po.x);
-				fy = Mathf.Lerp(-maxY * cellHeight, 0f, po.y);
-			}
-			else
-			{
-				fx = Mathf.Lerp(0f, maxY * cellWidth, po.x);
-				fy = Mathf.Lerp(-maxX * cellHeight, 0f, po.y);
-			}
-			foreach (Transform t in list)
-			{
-				Vector3 pos = t.localPosition;
-				pos.x -= fx;
-				pos.y -= fy;
-				t.localPosition = pos;
 			}
 		}
 	}

@@ -3,9 +3,6 @@ using UnityEngine;
 
 public class UIRoot : MonoBehaviour
 {
-	public enum Scaling { Flexible, Constrained, ConstrainedOnMobiles }
-
-	public Scaling scalingStyle = Scaling.Constrained;
 	public int manualHeight = 1280;
 
 	public int activeHeight { get { return manualHeight; } }

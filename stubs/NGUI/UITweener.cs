@@ -1,12 +1,13 @@
 // NGUI stand-in (UITweener): base of the tweens; advances a factor on each Update by the engine's step
-// time, eases it and applies it (OnUpdate); a Once tween then disables itself, runs onFinished and
-// sends callWhenFinished (with the tween as argument) to eventReceiver.
+// time (unscaled when ignoreTimeScale, NGUI's default), eases it and applies it (OnUpdate); a Once
+// tween then disables itself, runs onFinished and sends callWhenFinished (with the tween as argument)
+// to eventReceiver. Loop and PingPong tweens run until disabled.
 using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
+	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
 
 	public enum Style { Once, Loop, PingPong }
 
@@ -16,7 +17,6 @@ public abstract class UITweener : MonoBehaviour
 	public float delay = 0f;
 	public float duration = 1f;
 	public bool steeperCurves = false;
-	public int tweenGroup = 0;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 	public GameObject eventReceiver;
 	public string callWhenFinished;
@@ -39,8 +39,6 @@ public abstract class UITweener : MonoBehaviour
 			return mAmountPerDelta;
 		}
 	}
-
-	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
 
 	protected virtual void Update()
 	{
@@ -122,23 +120,10 @@ public abstract class UITweener : MonoBehaviour
 				val = sign * val * 0.5f + 0.5f;
 			}
 		}
-		else if (method == Method.BounceIn) val = BounceLogic(val);
-		else if (method == Method.BounceOut) val = 1f - BounceLogic(1f - val);
 		OnUpdate(val, isFinished);
 	}
 
-	static float BounceLogic(float val)
-	{
-		if (val < 0.363636f) val = 7.5685f * val * val;
-		else if (val < 0.727272f) val = 7.5625f * (val -= 0.545454f) * val + 0.75f;
-		else if (val < 0.909090f) val = 7.5625f * (val -= 0.818181f) * val + 0.9375f;
-		else val = 7.5625f * (val -= 0.9545454f) * val + 0.984375f;
-		return val;
-	}
-
 	public void PlayForward() { Play(true); }
-
-	public void PlayReverse() { Play(false); }
 
 	public void Play(bool forward)
 	{
@@ -161,12 +146,6 @@ public abstract class UITweener : MonoBehaviour
 	public static T Begin<T>(GameObject go, float duration) where T : UITweener
 	{
 		T comp = go.GetComponent<T>();
-		if (comp != null && comp.tweenGroup != 0)
-		{
-			comp = null;
-			foreach (T c in go.GetComponents<T>())
-				if (c != null && c.tweenGroup == 0) { comp = c; break; }
-		}
 		if (comp == null) comp = go.AddComponent<T>();
 		comp.mStarted = false;
 		comp.duration = duration;
