@@ -85,7 +85,7 @@ public enum ETileType {
 	Explosive_BigBomb = 57,
 	Explosive_Line_ForTreasure = 58,
 
-	// the ending's bombs are plain bombs
+	// the ending's bombs are plain bombs (an aliased value may print under either name)
 	Striped_Horizontal = Bomb_M4,
 	Wrapped = Bomb_M6,
 	// markers: the bombs TileUISprite aims at
