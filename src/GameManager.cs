@@ -95,6 +95,12 @@ public partial class GameManager
 		else
 		{
 			m = GameDataManager.Instance.getMapData(_chapter, _level);
+			// While the event map is open its stage buttons hold the event stage's own copy of the row.
+			EventStageManager eventStageManager = GameObject.FindObjectOfType(typeof(EventStageManager)) as EventStageManager;
+			if(m != null && eventStageManager != null && eventStageManager.IS_EVENT_MODE)
+			{
+				m = GameDataManager.Instance.GetEventMapData(m.GetIndex());
+			}
 		}
 
 		if(m == null)
@@ -613,6 +619,11 @@ public partial class GameManager
 		{
 			GameDataManager.Instance.SaveStageNumber(mapData.GetIndex() + 1, true);
 			UserDataManager.Instance.saveScore(mapData.GetIndex(), mScore);
+		}
+		else if(mapData.EVENT_STAGE_NUM == Singleton<EventStageManager>.Instance.CUR_STAGE)
+		{
+			// Clearing the event stage the player is on moves the event map on.
+			Singleton<EventStageManager>.Instance.StageClear();
 		}
 
 		CGLog.Normal("GAME SUCCEEDED " + mapData.GetIndex() + " / " + mScore);

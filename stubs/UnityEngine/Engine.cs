@@ -21,6 +21,7 @@
 //                                    Then Awake and OnEnable run on the active ones in creation order.
 //   Engine.SendApplicationPause(bool) / SendApplicationFocus(bool) / SendApplicationQuit()
 //                                    OnApplicationPause/OnApplicationFocus/OnApplicationQuit to live behaviours.
+//   Engine.LeaveNull(c, fields...)    placeholder filling leaves those serialized fields of c null.
 //   Engine.Exceptions                exceptions thrown by game code inside engine calls (logged, as Unity does).
 //   Resources.RegisterPrefab(path, build), Input.Set*, Screen.width/height, Application.platform... are set
 //   on their own classes.
@@ -98,6 +99,7 @@ namespace UnityEngine
 			Input.Clear();
 			Resources.ForgetTemplates();
 			Exceptions.Clear();
+			leftNull.Clear();
 		}
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
@@ -798,6 +800,16 @@ namespace UnityEngine
 
 		const int PlaceholderDepth = 4;
 
+		static readonly Dictionary<Component, HashSet<string>> leftNull = new Dictionary<Component, HashSet<string>>(ReferenceEqualityComparer.Instance);
+
+		/// <summary>Host API: FillPlaceholders leaves these serialized fields of c as they are (null, as the editor left them).</summary>
+		public static void LeaveNull(Component c, params string[] fieldNames)
+		{
+			if (!leftNull.TryGetValue(c, out HashSet<string> names))
+				leftNull[c] = names = new HashSet<string>();
+			names.UnionWith(fieldNames);
+		}
+
 		static void FillPlaceholders(Batch batch)
 		{
 			List<(Component c, int depth)> queue = new List<(Component, int)>();
@@ -812,6 +824,8 @@ namespace UnityEngine
 				foreach (FieldInfo f in Fields(c.GetType()))
 				{
 					if (f.DeclaringType.Assembly == standIns || !IsSerialized(f))
+						continue;
+					if (leftNull.TryGetValue(c, out HashSet<string> skipped) && skipped.Contains(f.Name))
 						continue;
 					Type ft = f.FieldType;
 					object current = f.GetValue(c);
