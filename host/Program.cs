@@ -1,13 +1,23 @@
 using System;
+using System.IO;
 
 namespace Host
 {
-	// The start. Until the scene lists exist it only says so.
+	/// <summary>
+	/// The start: `dotnet run --project host -- [script]` loads the intro scene and runs the
+	/// script's commands, or standard input's, one a line (see README).
+	/// </summary>
 	public static class Program
 	{
 		public static int Main(string[] args)
 		{
-			Console.WriteLine("host: no scenes yet");
+			var host = new GameHost();
+			host.Start();
+			TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+			string line;
+			while ((line = input.ReadLine()) != null)
+				host.Run(line);
+			GameServer.Stop();
 			return 0;
 		}
 	}
