@@ -223,6 +223,8 @@ namespace Host
 					break;
 				case "dump": Output.Write(Dump(words.Length > 1 ? rest : null)); return true;
 				case "scene": Output.WriteLine(Engine.LoadedScene); return true;
+				// the random boards (O cells) come out the same on every run, as in the tests
+				case "seed": UnityEngine.Random.InitState(int.Parse(words[1], inv)); return true;
 			}
 			Output.WriteLine("unknown command: " + line);
 			return false;

@@ -26,15 +26,21 @@ namespace Host
 		{
 			// ------------------------------------------------------------ paths the game loads
 			Resources.RegisterPrefab("Prefab/Common/GemBuyPopup", root =>
-				Popup<GemBuyPopup>(root, "CloseButton:popupClosed"));
-			Resources.RegisterPrefab("Prefab/Common/StaminaPopup_Ex", root =>
-				Popup<StaminaPopup>(root, "CloseButton:energyCancel", "AskFriendButton:askFrinedButtonClicked", "AdChoiceButton:OnNativeAdClickAdChoice"));
-			Resources.RegisterPrefab("Prefab/Common/StageRankPopup", root =>
-				Popup<StageRankPopup>(root, "OkButton:okButtonClicked", "CloseButton:closeButtonClicked", "FacebookButton:facebookButtonClicked", "AdChoiceButton:OnNativeAdClickAdChoice"));
+				Popup<GemBuyPopup>(root, "CloseButton:popupClosed").buttonSample = Prefab<GemButton>("Samples/GemButton"));
+			Resources.RegisterPrefab("Prefab/Common/StaminaPopup_Ex", root => StaminaPopup(root));
+			Resources.RegisterPrefab("Prefab/Common/StageRankPopup", root => StageRankPopup(root));
+			Resources.RegisterPrefab("Samples/StageRankItemCell", root => StageRankItemCell(root));
 			Resources.RegisterPrefab("Prefab/Common/MiniMapPopup", root =>
-				Popup<MiniMapPopup>(root, "OkButton:okButtonClicked", "CloseButton:closeButtonClicked"));
-			Resources.RegisterPrefab("Prefab/Common/StoryBookPopup", root =>
-				Popup<StoryBookPopup>(root, "OkButton:okButtonClicked", "CloseButton:closeButtonClicked"));
+			{
+				MiniMapPopup popup = Popup<MiniMapPopup>(root, "OkButton:okButtonClicked", "CloseButton:closeButtonClicked");
+				popup.miniMapItemSample = Prefab("Samples/MiniMapItemCell");
+				// a scroll view sits on its clipping panel
+				GameObject view = Obj("ScrollView", popup.popupObject);
+				view.AddComponent<UIPanel>();
+				popup.scrollview = view.AddComponent<UIScrollView>();
+				popup.grid = Add<UIGrid>("Grid", view);
+			});
+			Resources.RegisterPrefab("Prefab/Common/StoryBookPopup", root => StoryBookPopup(root));
 			Resources.RegisterPrefab("Prefab/Common/TicketBuyPopup", root => TicketBuyPopup(root));
 			Resources.RegisterPrefab("Prefab/Map/TicketBuyPopup", root => TicketBuyPopup(root));
 			Resources.RegisterPrefab("Prefab/Event/EventWorldMap", root =>
@@ -67,18 +73,54 @@ namespace Host
 				});
 			foreach (string key in tutorialAnimations)
 				Resources.RegisterPrefab("Prefab/Animation/tutorial_" + key, root => root.AddComponent<Animator>());
-			Resources.RegisterPrefab("Prefab/Animation/ChickenBlock", root => root.AddComponent<UISprite>());
+			// the chicken that lays an egg ("Lay") and flies to another tile
+			Resources.RegisterPrefab("Prefab/Animation/ChickenBlock", root =>
+			{
+				root.AddComponent<UISprite>();
+				root.AddComponent<Animator>();
+			});
 
 			// ------------------------------------------------------------ samples held in scene fields
 			Resources.RegisterPrefab("Samples/GameStartPopup", root => GameStartPopup(root));
+			// a coin pack row of the gem shop: a tap asks, a second tap buys
+			Resources.RegisterPrefab("Samples/GemButton", root =>
+			{
+				GemButton gem = root.AddComponent<GemButton>();
+				Button("GemBuyButton", root, gem, "buyButtonClicked");
+			});
+			// a pre-game item slot: it takes its own taps
+			Resources.RegisterPrefab("Samples/ItemButton", root =>
+			{
+				root.AddComponent<UISprite>();
+				root.AddComponent<BoxCollider>();
+				// the bar hands its buy card to each button
+				LeaveNull(root.AddComponent<ItemButton>(), "buyComponent");
+			});
+			Resources.RegisterPrefab("Samples/ItemRecommandComponent", root =>
+			{
+				ItemRecommandComponent recommand = root.AddComponent<ItemRecommandComponent>();
+				Button("RecommandBuyButton", root, recommand, "okButtonClicked");
+				Button("RecommandCancelButton", root, recommand, "cancelButtonClicked");
+			});
 			Resources.RegisterPrefab("Samples/WickedStageGameStartPopup", root =>
 				Popup<WickedStageGameStartPopup>(root, "StartButton:startButtonClicked", "CloseButton:cancelButtonClicked"));
 			Resources.RegisterPrefab("Samples/LevelUpPopup", root =>
 				Popup<LevelUpPopup>(root, "OkButton:levelUpPopupClose"));
 			Resources.RegisterPrefab("Samples/DailyBonusPopup", root =>
-				Popup<DailyBonusPopup>(root, "GetButton:getButtonClicked"));
-			Resources.RegisterPrefab("Samples/InviteFriendsPopup", root =>
-				Popup<InviteFriendsPopup>(root, "OkButton:okButtonClicked", "CloseButton:CloseButtonClicked", "SelectAllButton:ClickSelectAllButton", "WickedFriendsButton:ClickWickedFriendsButton"));
+			{
+				DailyBonusPopup popup = Popup<DailyBonusPopup>(root, "GetButton:getButtonClicked");
+				// a phase is seven days: a reward and a check mark each
+				popup.dayRewardObjects = new EventRewardObject[7];
+				popup.dayCheckSprites = new UISprite[7];
+				for (int i = 0; i < 7; i++)
+				{
+					popup.dayRewardObjects[i] = Add<EventRewardObject>("Day" + (i + 1), popup.popupObject);
+					popup.dayCheckSprites[i] = Sprite("Check", popup.dayRewardObjects[i].gameObject);
+				}
+			});
+			Resources.RegisterPrefab("Samples/InviteFriendsPopup", root => InviteFriendsPopup(root));
+			Resources.RegisterPrefab("Samples/InviteFriendsCell", root => InviteFriendsCell(root));
+			Resources.RegisterPrefab("Samples/MessageBoxItemCell", root => MessageBoxItemCell(root));
 			Resources.RegisterPrefab("Samples/ReviewPopup", root =>
 				Popup<ReviewPopup>(root, "OkButton:okButtonClicked", "NoButton:noButtonClicked", "GoReviewButton:goReviewButtonClicked"));
 			Resources.RegisterPrefab("Samples/LastTicketPopup", root =>
@@ -111,8 +153,44 @@ namespace Host
 				popup.objectPlayButton = Button("PlayButton", popup.popupObject, popup, "PlayTutorialAnimation").gameObject;
 			});
 			Resources.RegisterPrefab("Samples/MapSelectButton", root => MapSelectButton(root));
+			// a mini map chapter cell and a story book entry take their own taps
+			Resources.RegisterPrefab("Samples/MiniMapItemCell", root =>
+			{
+				root.AddComponent<UISprite>();
+				root.AddComponent<BoxCollider>();
+				MiniMapItemCell cell = root.AddComponent<MiniMapItemCell>();
+				cell.buttonChapter = root.AddComponent<UIButton>();
+				// the popup sets them
+				LeaveNull(cell, "popup", "grid");
+			});
+			// an achievement row: three step marks, its texts, gauge and reward button
+			Resources.RegisterPrefab("Samples/AchievementItemCell", root =>
+			{
+				AchievementItemCell cell = root.AddComponent<AchievementItemCell>();
+				cell.spStep = Sprites("Step", root, 3);
+				cell.objectRewardButton = Button("RewardButton", root, cell, "onRewardButtonClicked").gameObject;
+			});
+			Resources.RegisterPrefab("Samples/RankItemCell", root => root.AddComponent<RankItemCell>());
+			Resources.RegisterPrefab("Samples/StoryBookItem", root =>
+			{
+				root.AddComponent<UISprite>();
+				root.AddComponent<BoxCollider>();
+				// the popup sets its parent
+				LeaveNull(root.AddComponent<StoryBookItem>(), "popup", "grid", "popupParent");
+			});
+			Resources.RegisterPrefab("Samples/FriendPosObject", root =>
+			{
+				FriendPosObject friend = root.AddComponent<FriendPosObject>();
+				friend.texturePhoto = Add<UITexture>("Photo", root);
+				friend.labelName = Label("Name", root);
+			});
 			Resources.RegisterPrefab("Samples/Tile", root => Tile(root));
-			Resources.RegisterPrefab("Samples/Mirror", root => root.AddComponent<Mirror>());
+			// the shadow's sprite is on its own object (Mirror.Awake)
+			Resources.RegisterPrefab("Samples/Mirror", root =>
+			{
+				root.AddComponent<UISprite>();
+				root.AddComponent<Mirror>();
+			});
 			Resources.RegisterPrefab("Samples/Crosshair", root => root.AddComponent<Crosshair>());
 			Resources.RegisterPrefab("Samples/PortalObject", root => root.AddComponent<PortalObject>());
 			Resources.RegisterPrefab("Samples/TileAnimation/M4", root => root.AddComponent<TileAnimationObjectM4>());
@@ -189,11 +267,63 @@ namespace Host
 		{
 			GameStartPopup popup = Popup<GameStartPopup>(root, "StartButton:startGame");
 			popup.closeButton = Button("CloseButton", popup.popupObject, popup, "cancelButtonClicked");
+			// the map's back button on the popup: it unselects the stage
+			Tappable<MapBackButton>("BackButton", popup.popupObject);
 			popup.starSprite = Sprites("Star", popup.popupObject, 3);
+			popup.recommandComponentSample = Prefab<ItemRecommandComponent>("Samples/ItemRecommandComponent");
 			ItemSideUIUsingItem items = Add<ItemSideUIUsingItem>("Items", popup.popupObject);
 			items.sceneType = EItemSideUISceneType.Map;
 			items.unlockPopupSample = Prefab<ItemUnlockPopup>("Samples/ItemUnlockPopup");
+			items.buttonSample = Prefab<ItemButton>("Samples/ItemButton");
+			// the item's card: buy (a tap asks, a second tap buys) or close
+			ItemBuyComponent buy = Add<ItemBuyComponent>("ItemBuyComponent", items.gameObject);
+			Button("ItemBuyButton", buy.gameObject, buy, "okButtonClicked");
+			Button("ItemCancelButton", buy.gameObject, buy, "cancelButtonClicked");
+			buy.objectPlayButton = Button("PlayButton", buy.gameObject, buy, "PlayTutorialAnimation").gameObject;
+			items.buyComponent = buy;
 			popup.itemComponent = items;
+		}
+
+		/// <summary>The hearts shop: refill and unlimited buttons (a tap asks, a second tap buys), ask friends.</summary>
+		static void StaminaPopup(GameObject root)
+		{
+			StaminaPopup popup = Popup<StaminaPopup>(root, "CloseButton:energyCancel", "AdChoiceButton:OnNativeAdClickAdChoice");
+			popup.objectStateShop = Obj("StateShop", popup.popupObject);
+			popup.objectStateFull = Obj("StateFull", popup.popupObject);
+			popup.objectStateUnlimited = Obj("StateUnlimited", popup.popupObject);
+			popup.titleLabel = Label("Title", popup.popupObject);
+			popup.timerLabel = Label("Timer", popup.popupObject);
+			popup.requestButtonObject = Button("AskFriendButton", popup.objectStateShop, popup, "askFrinedButtonClicked").gameObject;
+			StaminaButton refill = StaminaButton("RefillButton", popup, "item.refill.stamina");
+			StaminaButton unlimited = StaminaButton("UnlimitedButton", popup, "item.refill.stamina.time");
+			popup.buyButtonObject = refill.gameObject;
+			popup.buyUnlimitedButtonObject = unlimited.gameObject;
+			popup.iapButtons = new[] { refill, unlimited };
+			popup.inviteFriendsPopupSample = Prefab<InviteFriendsPopup>("Samples/InviteFriendsPopup");
+		}
+
+		static StaminaButton StaminaButton(string name, StaminaPopup popup, string sku)
+		{
+			StaminaButton button = Tappable<StaminaButton>(name, popup.objectStateShop);
+			button.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(button, "buyButtonClicked"));
+			button.popup = popup;
+			button.skuid = sku;
+			button.priceLabel = Label("Price", button.gameObject);
+			return button;
+		}
+
+		/// <summary>The story book: its entries and the panel that replays a story.</summary>
+		static void StoryBookPopup(GameObject root)
+		{
+			StoryBookPopup popup = Popup<StoryBookPopup>(root, "OkButton:okButtonClicked", "CloseButton:closeButtonClicked");
+			popup.storyBookItemSample = Prefab("Samples/StoryBookItem");
+			MirrorStoryPanel panel = Add<MirrorStoryPanel>("MirrorStoryPanel", root);
+			panel.darkness = Sprite("Darkness", panel.gameObject);
+			panel.mirrorObject = Obj("Mirror", panel.gameObject);
+			panel.labels = new System.Collections.Generic.List<UILabel>(Labels("Story", panel.mirrorObject, 4));
+			panel.nextButton = Button("NextButton", panel.mirrorObject, panel, "nextButtonClicked");
+			panel.nextButtonLabel = Label("Label", panel.nextButton.gameObject);
+			popup.mirrorStoryPanel = panel;
 		}
 
 		static void TicketBuyPopup(GameObject root)
@@ -204,8 +334,11 @@ namespace Host
 
 		static void ResultPopup(GameObject root)
 		{
-			ResultPopup popup = Popup<ResultPopup>(root, "RetryFailButton:retryWhenFailButtonTouched", "ShareCheckButton:ShareCheckButtonClicked");
+			ResultPopup popup = Popup<ResultPopup>(root, "RetryFailButton:retryWhenFailButtonTouched");
 			GameObject body = popup.popupObject;
+			// the share box: shown after collecting (story stage, Facebook on); ticked, next shares the clear
+			popup.shareButton = Button("ShareCheckButton", body, popup, "ShareCheckButtonClicked");
+			popup.spriteShareCheck = Sprite("Check", popup.shareButton.gameObject);
 			popup.successNextButton = Button("NextButton", body, popup, "nextButtonTouched");
 			popup.successRetryButton = Button("RetrySuccessButton", body, popup, "retryWhenSuccessButtonTouched");
 			popup.backButton = Button("CloseButton", body, popup, "closeButtonTouched");
@@ -215,6 +348,108 @@ namespace Host
 			popup.gStartPopupSample = Prefab<GameStartPopup>("Samples/GameStartPopup");
 			popup.gWickedStageStartPopupSample = Prefab<WickedStageGameStartPopup>("Samples/WickedStageGameStartPopup");
 			popup.stageRankPopupSample = Prefab<StageRankPopup>("Prefab/Common/StageRankPopup");
+		}
+
+		/// <summary>
+		/// The friends list popup (invite or ask): the send button (SendInvite, its label says
+		/// invite or ask), select-all and playing-friends toggles with their checks, the grid of
+		/// two-friend cells, and the no-friends and connect notices.
+		/// </summary>
+		static void InviteFriendsPopup(GameObject root)
+		{
+			InviteFriendsPopup popup = Popup<InviteFriendsPopup>(root, "OkButton:okButtonClicked", "CloseButton:CloseButtonClicked");
+			GameObject body = popup.popupObject;
+			popup.lableTitle = Label("Title", body);
+			UIButton send = Button("SendButton", body, popup, "SendInvite");
+			popup.labelButton = Label("Label", send.gameObject);
+			UIButton selectAll = Button("SelectAllButton", body, popup, "ClickSelectAllButton");
+			popup.spriteSelectAllCheck = Sprite("Check", selectAll.gameObject);
+			popup.objectWickedFriends = Obj("WickedFriends", body);
+			UIButton wicked = Button("WickedFriendsButton", popup.objectWickedFriends, popup, "ClickWickedFriendsButton");
+			popup.spriteSelectWickedFriendsCheck = Sprite("Check", wicked.gameObject);
+			popup.spriteSelectWickedFriendsCheck.gameObject.SetActive(false);
+			popup.objectContents = Obj("Contents", body);
+			popup.grid = Add<UIGrid>("Grid", popup.objectContents);
+			popup.inviteFriendsCellSample = Prefab("Samples/InviteFriendsCell");
+			popup.objectNoFriends = Obj("NoFriends", popup.objectContents);
+			popup.objectNoFriends.SetActive(false);
+			popup.objectFacebookConnect = Obj("FacebookConnect", body);
+			popup.objectFacebookConnect.SetActive(false);
+		}
+
+		/// <summary>
+		/// The stage ranking: the connect notice (objectFacebook, its button connects), the ranking
+		/// (scroll view with the grid of rows, loading and no-friends marks) and the native ad in
+		/// the ranking's place.
+		/// </summary>
+		static void StageRankPopup(GameObject root)
+		{
+			StageRankPopup popup = Popup<StageRankPopup>(root, "OkButton:okButtonClicked", "CloseButton:closeButtonClicked", "AdChoiceButton:OnNativeAdClickAdChoice");
+			GameObject body = popup.popupObject;
+			popup.rankingObject = Obj("Ranking", body);
+			popup.objectFacebook = Obj("Facebook", popup.rankingObject);
+			UIButton connect = Button("FacebookButton", popup.objectFacebook, popup, "facebookButtonClicked");
+			popup.buttonLabel = Label("Label", connect.gameObject);
+			popup.objectScrollview = Obj("ScrollView", popup.rankingObject);
+			popup.grid = Add<UIGrid>("Grid", popup.objectScrollview);
+			popup.rankItem = Prefab("Samples/StageRankItemCell");
+			popup.loadObject = Obj("Loading", popup.rankingObject);
+			popup.loadObject.SetActive(false);
+			popup.objectNoFriends = Obj("NoFriends", popup.rankingObject);
+			popup.nativeAdObject = Obj("NativeAd", body);
+		}
+
+		/// <summary>One ranking row: rank, name, score, photo, and the send-heart button with its waiting twin.</summary>
+		static void StageRankItemCell(GameObject root)
+		{
+			StageRankItemCell cell = root.AddComponent<StageRankItemCell>();
+			cell.spriteBg = Sprite("Bg", root);
+			cell.labelRank = Label("Rank", root);
+			cell.labelName = Label("Name", root);
+			cell.labelScore = Label("Score", root);
+			cell.texturePhoto = Add<UITexture>("Photo", root);
+			cell.objectSendButton = Button("SendHeartButton", root, cell, "SendHeartButtonClicked").gameObject;
+			cell.objectSendButtonOff = Obj("SendHeartOff", root);
+			cell.labelRemainTime = Label("RemainTime", cell.objectSendButtonOff);
+		}
+
+		/// <summary>One mailbox row: sender, text, time left, and the get (a heart) or send (answer a request) button.</summary>
+		static void MessageBoxItemCell(GameObject root)
+		{
+			MessageBoxItemCell cell = root.AddComponent<MessageBoxItemCell>();
+			cell.spriteMessageType = Sprite("Type", root);
+			cell.labelTicketIndex = Label("TicketIndex", root);
+			cell.labelName = Label("Name", root);
+			cell.labelDesc = Label("Desc", root);
+			cell.labelRemainTime = Label("RemainTime", root);
+			cell.texturePhoto = Add<UITexture>("Photo", root);
+			cell.objGetButton = Button("GetButton", root, cell, "GetHeartButtonClicked").gameObject;
+			cell.objSendButton = Button("SendButton", root, cell, "SendHeartButtonClicked").gameObject;
+			cell.objGift = Obj("Gift", root);
+			cell.spriteGift = Sprite("GiftSprite", cell.objGift);
+			cell.labelGiftAmount = Label("GiftAmount", cell.objGift);
+			// the popup sets it
+			LeaveNull(cell, "grid");
+		}
+
+		/// <summary>One row of the friends list: two friend slots (left, right), hidden until filled, each tapped to select.</summary>
+		static void InviteFriendsCell(GameObject root)
+		{
+			InviteFriendsCell cell = root.AddComponent<InviteFriendsCell>();
+			cell.innerItem = new InviteFriendItem[2];
+			for (int i = 0; i < 2; i++)
+			{
+				GameObject go = Obj("Item" + i, root);
+				InviteFriendItem item = go.AddComponent<InviteFriendItem>();
+				go.AddComponent<UISprite>();
+				go.AddComponent<BoxCollider>();
+				go.AddComponent<UIButton>().onClick.Add(new EventDelegate(item, "OnClickItem"));
+				item.labelName = Label("Name", go);
+				item.texturePhoto = Add<UITexture>("Photo", go);
+				item.spriteSelectFrame = Sprite("Frame", go);
+				go.SetActive(false);
+				cell.innerItem[i] = item;
+			}
 		}
 
 		/// <summary>A map stage button: icon, number, three stars, gift and time markers.</summary>
@@ -245,6 +480,8 @@ namespace Host
 			UISprite o = Sprite("Obstacle", root);
 			TileObsSprite os = o.gameObject.AddComponent<TileObsSprite>();
 			os.sp = o;
+			// turns a gear ("rotate")
+			o.gameObject.AddComponent<Animator>();
 			UISprite c = Sprite("Cover", root);
 			TileCoverSprite cs = c.gameObject.AddComponent<TileCoverSprite>();
 			cs.sp = c;

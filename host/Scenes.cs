@@ -59,6 +59,8 @@ namespace Host
 			Add<IntroSceneEffectManager>("IntroSceneEffectManager", ui);
 			Add<IntroScenePopupManager>("IntroScenePopupManager", ui);
 			Add<GameStartManager>("GameStartManager", ui);
+			// the test-version switch: every stage open on the map (MapData.isUnlocked)
+			Tappable<TestModeButton>("TestModeButton", ui).transform.localPosition = new Vector3(180f, -340f, 0f);
 
 			LoadingPanel loading = Add<LoadingPanel>("LoadingPanel", ui);
 			loading.alertPopupSample = Prefab<GameAlertPopup>("Samples/GameAlertPopup");
@@ -80,7 +82,11 @@ namespace Host
 			MapSceneSound sound = Add<MapSceneSound>("MapSceneSound", ui);
 			sound.sfxList = Clips("sfx_", System.Enum.GetValues(typeof(EMapSceneSound)).Length);
 			Add<MapSceneEffectManager>("MapSceneEffectManager", ui);
-			Add<HeartManager>("HeartManager", ui);
+			// the hearts display at the top takes taps (the stamina popup); the timer charges hearts
+			Tappable<HeartManager>("HeartManager", ui).transform.localPosition = new Vector3(-150f, 360f, 0f);
+			Add<HeartTimerActivator>("HeartTimerActivator", ui);
+			// the purchase helper the shops find (FindObjectOfType)
+			Add<IAPHelper>("IAPHelper", ui).alertPopupSample = Prefab<GameAlertPopup>("Samples/GameAlertPopup");
 			Add<MoneyAniManager>("MoneyAniManager", ui);
 			Add<BuyCompleteManager>("BuyCompleteManager", ui);
 
@@ -106,12 +112,168 @@ namespace Host
 			// the bundle the option button opens, stacked above it
 			MiniMapButton miniMap = Tappable<MiniMapButton>("MiniMapButton", option.buttonBundle);
 			miniMap.transform.localPosition = new Vector3(0f, 100f, 0f);
-			StoryBookButton storyBook = Tappable<StoryBookButton>("StoryBookButton", option.buttonBundle);
-			storyBook.transform.localPosition = new Vector3(0f, 200f, 0f);
+			// beside the option button: they step aside while its bundle is open (OptionBundleShow)
+			StoryBookButton storyBook = Tappable<StoryBookButton>("StoryBookButton", ui);
+			storyBook.transform.localPosition = new Vector3(-80f, -340f, 0f);
 			storyBook.optionButton = option;
-			EventButton eventButton = Tappable<EventButton>("EventButton", option.buttonBundle);
-			eventButton.transform.localPosition = new Vector3(0f, 300f, 0f);
+			EventButton eventButton = Tappable<EventButton>("EventButton", ui);
+			eventButton.transform.localPosition = new Vector3(20f, -340f, 0f);
 			eventButton.optionButton = option;
+			// the pointer hint that bobs beside it, and its title
+			Add<TweenPosition>("Pointer", eventButton.gameObject).enabled = false;
+			Label("Label", eventButton.gameObject);
+
+			Friends(ui, plate);
+			MapMenus(ui, option);
+			DebugConsole(ui, plate);
+		}
+
+		/// <summary>
+		/// The test build's console at the right edge (hidden at x 330, its toggle slides it to
+		/// x 200): test mode, resets, status, and the log label. The plate waits for the data
+		/// loader's "dataLoadEnded" (test mode sends it again to remake the stage buttons).
+		/// </summary>
+		static void DebugConsole(GameObject ui, MapPlateDraggable plate)
+		{
+			plate.gameObject.AddComponent<DataLoaderComponent>();
+			GameObject console = Obj("DebugConsole", ui);
+			console.transform.localPosition = new Vector3(330f, 0f, 0f);
+			TestModeToggleButton toggle = Tappable<TestModeToggleButton>("TestModeToggleButton", ui);
+			toggle.transform.localPosition = new Vector3(200f, 340f, 0f);
+			toggle.console = console;
+			TestModeButton testMode = Tappable<TestModeButton>("TestModeButton", console);
+			testMode.label = Label("Label", testMode.gameObject);
+			Tappable<ResetButton>("ResetButton", console).resetType = EResetType.MapString;
+			Tappable<ResetButton>("ResetHeartButton", console).resetType = EResetType.HeartString;
+			Tappable<LevelResetButton>("LevelResetButton", console);
+			Tappable<GemResetButton>("GemResetButton", console);
+			Tappable<StaminaResetButton>("StaminaResetButton", console);
+			Tappable<ResetLogButton>("ResetLogButton", console);
+			Tappable<StatusDebugButton>("StatusDebugButton", console);
+			LogManager log = Add<LogManager>("LogManager", console);
+			log.logLabel = Label("LogLabel", log.gameObject);
+		}
+
+		/// <summary>
+		/// Facebook on the map: the connect button, the login chain's handler (GameStartManager
+		/// takes the profile and friend lists to the server in every scene it is in) and the
+		/// friends' markers.
+		/// </summary>
+		static void Friends(GameObject ui, MapPlateDraggable plate)
+		{
+			Add<GameStartManager>("GameStartManager", ui);
+			FacebookButton facebook = Tappable<FacebookButton>("FacebookButton", ui);
+			facebook.transform.localPosition = new Vector3(180f, -340f, 0f);
+			facebook.ePosition = FacebookButton.E_FACEBOOK_BTN_POS.MAP_SCENE;
+			facebook.labelButton = Label("Label", facebook.gameObject);
+			facebook.alertPopupSample = Prefab("Samples/GameAlertPopup");
+			facebook.reachabilityPopupSample = Prefab("Samples/ReachabilityPopup");
+			plate.friendsPosObjSample = Prefab("Samples/FriendPosObject");
+
+			// the mailbox: the popup waits in the scene, its button shows it
+			GameObject box = Obj("MessageBoxPopup", ui);
+			box.SetActive(false);
+			MessageBoxPopup popup = box.AddComponent<MessageBoxPopup>();
+			popup.darkness = Sprite("Darkness", box);
+			popup.darkness.alpha = 0.5f;
+			popup.popupObject = Obj("PopupObject", box);
+			Button("OkButton", popup.popupObject, popup, "okButtonClicked");
+			Button("CloseButton", popup.popupObject, popup, "closeButtonClicked");
+			popup.grid = Add<UIGrid>("Grid", popup.popupObject);
+			popup.messageItemSample = Prefab("Samples/MessageBoxItemCell");
+			popup.spriteMessageCountBg = Sprite("CountBg", popup.popupObject);
+			popup.labelMessageCount = Label("Count", popup.spriteMessageCountBg.gameObject);
+			popup.objectNoMessage = Obj("NoMessage", popup.popupObject);
+			popup.objectNoMessage.SetActive(false);
+			popup.objectFacebook = Obj("Facebook", popup.popupObject);
+			popup.objectFacebook.SetActive(false);
+			LeaveNull(popup, "popupMain", "messageReceiver");
+			UIButtonActivate mail = Tappable<UIButtonActivate>("MessageBoxButton", ui);
+			mail.transform.localPosition = new Vector3(180f, -240f, 0f);
+			mail.target = box;
+		}
+
+		/// <summary>
+		/// The option bundle's popups (settings with tips and credits, achievements, leaderboard),
+		/// placed in the scene and shown by their buttons as the editor wires them; the roulette,
+		/// survey and rewarded-ad buttons.
+		/// </summary>
+		static void MapMenus(GameObject ui, OptionButton option)
+		{
+			OptionPopup settings = ScenePopup<OptionPopup>("OptionPopup", ui, "CloseButton:closeButtonClicked", "SfxButton:sfxButtonClicked", "BgmButton:bgmButtonClicked", "PushButton:pushButtonClicked");
+			settings.bgmIconSprite = Sprite("BgmIcon", settings.popupObject);
+			settings.sfxIconSprite = Sprite("SfxIcon", settings.popupObject);
+			settings.pushIconSprite = Sprite("PushIcon", settings.popupObject);
+			settings.creditObject = Obj("Credits", settings.popupObject);
+			Label("Text", settings.creditObject).text = "credits";
+			Button("CreditCloseButton", settings.creditObject, settings, "creditButtonClicked");
+			settings.creditObject.SetActive(false);
+			ShowButton("CreditButton", settings.popupObject, settings.creditObject);
+			OptionTipPopup tips = ScenePopup<OptionTipPopup>("OptionTipPopup", ui, "OkButton:okButtonClicked", "CloseButton:closeButtonClicked");
+			tips.currentTipTexture = Add<UITexture>("Tip", tips.popupObject);
+			tips.tipTextureList = new List<Texture2D> { new Texture2D(2, 2) { name = "tip_1" }, new Texture2D(2, 2) { name = "tip_2" }, new Texture2D(2, 2) { name = "tip_3" } };
+			tips.buttonLabel = Label("Label", tips.transform.Find("PopupObject/OkButton").gameObject);
+			ShowButton("TipButton", settings.popupObject, tips.gameObject);
+
+			AchievementPopup achievements = ScenePopup<AchievementPopup>("AchievementPopup", ui, "CloseButton:closeButtonClicked", "GameCenterButton:onGameCenterButtonClicked");
+			achievements.grid = Add<UIGrid>("Grid", achievements.popupObject);
+			achievements.achievementItem = Prefab("Samples/AchievementItemCell");
+
+			OptionLeaderBoardPopup leaderboard = ScenePopup<OptionLeaderBoardPopup>("OptionLeaderBoardPopup", ui, "OkButton:okButtonClicked", "CloseButton:closeButtonClicked", "GameCenterButton:gameCenterButtonClicked");
+			leaderboard.grid = Add<UIGrid>("Grid", leaderboard.popupObject);
+			leaderboard.rankItem = Prefab("Samples/RankItemCell");
+
+			// in the option bundle, above the story book and event buttons
+			ShowButton("SettingButton", option.buttonBundle, settings.gameObject).transform.localPosition = new Vector3(0f, 400f, 0f);
+			ShowButton("AchievementButton", option.buttonBundle, achievements.gameObject).transform.localPosition = new Vector3(0f, 500f, 0f);
+			ShowButton("LeaderboardButton", option.buttonBundle, leaderboard.gameObject).transform.localPosition = new Vector3(0f, 600f, 0f);
+
+			RouletteButton roulette = Tappable<RouletteButton>("RouletteButton", ui);
+			roulette.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(roulette, "OnButtonClicked"));
+			roulette.transform.localPosition = new Vector3(180f, 240f, 0f);
+			roulette.labelTime = Label("Time", roulette.gameObject);
+			roulette.spinAnimation = Add<Animator>("Spin", roulette.gameObject);
+			roulette.roulettePanel = Add<RoulettePanel>("RoulettePanel", ui);
+			roulette.roulettePanel.gameObject.SetActive(false);
+
+			SurveyButton survey = Tappable<SurveyButton>("SurveyButton", ui);
+			survey.transform.localPosition = new Vector3(180f, 140f, 0f);
+			survey.alertPopupSample = Prefab<GameAlertPopup>("Samples/GameAlertPopup");
+			survey.reachabilityPopupSample = Prefab<ReachabilityPopup>("Samples/ReachabilityPopup");
+
+			// the rewarded video for a heart (adreward-table row 1)
+			AdButton ad = Tappable<AdButton>("AdButton", ui);
+			ad.transform.localPosition = new Vector3(180f, 40f, 0f);
+			ad.eAdButtonPosition = (EAdButtonPosition)1;
+			ad.adPopupSample = Prefab<AdPopup>("Samples/AdPopup");
+			ad.labelButton = Label("Label", ad.gameObject);
+			ad.labelReward = Label("Reward", ad.gameObject);
+		}
+
+		/// <summary>A popup placed in the scene, hidden until its button shows it.</summary>
+		static T ScenePopup<T>(string name, GameObject ui, params string[] buttons) where T : PopupBase
+		{
+			GameObject go = Obj(name, ui);
+			go.SetActive(false);
+			T popup = go.AddComponent<T>();
+			popup.darkness = Sprite("Darkness", go);
+			popup.darkness.alpha = 0.5f;
+			popup.popupObject = Obj("PopupObject", go);
+			foreach (string b in buttons)
+			{
+				string[] pair = b.Split(':');
+				Button(pair[0], popup.popupObject, popup, pair[1]);
+			}
+			LeaveNull(popup, "popupMain", "messageReceiver");
+			return popup;
+		}
+
+		/// <summary>A button that shows target (NGUI's UIButtonActivate).</summary>
+		static UIButtonActivate ShowButton(string name, GameObject parent, GameObject target)
+		{
+			UIButtonActivate button = Tappable<UIButtonActivate>(name, parent);
+			button.target = target;
+			return button;
 		}
 
 		/// <summary>The map plate: background, stage guides, marker, chapter buttons, samples.</summary>
@@ -175,6 +337,8 @@ namespace Host
 			transform.fullscreenLabels = new List<UILabel>(Labels("Story", transform.fullscreenObject, 4));
 			transform.continueButton = Button("ContinueButton", transform.fullscreenObject, transform, "continueButtonClicked");
 			transform.continueButtonLabel = Label("Label", transform.continueButton.gameObject);
+			// the cutscene is saved hidden; the chapter story shows it
+			transform.fullscreenObject.SetActive(false);
 			return transform;
 		}
 
@@ -208,7 +372,10 @@ namespace Host
 			MirrorManager mirror = Add<MirrorManager>("MirrorManager", ui);
 			mirror.tileBoard = board;
 			mirror.mirrorPrefab = Prefab<Mirror>("Samples/Mirror");
-			Add<BossBattleManager>("BossBattleManager", ui);
+			BossBattleManager boss = Add<BossBattleManager>("BossBattleManager", ui);
+			// the arm's first child is where its projectiles leave from
+			boss.armSprite = Sprite("armSprite", boss.gameObject);
+			Obj("Fingertip", boss.armSprite.gameObject);
 			Add<BossAIManager>("BossAIManager", ui);
 			Add<GameSceneUIManager>("GameSceneUIManager", ui);
 			TileTutorialManager tutorial = Add<TileTutorialManager>("TileTutorialManager", ui);
@@ -217,7 +384,8 @@ namespace Host
 				Prefab<TutorialLayer>("Samples/Tutorial/Dialogue"),
 				Prefab<TutorialLayer>("Samples/Tutorial/Guide"),
 				Prefab<TutorialLayer>("Samples/Tutorial/BombShoot"),
-				Prefab<TutorialLayer>("Samples/Tutorial/BombMake"),
+				// the bomb-making step is the shoot layer's other mode (TileTutorialManager.blockMatched)
+				Prefab<TutorialLayer>("Samples/Tutorial/BombShoot"),
 				Prefab<TutorialLayer>("Samples/Tutorial/Dialogue"),
 			};
 			Add<CauldronManager>("CauldronManager", ui);
@@ -262,17 +430,36 @@ namespace Host
 			popups.commonUIPanel = commonPanel;
 			// made from the sample when a tip shows
 			LeaveNull(popups, "tipPopup");
+			// the pause button at the top left shows the quit/retry popup
+			OutGamePopup outGame = ScenePopup<OutGamePopup>("OutGamePopup", ui, "OkButton:popupOKClicked", "RetryButton:popupRetryClicked", "CloseButton:closeButtonClicked");
+			outGame.gStartPopupSample = Prefab<GameStartPopup>("Samples/GameStartPopup");
+			outGame.gWickedStageStartPopupSample = Prefab<WickedStageGameStartPopup>("Samples/WickedStageGameStartPopup");
+			ShowButton("PauseButton", ui, outGame.gameObject).transform.localPosition = new Vector3(-190f, 370f, 0f);
 
 			GameSceneItemUIManager items = Add<GameSceneItemUIManager>("GameSceneItemUIManager", ui);
 			ItemSideUIManager side = Add<ItemSideUIManager>("ItemSideUIManager", items.gameObject);
 			side.makingUIType = EItemSideUIType.GameItem;
 			side.unlockPopupSampleForGameScene = Prefab<ItemUnlockPopup>("Samples/ItemUnlockPopup");
 			items.sideUIManager = side;
+			// an item's card when it has none left: buy (a tap asks, a second tap buys) or close
+			ItemBuyComponent buy = Add<ItemBuyComponent>("ItemBuyComponent", side.gameObject);
+			Button("ItemBuyButton", buy.gameObject, buy, "okButtonClicked");
+			Button("ItemCancelButton", buy.gameObject, buy, "cancelButtonClicked");
+			buy.objectPlayButton = Button("PlayButton", buy.gameObject, buy, "PlayTutorialAnimation").gameObject;
+			side.buyComponent = buy;
 			items.moreChancePopupSample = Prefab<BuyMoreChancePopup>("Samples/BuyMoreChancePopup");
-			Add<GameSceneItemUsingUIManager>("GameSceneItemUsingUIManager", ui);
+			// the pickaxe's confirm/cancel bar, below the board (it keeps its Awake position to show at)
+			GameObject usingBarObject = Obj("GameSceneItemUsingUIManager", ui);
+			usingBarObject.transform.localPosition = new Vector3(0f, -300f, 0f);
+			GameSceneItemUsingUIManager usingBar = usingBarObject.AddComponent<GameSceneItemUsingUIManager>();
+			Button("OkButton", usingBarObject, usingBar, "okButtonClicked").transform.localPosition = new Vector3(-80f, 0f, 0f);
+			Button("CancelButton", usingBarObject, usingBar, "cancelButtonClicked").transform.localPosition = new Vector3(80f, 0f, 0f);
+			items.itemUsingUIObject = usingBar;
 
 			Add<TouchManager>("TouchManager", ui);
 			Add<UITexture>("Background", ui).gameObject.AddComponent<BackgroundManager>();
+			// the purchase helper the continue offer and item buttons find (FindObjectOfType)
+			Add<IAPHelper>("IAPHelper", ui).alertPopupSample = Prefab<GameAlertPopup>("Samples/GameAlertPopup");
 			Add<MoneyAniManager>("MoneyAniManager", ui);
 			Add<BuyCompleteManager>("BuyCompleteManager", ui);
 		}

@@ -1,118 +1,76 @@
-using System;
-using System.IO;
+using Host;
 using UnityEngine;
 using Xunit;
 
+/// <summary>
+/// The event from the map: its button opens the event map with its stages and 60 h clock, an event
+/// stage is played on the board, each win moves the event on, and the last one grants the reward.
+/// </summary>
 [Collection("game")]
 public class EventStageTests
 {
 	[Fact]
 	public void EventStagesRunOnTheirClockAndClearingThemGrantsTheReward()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-event-" + Guid.NewGuid().ToString("N")));
-		Engine.Reset();
-		RegisterEventPrefabs();
-		foreach (string path in new[] { "Prefab/Event/EventWorldMap", "Prefab/Event/EventStageClearPopup" })
-		{
-			GameObject t = (GameObject)Resources.Load(path);
-			foreach (string f in new[] { "popupMain", "messageReceiver", "nextButton" })
-			{
-				Transform c = t.transform.Find(f);
-				if (c != null) UnityEngine.Object.DestroyImmediate(c.gameObject);
-				var fi = t.GetComponents<Component>()[1].GetType().GetField(f);
-				if (fi != null) fi.SetValue(t.GetComponents<Component>()[1], null);
-			}
-		}
-		// The map scene's pieces the event popups use: the popup panel, its manager, the coin animator.
-		GameObject ui = new GameObject("UI");
-		ui.AddComponent<UIPanel>();
-		ui.AddComponent<UIPanelFinder>();
-		ui.AddComponent<MapScenePopupManager>();
-		ui.AddComponent<MoneyAniManager>();
-		Step(1f);
-
-		// What EventButton.OnClick does on the first open: the 60 h clock starts, the event map opens.
+		GameHost host = GameTestHost.Start("event");
+		GameDataManager.Instance.SaveStageNumber(6, true);
+		host.Wait(3);
+		Assert.True(host.Click("StartButton"));
+		host.Wait(3);
+		Assert.True(host.Click("GetButton"));
+		host.Wait(2);
+		// The event opens once a ticket is unlocked.
+		ProcessSaveManager.sharedManager.setTicketUnlocked(0);
+		Assert.True(host.Click("EventButton"));
+		host.Wait(2);
+		Assert.StartsWith("59 : 59 : 5", host.Find("untilTimeLabel").GetComponent<UILabel>().text);
+		Assert.Contains("\"5\"", host.Dump("Stage5"));
 		EventStageManager events = Singleton<EventStageManager>.Instance;
-		events.ResetFullTimer();
-		events.StartClock();
-		events.OpenWorldPopup();
-		Step(2f);
 
-		EventWorldMapPopup map = UnityEngine.Object.FindObjectOfType<EventWorldMapPopup>();
-		Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
-		Assert.StartsWith("59 : 59 : 5", map.transform.Find("untilTimeLabel").GetComponent<UILabel>().text);
-		MapSelectButton[] buttons = map.GetComponentsInChildren<MapSelectButton>();
-		Assert.Equal(5, buttons.Length);
+		// Stage 1 plays map row 0 on the board: one match meets its goal.
+		Assert.True(host.Click("Stage1"));
+		host.Wait(1);
+		Assert.Equal(EStageType.EventStage, GameManager.mapData.getStageType());
+		Assert.True(host.Click("GameStartPopup(Clone)/PopupObject/StartButton"));
+		UnityEngine.Random.InitState(1);
+		for (int i = 0; i < 600 && (Engine.LoadedScene != "game" || GameManager.Instance.gameStatus != EGameStatus.Stopped); i++)
+			host.Step();
+		MapStage.Drag(host, 2, 0, 2, 1);
+		for (int i = 0; i < 900 && host.Find("ResultPopup(Clone)") == null; i++)
+			host.Step();
+		Assert.Equal(2, events.CUR_STAGE);
+		Assert.True(host.Click("CloseButton"));
+		host.Wait(4);
+		// Back on the map, the plate moves on from the last played row and opens its start popup.
+		Assert.True(host.Click("GameStartPopup(Clone)/PopupObject/CloseButton"));
+		host.Wait(2);
 
-		// Each event stage is readied as the start popup readies it, then won through the game's decision.
-		int coins = UserDataManager.Instance.money;
-		for (int i = 0; i < buttons.Length; i++)
+		// Stages 2 to 5 are readied from the event map the same way and won through the game's decision.
+		for (int stage = 2; stage <= 5; stage++)
 		{
-			MapData stage = buttons[i].mapData;
-			Assert.Equal(i + 1, stage.EVENT_STAGE_NUM);
+			if (host.Find("Stage" + stage) == null)
+				Assert.True(host.Click("EventButton"));
+			host.Wait(2);
+			Assert.True(host.Click("Stage" + stage));
+			host.Wait(1);
 			GameManager.Instance.clearGameManagerListenerList();
-			GameManager.Instance.readyGame(stage.GetChapterNumber(), stage.GetLevel(), EGameEntranceType.LatestStageOnMap, false);
-			Assert.Same(stage, GameManager.mapData);
 			GameManager.Instance.startGame();
-			GameManager.Instance.addScore(stage.getScoreLimit(1));
+			GameManager.Instance.addScore(GameManager.mapData.getScoreLimit(1));
 			GameManager.Instance.endMoveAction();
-			Assert.Equal(EGameClearedStatus.ClearedNormal, GameManager.Instance.clearedStatus);
-			Assert.Equal(Math.Min(i + 2, 6), events.CUR_STAGE);
+			Assert.Equal(stage + 1, events.CUR_STAGE);
+			Assert.True(host.Click("GameStartPopup(Clone)/PopupObject/CloseButton"));
+			host.Wait(2);
 		}
 		Assert.True(events.IS_ALL_STAGE_CLEAR);
 		Assert.Equal(1, events.CLEAR_COUNT);
-		Step(2f);
 
-		// Opening the event map again walks the marker to the reward; the clear popup grants it.
-		events.OpenWorldPopup();
-		Step(3f);
-		Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
-		EventStageClearPopup clear = UnityEngine.Object.FindObjectOfType<EventStageClearPopup>();
-		Assert.Equal(300, clear.rewardObj.dailyBonusData.rewardCoin);
-		UICamera.Click(clear.transform.Find("PopupObject/GetBtn").gameObject);
-		Step(3f);
+		// Opened again, the event map walks its marker to the reward and the clear popup grants it.
+		int coins = UserDataManager.Instance.money;
+		Assert.True(host.Click("EventButton"));
+		host.Wait(3);
+		Assert.True(host.Click("EventStageClearPopup(Clone)/PopupObject/GetBtn"));
+		host.Wait(3);
 		Assert.Equal(coins + 300, UserDataManager.Instance.money);
 		Assert.Empty(Engine.Exceptions);
-	}
-
-	static void Step(float seconds)
-	{
-		for (float t = 0f; t < seconds; t += 1f / 30f)
-			Engine.Step(1f / 30f);
-	}
-
-	static void RegisterEventPrefabs()
-	{
-		Resources.RegisterPrefab("Prefab/Event/EventWorldMap", root =>
-		{
-			EventWorldMapPopup popup = root.AddComponent<EventWorldMapPopup>();
-			popup.darkness = Child("Darkness", root).AddComponent<UISprite>();
-			popup.popupObject = Child("PopupObject", root);
-			Child("Complete", popup.popupObject);
-			Child("EventPosObj", popup.popupObject).AddComponent<EventPlayerPosObj>();
-			Child("EventReward", popup.popupObject).AddComponent<EventRewardObject>();
-		});
-		Resources.RegisterPrefab("Prefab/Event/EventStageClearPopup", root =>
-		{
-			EventStageClearPopup popup = root.AddComponent<EventStageClearPopup>();
-			popup.popupObject = Child("PopupObject", root);
-			Child("GetBtn", root.transform.Find("PopupObject").gameObject).AddComponent<UIButton>();
-		});
-		foreach (int bg in new[] { 1, 2 })
-		Resources.RegisterPrefab("Prefab/Event/StagePos/StageButtons_" + bg, root =>
-		{
-			for (int i = 0; i < 5; i++)
-			{
-				MapSelectButton button = Child("Stage" + (i + 1), root).AddComponent<MapSelectButton>();
-				button.stars = new[] { Child("Star0", button.gameObject).AddComponent<UISprite>(), Child("Star1", button.gameObject).AddComponent<UISprite>(), Child("Star2", button.gameObject).AddComponent<UISprite>() };
-			}
-		});
-	}
-
-	static GameObject Child(string name, GameObject parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
-		return go;
 	}
 }

@@ -20,6 +20,8 @@ public static class GameTestHost
 		string saves = NewSaveFolder(name);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", saves);
 		DropSingletons();
+		// the Facebook stand-in's session outlives a test; a new install has none
+		Facebook.Unity.FB.LogOut();
 		var host = new GameHost();
 		host.Output = TextWriter.Null;
 		host.Start(saves);

@@ -38,6 +38,8 @@ namespace Facebook.Unity
 		public static readonly List<LoggedEvent> LoggedEvents = new List<LoggedEvent>();
 		// Every AppRequest's recipients, in order.
 		public static readonly List<string[]> SentRequests = new List<string[]>();
+		// Every story posted (the Graph path, e.g. "me/ns:completed"), in order.
+		public static readonly List<string> PostedStories = new List<string>();
 
 		static Person me;
 		static List<Person> friends;
@@ -203,6 +205,7 @@ namespace Facebook.Unity
 				Dictionary<string, object> raw = new Dictionary<string, object>();
 				raw.Add("id", "story-" + (++requestCounter));
 				result.RawResult = Json.Serialize(raw);
+				PostedStories.Add(path);
 			}
 			else
 			{

@@ -79,6 +79,9 @@ public static class GameServer
 			n++;
 			AddPlayer(friend.Id, friend.Name, n * 2, n * 5, new Dictionary<int, int> { { 0, n * 1000 }, { 1, n * 800 } });
 		}
+		// and the signed-in user's mailbox holds a heart from the first and a heart request from the second
+		AddMail(Facebook.Unity.FB.Friends[0].Id, Facebook.Unity.FB.Me.Id, 0, -1);
+		AddMail(Facebook.Unity.FB.Friends[1].Id, Facebook.Unity.FB.Me.Id, 1, -1);
 		return BaseUrl;
 	}
 
@@ -117,6 +120,36 @@ public static class GameServer
 					p.scores[s.Key] = s.Value;
 				}
 			}
+		}
+	}
+
+	// Puts a mail from sender into target's mailbox, as sendMail does; returns its id.
+	public static string AddMail(string sender, string target, int type, int chapter)
+	{
+		lock (sync)
+		{
+			Mail mail = new Mail();
+			mail.id = "mail-" + (++counter);
+			mail.type = type;
+			mail.sender = sender;
+			mail.chapter = chapter;
+			mail.expiredAt = Now() + 7L * 24 * 3600 * 1000;
+			if (!mailboxes.ContainsKey(target))
+			{
+				mailboxes[target] = new List<Mail>();
+			}
+			mailboxes[target].Add(mail);
+			return mail.id;
+		}
+	}
+
+	// How many mails of the type from sender wait in target's mailbox (for tests).
+	public static int CountMail(string sender, string target, int type)
+	{
+		lock (sync)
+		{
+			List<Mail> box;
+			return mailboxes.TryGetValue(target, out box) ? box.FindAll(m => m.sender == sender && m.type == type).Count : 0;
 		}
 	}
 

@@ -9,7 +9,8 @@ namespace GooglePlayGames
 	{
 		static PlayGamesPlatform instance;
 
-		readonly LocalSocialPlatform local = new LocalSocialPlatform();
+		// what it keeps (tests read the scores, progress and UI calls here)
+		public readonly LocalSocialPlatform local = new LocalSocialPlatform();
 
 		public static PlayGamesPlatform Instance
 		{

@@ -38,7 +38,9 @@ namespace UnityEngine
 			}
 			if (typeof(Texture).IsAssignableFrom(type) || type == typeof(Sprite) || type == typeof(AudioClip) || type == typeof(Material) || type == typeof(Font))
 			{
-				Object blank = type == typeof(Texture) ? new Texture2D(2, 2) : (Object)Activator.CreateInstance(type);
+				// map backgrounds keep a map's shape (1024 x 4096): the map plate sizes its background from it
+				Object blank = type != typeof(Texture) ? (Object)Activator.CreateInstance(type)
+					: path.StartsWith("map_bg_canvas/") ? new Texture { width = 1024, height = 4096 } : new Texture2D(2, 2);
 				blank.name = Path.GetFileName(path);
 				return blank;
 			}
