@@ -55,7 +55,7 @@ namespace Host
 		public void Step()
 		{
 			if (touching)
-				SetTouch(TouchPhase.Stationary, Vector2.zero);
+				SetTouch(TouchPhase.Stationary);
 			Frame();
 		}
 
@@ -112,7 +112,7 @@ namespace Host
 			touchPosition = at;
 			Input.mousePosition = at;
 			Input.SetMouseButton(0, true);
-			SetTouch(TouchPhase.Began, Vector2.zero);
+			SetTouch(TouchPhase.Began);
 			UICamera.Press(at);
 			Frame();
 		}
@@ -120,10 +120,9 @@ namespace Host
 		public void Drag(float x, float y)
 		{
 			Vector2 at = new Vector2(x, y);
-			Vector2 delta = at - touchPosition;
 			touchPosition = at;
 			Input.mousePosition = at;
-			SetTouch(TouchPhase.Moved, delta);
+			SetTouch(TouchPhase.Moved);
 			UICamera.Drag(at);
 			Frame();
 		}
@@ -131,19 +130,18 @@ namespace Host
 		public void Release(float x, float y)
 		{
 			Vector2 at = new Vector2(x, y);
-			Vector2 delta = at - touchPosition;
 			touching = false;
 			touchPosition = at;
 			Input.mousePosition = at;
 			Input.SetMouseButton(0, false);
-			SetTouch(TouchPhase.Ended, delta);
+			SetTouch(TouchPhase.Ended);
 			UICamera.Release(at);
 			Frame();
 		}
 
-		void SetTouch(TouchPhase phase, Vector2 delta)
+		void SetTouch(TouchPhase phase)
 		{
-			Input.SetTouches(new Touch { fingerId = 0, position = touchPosition, deltaPosition = delta, deltaTime = FrameTime, tapCount = 1, phase = phase });
+			Input.SetTouches(new Touch { position = touchPosition, phase = phase });
 		}
 
 		/// <summary>The device's back key, for one frame.</summary>

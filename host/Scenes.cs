@@ -375,6 +375,9 @@ namespace Host
 			BossBattleManager boss = Add<BossBattleManager>("BossBattleManager", ui);
 			// the arm's first child is where its projectiles leave from
 			boss.armSprite = Sprite("armSprite", boss.gameObject);
+			// the arm reaches in above the board's left side: a projectile from the board's centre
+			// (the centre tile's own spot) would never see its distance change and never land
+			boss.armSprite.transform.localPosition = new Vector3(-240, 360, 0);
 			Obj("Fingertip", boss.armSprite.gameObject);
 			Add<BossAIManager>("BossAIManager", ui);
 			Add<GameSceneUIManager>("GameSceneUIManager", ui);

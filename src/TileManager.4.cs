@@ -485,6 +485,7 @@ public partial class TileManager : MonoBehaviour , IGameManager , IUserDataManag
         // A positive clear count restarts the score timer. If a swap caused it, one move is
         // stocked and the swap is committed, which is why the touched and target tiles are
         // released.
+        bool swapped = GameManager.Instance.gameStatus == EGameStatus.Moving;
         if (clearTile() > 0)
         {
             timer = 0.0f;
@@ -503,7 +504,9 @@ public partial class TileManager : MonoBehaviour , IGameManager , IUserDataManag
 
             if (decayTileRemoving)
             {
-                GameManager.Instance.stockMoveCount(1);
+                // A decayed tile in the match made the clear a blast (Moving -> Animating), so the
+                // swap's move is stocked here; a cascade's decayed match costs none.
+                if (swapped) GameManager.Instance.stockMoveCount(1);
             }
             else
             {

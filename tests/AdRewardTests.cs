@@ -13,6 +13,7 @@ public class AdRewardTests
 	{
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-ads-" + Guid.NewGuid().ToString("N")));
 		Engine.Reset();
+		Host.Prefabs.Register();
 	}
 
 	static void Steps(int n)
@@ -33,11 +34,9 @@ public class AdRewardTests
 		buttonObject.transform.parent = root.transform;
 		AdButton button = buttonObject.AddComponent<AdButton>();
 		button.eAdButtonPosition = (EAdButtonPosition)HeartReward;
+		// the host's popup prefab, which leaves its main popup null
+		button.adPopupSample = Host.Kit.Prefab<AdPopup>("Samples/AdPopup");
 		Engine.EndBuild();
-		// The popup prefab has no main popup: drop the blank one the build gave the field.
-		AdPopup sample = button.adPopupSample;
-		UnityEngine.Object.DestroyImmediate(sample.popupMain.gameObject);
-		sample.popupMain = null;
 		Steps(5);
 		return button;
 	}

@@ -8,50 +8,19 @@ using Xunit;
 /// <summary>
 /// Plays the known boards of mapdata-table.xml (1-1 three in a row, 1-2 four or five, 1-3 an L)
 /// from the map as a player's taps do: the stage button, the start popup's StartButton, then
-/// touches on the board.
+/// touches on the board (BoardTestKit.PlayStage, Drag).
 /// </summary>
-public static class MapStage
+[Collection("game")]
+public class BoardTests
 {
-	/// <summary>Starts the game, opens stage 1-(index+1) from the map (earlier stages saved as cleared) and waits for the board.</summary>
-	public static GameHost Play(string name, int index, int seed)
-	{
-		GameHost host = GameTestHost.Start(name);
-		if (index > 0)
-			GameDataManager.Instance.SaveStageNumber(index, true);
-		host.Wait(3);
-		Assert.True(host.Click("StartButton"));
-		host.Wait(3);
-		Assert.True(host.Click("INDEX:" + index + "/1-" + (index + 1)));
-		host.Wait(1);
-		Assert.True(host.Click("GameStartPopup(Clone)/PopupObject/StartButton"));
-		UnityEngine.Random.InitState(seed);
-		for (int i = 0; i < 300 && (Engine.LoadedScene != "game" || GameManager.Instance.gameStatus != EGameStatus.Appearing); i++)
-			host.Step();
-		for (int i = 0; i < 300 && GameManager.Instance.gameStatus != EGameStatus.Stopped; i++)
-			host.Step();
-		Assert.Equal("game", Engine.LoadedScene);
-		Assert.Equal(EGameStatus.Stopped, GameManager.Instance.gameStatus);
-		return host;
-	}
-
-	public static Tile TileAt(int row, int col)
-	{
-		return UnityEngine.Object.FindObjectOfType<TileManager>().getTile(row, col);
-	}
-
-	public static Vector2 Screen(int row, int col)
-	{
-		return UICamera.WorldToScreen(TileAt(row, col).transform.position);
-	}
-
 	/// <summary>The colour digits of the board, top line first, as the layout strings are written ('M' metal, '?' other).</summary>
-	public static string Colours(int size)
+	static string Colours(int size)
 	{
 		var text = new StringBuilder();
 		for (int c = size - 1; c >= 0; c--)
 			for (int r = 0; r < size; r++)
 			{
-				Tile t = TileAt(r, c);
+				Tile t = BoardTestKit.TileAt(r, c);
 				if (t == null)
 					text.Append('_');
 				else if (t.getTileType() == ETileType.Metal)
@@ -64,32 +33,6 @@ public static class MapStage
 		return text.ToString();
 	}
 
-	/// <summary>Drags the tile at (r,c) toward a neighbour as a finger does.</summary>
-	public static void Drag(GameHost host, int row, int col, int toRow, int toCol)
-	{
-		Vector2 from = Screen(row, col);
-		Vector2 to = from + new Vector2((toRow - row) * 72, (toCol - col) * 72);
-		host.Press(from.x, from.y);
-		host.Drag((from.x + to.x) / 2, (from.y + to.y) / 2);
-		host.Drag(to.x, to.y);
-		host.Release(to.x, to.y);
-	}
-
-	/// <summary>Steps frames until the board is still again (or the game has ended).</summary>
-	public static void Settle(GameHost host)
-	{
-		for (int i = 0; i < 600; i++)
-		{
-			host.Step();
-			if (GameManager.Instance.gameStatus == EGameStatus.Stopped || GameManager.Instance.endingStatus != EGameEndingStatus.NotEnded)
-				return;
-		}
-	}
-}
-
-[Collection("game")]
-public class BoardTests
-{
 	static string Label(GameHost host, string name)
 	{
 		return host.Find(name).GetComponent<UILabel>().text;
@@ -99,7 +42,7 @@ public class BoardTests
 	{
 		var list = new List<Tile>();
 		foreach (Tile t in UnityEngine.Object.FindObjectsOfType<Tile>())
-			if (t.isTileBombCanShoot(true) && MapStage.TileAt(t.getRow(), t.getCol()) == t)
+			if (t.isTileBombCanShoot(true) && BoardTestKit.TileAt(t.getRow(), t.getCol()) == t)
 				list.Add(t);
 		return list;
 	}
@@ -126,10 +69,10 @@ public class BoardTests
 	[Fact]
 	public void StageRowSetsUpBoardGoalAndMoves()
 	{
-		GameHost host = MapStage.Play("board-setup", 2, 1);
+		GameHost host = BoardTestKit.PlayStage("board-setup", 2, 1);
 
-		Assert.Equal("441023020340420310024044M", MapStage.Colours(5));
-		Assert.False(MapStage.TileAt(4, 0).isTileCanBeMoveDown);
+		Assert.Equal("441023020340420310024044M", Colours(5));
+		Assert.False(BoardTestKit.TileAt(4, 0).isTileCanBeMoveDown);
 		string board = host.Dump("TileBoard");
 		Assert.Contains("GRID_0,0 (216,496) [grid_bg_2]", board);
 		Assert.Contains("GRID_4,4 (504,784)", board);
@@ -145,10 +88,10 @@ public class BoardTests
 	[Fact]
 	public void SwapLiningUpThreeClearsScoresRefillsAndCascades()
 	{
-		GameHost host = MapStage.Play("swap", 0, 1);
+		GameHost host = BoardTestKit.PlayStage("swap", 0, 1);
 		GameManager game = GameManager.Instance;
 
-		MapStage.Drag(host, 2, 0, 2, 1);
+		BoardTestKit.Drag(host, 2, 0, 2, 1);
 		var scores = new List<int>();
 		int maxPhase = 0;
 		for (int i = 0; i < 300 && game.endingStatus == EGameEndingStatus.NotEnded; i++)
@@ -161,7 +104,7 @@ public class BoardTests
 
 		Assert.Equal(new List<int> { 0, 60, 120, 180, 300 }, scores);
 		Assert.True(maxPhase >= 2);
-		string colours = MapStage.Colours(5);
+		string colours = Colours(5);
 		Assert.DoesNotContain("_", colours);
 		Assert.DoesNotContain("?", colours);
 		Assert.NotEqual("4020040321030333303100120", colours);
@@ -172,14 +115,14 @@ public class BoardTests
 	[Fact]
 	public void SwapWithoutMatchRollsBack()
 	{
-		GameHost host = MapStage.Play("no-match", 0, 1);
+		GameHost host = BoardTestKit.PlayStage("no-match", 0, 1);
 
-		MapStage.Drag(host, 0, 0, 0, 1);
+		BoardTestKit.Drag(host, 0, 0, 0, 1);
 		Assert.Equal(EGameStatus.Moving, GameManager.Instance.gameStatus);
-		MapStage.Settle(host);
+		BoardTestKit.StepUntilStill(host);
 
 		Assert.Equal(EGameStatus.Stopped, GameManager.Instance.gameStatus);
-		Assert.Equal("4020040321030333303100120", MapStage.Colours(5));
+		Assert.Equal("4020040321030333303100120", Colours(5));
 		Assert.Equal(0, GameManager.Instance.getMoveCount());
 		Assert.Equal(0, GameManager.Instance.getScore());
 		Assert.Equal("10", Label(host, "limitLabel"));
@@ -190,13 +133,13 @@ public class BoardTests
 	[Fact]
 	public void DragFromBlockedCellMovesNothing()
 	{
-		GameHost host = MapStage.Play("blocked", 2, 1);
+		GameHost host = BoardTestKit.PlayStage("blocked", 2, 1);
 
-		MapStage.Drag(host, 4, 0, 4, 1);
+		BoardTestKit.Drag(host, 4, 0, 4, 1);
 		host.Wait(1);
 
 		Assert.Equal(EGameStatus.Stopped, GameManager.Instance.gameStatus);
-		Assert.Equal("441023020340420310024044M", MapStage.Colours(5));
+		Assert.Equal("441023020340420310024044M", Colours(5));
 		Assert.Equal(0, GameManager.Instance.getMoveCount());
 		Assert.Empty(Engine.Exceptions);
 	}
@@ -205,7 +148,7 @@ public class BoardTests
 	[Fact]
 	public void IdleBoardShowsHint()
 	{
-		GameHost host = MapStage.Play("hint", 0, 1);
+		GameHost host = BoardTestKit.PlayStage("hint", 0, 1);
 		Assert.DoesNotContain("hintEffect(Clone)", host.Dump("GameSceneEffectManager"));
 
 		host.Wait(3);
@@ -219,7 +162,7 @@ public class BoardTests
 		{
 			int x = int.Parse(m.Groups[1].Value) - 216, y = int.Parse(m.Groups[2].Value) - 496;
 			Assert.True(x % 72 == 0 && y % 72 == 0);
-			colours.Add(MapStage.TileAt(x / 72, y / 72).getTileColor());
+			colours.Add(BoardTestKit.TileAt(x / 72, y / 72).getTileColor());
 		}
 		Assert.Single(colours);
 	}
@@ -229,10 +172,10 @@ public class BoardTests
 	[Fact]
 	public void BoardWithNoMoveLeftIsShuffled()
 	{
-		GameHost host = MapStage.Play("shuffle", 2, 33);
-		MapStage.Drag(host, 1, 0, 1, 1);
-		MapStage.Settle(host);
-		Vector2 at = MapStage.Screen(1, 1);
+		GameHost host = BoardTestKit.PlayStage("shuffle", 2, 33);
+		BoardTestKit.Drag(host, 1, 0, 1, 1);
+		BoardTestKit.StepUntilStill(host);
+		Vector2 at = BoardTestKit.Screen(1, 1);
 		host.Press(at.x, at.y);
 		host.Release(at.x, at.y);
 
@@ -241,14 +184,14 @@ public class BoardTests
 		{
 			host.Step();
 			if (GameManager.Instance.gameStatus == EGameStatus.Shuffling)
-				before = MapStage.Colours(5);
+				before = Colours(5);
 		}
 		Assert.NotNull(before);
 		TileManager tiles = UnityEngine.Object.FindObjectOfType<TileManager>();
 		Assert.Empty(tiles.tilesCanBeMatched(false));
-		MapStage.Settle(host);
+		BoardTestKit.StepUntilStill(host);
 
-		string after = MapStage.Colours(5);
+		string after = Colours(5);
 		Assert.Equal(EGameStatus.Stopped, GameManager.Instance.gameStatus);
 		Assert.NotEqual(before, after);
 		char[] a = before.ToCharArray(), b = after.ToCharArray();
@@ -265,18 +208,18 @@ public class BoardTests
 	[Fact]
 	public void FourInARowMakesM4WhoseBlastSetsOffTheBombBeside()
 	{
-		GameHost host = MapStage.Play("m4", 1, 1);
-		MapStage.Drag(host, 2, 0, 2, 1);
-		MapStage.Settle(host);
+		GameHost host = BoardTestKit.PlayStage("m4", 1, 1);
+		BoardTestKit.Drag(host, 2, 0, 2, 1);
+		BoardTestKit.StepUntilStill(host);
 
-		Tile m4 = MapStage.TileAt(2, 0);
-		Tile ready = MapStage.TileAt(3, 1);
+		Tile m4 = BoardTestKit.TileAt(2, 0);
+		Tile ready = BoardTestKit.TileAt(3, 1);
 		Assert.Equal(ETileType.Bomb_M4, m4.getTileType());
 		Assert.Equal(ETileType.Bomb_M4, ready.getTileType());
 		Assert.Equal(1, GameManager.Instance.getMoveCount());
 		int score = GameManager.Instance.getScore();
 
-		Vector2 bomb = MapStage.Screen(2, 0);
+		Vector2 bomb = BoardTestKit.Screen(2, 0);
 		host.Press(bomb.x, bomb.y);
 		Assert.Equal(EGameStatus.Aiming, GameManager.Instance.gameStatus);
 		Assert.StartsWith("Crosshair(Clone) (360,568)", host.Dump("Crosshair(Clone)"));
@@ -297,13 +240,13 @@ public class BoardTests
 	[Fact]
 	public void CrosshairDraggedOntoABombShootsIt()
 	{
-		GameHost host = MapStage.Play("aim", 1, 1);
-		MapStage.Drag(host, 2, 0, 2, 1);
-		MapStage.Settle(host);
-		Assert.Equal(ETileType.Bomb_M4, MapStage.TileAt(3, 1).getTileType());
+		GameHost host = BoardTestKit.PlayStage("aim", 1, 1);
+		BoardTestKit.Drag(host, 2, 0, 2, 1);
+		BoardTestKit.StepUntilStill(host);
+		Assert.Equal(ETileType.Bomb_M4, BoardTestKit.TileAt(3, 1).getTileType());
 
-		Vector2 bomb = MapStage.Screen(2, 0);
-		Vector2 finger = MapStage.Screen(3, 0);
+		Vector2 bomb = BoardTestKit.Screen(2, 0);
+		Vector2 finger = BoardTestKit.Screen(3, 0);
 		host.Press(bomb.x, bomb.y);
 		host.Drag((bomb.x + finger.x) / 2, finger.y);
 		host.Drag(finger.x, finger.y);
@@ -324,21 +267,21 @@ public class BoardTests
 	[Fact]
 	public void FiveInARowMakesM5ThatClearsAColour()
 	{
-		GameHost host = MapStage.Play("m5", 1, 1);
-		MapStage.Drag(host, 2, 4, 2, 3);
-		MapStage.Settle(host);
+		GameHost host = BoardTestKit.PlayStage("m5", 1, 1);
+		BoardTestKit.Drag(host, 2, 4, 2, 3);
+		BoardTestKit.StepUntilStill(host);
 
-		Assert.Equal(ETileType.Bomb_M5, MapStage.TileAt(4, 4).getTileType());
-		ETileColor colour = MapStage.TileAt(4, 3).getTileColor();
+		Assert.Equal(ETileType.Bomb_M5, BoardTestKit.TileAt(4, 4).getTileType());
+		ETileColor colour = BoardTestKit.TileAt(4, 3).getTileColor();
 		var sameColour = new List<(int, int)>();
 		for (int r = 0; r < 5; r++)
 			for (int c = 0; c < 5; c++)
-				if (MapStage.TileAt(r, c).getTileType() == ETileType.Normal && MapStage.TileAt(r, c).getTileColor() == colour)
+				if (BoardTestKit.TileAt(r, c).getTileType() == ETileType.Normal && BoardTestKit.TileAt(r, c).getTileColor() == colour)
 					sameColour.Add((r, c));
 		Assert.True(sameColour.Count >= 3);
 
-		Vector2 bomb = MapStage.Screen(4, 4);
-		Vector2 finger = MapStage.Screen(4, 2);
+		Vector2 bomb = BoardTestKit.Screen(4, 4);
+		Vector2 finger = BoardTestKit.Screen(4, 2);
 		host.Press(bomb.x, bomb.y);
 		host.Drag(finger.x, (bomb.y + finger.y) / 2);
 		host.Drag(finger.x, finger.y);
@@ -356,9 +299,9 @@ public class BoardTests
 	[Fact]
 	public void LShapeMakesM6AtTheCrossing()
 	{
-		GameHost host = MapStage.Play("m6", 2, 1);
-		MapStage.Drag(host, 1, 0, 1, 1);
-		MapStage.Settle(host);
+		GameHost host = BoardTestKit.PlayStage("m6", 2, 1);
+		BoardTestKit.Drag(host, 1, 0, 1, 1);
+		BoardTestKit.StepUntilStill(host);
 
 		List<Tile> bombs = Bombs();
 		Assert.Single(bombs);
@@ -366,7 +309,7 @@ public class BoardTests
 		Assert.Equal((1, 1), (bombs[0].getRow(), bombs[0].getCol()));
 		int score = GameManager.Instance.getScore();
 
-		Vector2 at = MapStage.Screen(1, 1);
+		Vector2 at = BoardTestKit.Screen(1, 1);
 		host.Press(at.x, at.y);
 		host.Release(at.x, at.y);
 		bool ignited = false;
@@ -389,10 +332,10 @@ public class BoardTests
 	[Fact]
 	public void ThreeComboPutsComboExplosiveOnBoard()
 	{
-		GameHost host = MapStage.Play("combo", 2, 2);
-		MapStage.Drag(host, 1, 0, 1, 1);
-		MapStage.Settle(host);
-		Vector2 at = MapStage.Screen(1, 1);
+		GameHost host = BoardTestKit.PlayStage("combo", 2, 2);
+		BoardTestKit.Drag(host, 1, 0, 1, 1);
+		BoardTestKit.StepUntilStill(host);
+		Vector2 at = BoardTestKit.Screen(1, 1);
 		host.Press(at.x, at.y);
 		host.Release(at.x, at.y);
 		int maxPhase = 0;
@@ -406,8 +349,8 @@ public class BoardTests
 		var explosives = new List<ETileType>();
 		for (int r = 0; r < 5; r++)
 			for (int c = 0; c < 5; c++)
-				if (MapStage.TileAt(r, c) != null && MapStage.TileAt(r, c).isTileExplosive)
-					explosives.Add(MapStage.TileAt(r, c).getTileType());
+				if (BoardTestKit.TileAt(r, c) != null && BoardTestKit.TileAt(r, c).isTileExplosive)
+					explosives.Add(BoardTestKit.TileAt(r, c).getTileType());
 		Assert.Equal(new List<ETileType> { ETileType.Explosive_3COMBO }, explosives);
 		Assert.Empty(Engine.Exceptions);
 	}

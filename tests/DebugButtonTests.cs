@@ -12,12 +12,7 @@ public class DebugButtonTests
 {
 	static GameHost OpenConsole(string test)
 	{
-		GameHost host = GameTestHost.Start(test);
-		host.Wait(3);
-		Assert.True(host.Click("StartButton"));
-		host.Wait(3);
-		Assert.True(host.Click("GetButton"));
-		host.Wait(2);
+		GameHost host = GameTestHost.OpenMap(test);
 		Assert.True(host.Click("TestModeToggleButton"));
 		host.Wait(1);
 		return host;

@@ -15,10 +15,8 @@ public class EventStageTests
 		GameHost host = GameTestHost.Start("event");
 		GameDataManager.Instance.SaveStageNumber(6, true);
 		host.Wait(3);
-		Assert.True(host.Click("StartButton"));
-		host.Wait(3);
-		Assert.True(host.Click("GetButton"));
-		host.Wait(2);
+		GameTestHost.IntroToMap(host);
+		GameTestHost.TakeDailyBonus(host);
 		// The event opens once a ticket is unlocked.
 		ProcessSaveManager.sharedManager.setTicketUnlocked(0);
 		Assert.True(host.Click("EventButton"));
@@ -35,9 +33,8 @@ public class EventStageTests
 		UnityEngine.Random.InitState(1);
 		for (int i = 0; i < 600 && (Engine.LoadedScene != "game" || GameManager.Instance.gameStatus != EGameStatus.Stopped); i++)
 			host.Step();
-		MapStage.Drag(host, 2, 0, 2, 1);
-		for (int i = 0; i < 900 && host.Find("ResultPopup(Clone)") == null; i++)
-			host.Step();
+		BoardTestKit.Drag(host, 2, 0, 2, 1);
+		GameTestHost.WaitFor(host, "ResultPopup(Clone)");
 		Assert.Equal(2, events.CUR_STAGE);
 		Assert.True(host.Click("CloseButton"));
 		host.Wait(4);

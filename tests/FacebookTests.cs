@@ -3,6 +3,7 @@ using Facebook.Unity;
 using Host;
 using UnityEngine;
 using Xunit;
+using static GameTestHost;
 
 /// <summary>
 /// Facebook and friends on the map: the connect button and the login chain through the server
@@ -18,19 +19,6 @@ public class FacebookTests
 	const string Ben = "100000000000012";
 	const string Cara = "100000000000013";
 
-	/// <summary>Intro -> map of a clean save (no Facebook session, as a new install), past the daily bonus.</summary>
-	static GameHost OpenMap(string test)
-	{
-		GameHost host = GameTestHost.Start(test);
-		host.Wait(3);
-		Assert.True(host.Click("StartButton"));
-		host.Wait(3);
-		Assert.Equal("map new", Engine.LoadedScene);
-		Assert.True(host.Click("GetButton"));
-		host.Wait(2);
-		return host;
-	}
-
 	static GameHost OpenMapSignedIn(string test)
 	{
 		GameHost host = OpenMap(test);
@@ -38,11 +26,6 @@ public class FacebookTests
 		host.Wait(3);
 		Assert.True(FBManager.sharedManager.IsLogin());
 		return host;
-	}
-
-	static T One<T>() where T : Object
-	{
-		return Object.FindObjectsOfType<T>().SingleOrDefault();
 	}
 
 	[Fact]
@@ -211,13 +194,7 @@ public class FacebookTests
 		Assert.Equal(EGameStatus.Stopped, GameManager.Instance.gameStatus);
 
 		// swap (2,0) with (2,1): three in a row on the bottom line
-		TileManager tiles = Object.FindObjectOfType<TileManager>();
-		Vector2 from = UICamera.WorldToScreen(tiles.getTile(2, 0).transform.position);
-		Vector2 to = UICamera.WorldToScreen(tiles.getTile(2, 1).transform.position);
-		host.Press(from.x, from.y);
-		host.Drag((from.x + to.x) / 2, (from.y + to.y) / 2);
-		host.Drag(to.x, to.y);
-		host.Release(to.x, to.y);
+		BoardTestKit.Slide(host, BoardTestKit.Screen(2, 0), BoardTestKit.Screen(2, 1));
 		for (int i = 0; i < 1800 && One<ResultPopup>() == null; i++)
 			host.Step();
 		host.Wait(2);

@@ -4,6 +4,7 @@ using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
+using static BoardTestKit;
 
 /// <summary>
 /// The goal stages of chapter 1 (mapdata-table header: 1-7 .. 1-14), played from the map by
@@ -12,19 +13,6 @@ using Xunit;
 [Collection("game")]
 public class GoalTests
 {
-	/// <summary>Intro -> test-version switch -> map -> stage button -> Start: the game, past the opening.</summary>
-	internal static GameHost Play(string test, string stageButton, int seed)
-	{
-		UnityEngine.Random.InitState(seed);
-		GameHost host = ItemTests.OpenStagePopup(test, stageButton);
-		ItemTests.StartFromPopup(host);
-		// a boss opens with its first attack
-		for (int i = 0; i < 20 && GameManager.Instance.gameStatus != EGameStatus.Stopped; i++)
-			host.Wait(0.5f);
-		Assert.True(GameManager.Instance.gameStatus == EGameStatus.Stopped, GameManager.Instance.gameStatus + " " + string.Join("\n", Engine.Exceptions));
-		return host;
-	}
-
 	static Dictionary<(int, int), Tile> Board()
 	{
 		var board = new Dictionary<(int, int), Tile>();
@@ -83,23 +71,6 @@ public class GoalTests
 		return found.OrderByDescending(f => f.w).ThenBy(f => f.a.Item2 + f.b.Item2).Select(f => (f.a, f.b)).ToList();
 	}
 
-	internal static Vector2 Screen(Tile t)
-	{
-		return UICamera.WorldToScreen(t.transform.position);
-	}
-
-	/// <summary>A finger's swap: press on the tile, drag onto its neighbour, lift; then the board settles.</summary>
-	internal static void Swap(GameHost host, (int, int) from, (int, int) to)
-	{
-		var board = Board();
-		Vector2 a = Screen(board[from]), b = Screen(board[to]);
-		host.Press(a.x, a.y);
-		host.Drag((a.x + b.x) / 2, (a.y + b.y) / 2);
-		host.Drag(b.x, b.y);
-		host.Release(b.x, b.y);
-		Settle(host);
-	}
-
 	/// <summary>
 	/// A finger's bomb shot: press the bomb, drag so the crosshair (one tile above the finger)
 	/// sits on the target, hold, lift; then the board settles.
@@ -116,13 +87,6 @@ public class GoalTests
 		host.Wait(0.5f);
 		host.Release(b.x, b.y - tile);
 		Settle(host);
-	}
-
-	internal static void Settle(GameHost host)
-	{
-		host.Wait(1);
-		for (int i = 0; i < 40 && GameManager.Instance.gameStatus != EGameStatus.Stopped && GameManager.Instance.endingStatus == EGameEndingStatus.NotEnded; i++)
-			host.Wait(0.5f);
 	}
 
 	/// <summary>Swaps (the best by weight) until the goal ends the game or the moves run out.</summary>
@@ -171,7 +135,7 @@ public class GoalTests
 	[Fact]
 	public void ScoreStageWonAndTheStarGaugeLightsItsFirstStar()
 	{
-		GameHost host = Play("score", "INDEX:0/1-1", 1);
+		GameHost host = PlayStageInTestMode("score", "INDEX:0/1-1", 1);
 		// the gauge runs to the three-star score; the stage is won past the one-star score
 		Assert.Equal("0/1200", Target());
 		Assert.Equal("small_star_bg", Sprite(host, "StarGaugeManager/Star0"));
@@ -188,7 +152,7 @@ public class GoalTests
 	[Fact]
 	public void MissionStageWonByMatchingRedsAndGreens()
 	{
-		GameHost host = Play("mission", "INDEX:6/1-7", 6);
+		GameHost host = PlayStageInTestMode("mission", "INDEX:6/1-7", 6);
 		Assert.Equal("0/12", Target());
 		Assert.Contains("[block_0]", host.Dump("Target_AchieveMission"));
 		PlayUntilEnded(host, 20, (run, color) => color == ETileColor.Red || color == ETileColor.Green ? 1 : 0);
@@ -198,7 +162,7 @@ public class GoalTests
 	[Fact]
 	public void CollectStageWonByBreakingItsRocks()
 	{
-		GameHost host = Play("collect", "INDEX:7/1-8", 7);
+		GameHost host = PlayStageInTestMode("collect", "INDEX:7/1-8", 7);
 		Assert.Equal("0/3", Target());
 		PlayUntilEnded(host, 20, Near((1, 3), (3, 3), (5, 3)));
 		AssertWon("3/3");
@@ -208,7 +172,7 @@ public class GoalTests
 	[Fact]
 	public void MarbleStageWonWhenTheMarbleFallsIntoTheBasket()
 	{
-		GameHost host = Play("marble", "INDEX:8/1-9", 8);
+		GameHost host = PlayStageInTestMode("marble", "INDEX:8/1-9", 8);
 		Assert.Equal("0/1", Target());
 		Tile marble = UnityEngine.Object.FindObjectsOfType<Tile>().Single(t => t.getTileType() == ETileType.BLOCK);
 		Assert.Equal("3,5", marble.name);
@@ -225,7 +189,7 @@ public class GoalTests
 	[Fact]
 	public void ShadowStageWonByMatchingOverTheShadows()
 	{
-		GameHost host = Play("shadow", "INDEX:10/1-11", 10);
+		GameHost host = PlayStageInTestMode("shadow", "INDEX:10/1-11", 10);
 		Assert.Equal("0/6", Target());
 		MirrorManager shadows = UnityEngine.Object.FindObjectOfType<MirrorManager>();
 		Func<int, int, bool> shadowAt = (r, c) => shadows.shadowSprite(r, c) != null && shadows.shadowSprite(r, c).gameObject.activeInHierarchy;
@@ -238,7 +202,7 @@ public class GoalTests
 	[Fact]
 	public void MirrorStageWonByBreakingBothMirrors()
 	{
-		GameHost host = Play("mirror", "INDEX:11/1-12", 11);
+		GameHost host = PlayStageInTestMode("mirror", "INDEX:11/1-12", 11);
 		Assert.Equal("0/2", Target());
 		PlayUntilEnded(host, 20, Near((2, 2), (4, 4)));
 		AssertWon("2/2");
@@ -293,7 +257,7 @@ public class GoalTests
 	[Fact]
 	public void DwarfStageWonByShootingBombsAtTheDwarfs()
 	{
-		GameHost host = Play("dwarf", "INDEX:9/1-10", 9);
+		GameHost host = PlayStageInTestMode("dwarf", "INDEX:9/1-10", 9);
 		Assert.Equal("0/2", Target());
 		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Tile>().Count(t => t.DwarfID > 0));
 		HuntDwarfs(host, 20);
@@ -304,25 +268,36 @@ public class GoalTests
 	}
 
 	[Fact]
-	public void BossStageOpensWithADecayAttackAndCountsDwarfHits()
+	public void BossStageOpensWithADecayAttackAndIsWonByShootingTheDwarfs()
 	{
-		GameHost host = Play("boss", "INDEX:12/1-13", 12);
+		GameHost host = PlayStageInTestMode("boss", "INDEX:12/1-13", 10);
 		// the opening attack spoiled the boss's start count of tiles (boss-table 0: one), then let go
 		Assert.Equal(1, UnityEngine.Object.FindObjectsOfType<Tile>().Count(t => t.decayed));
 		Assert.Equal("0/2", Target());
 		HuntDwarfs(host, 20);
-		Assert.InRange(GameManager.Instance.dwarfCount, 1, 2);
+		Assert.Equal(2, GameManager.Instance.dwarfCount);
+		Assert.Contains(GameManager.Instance.endingStatus, new[] { EGameEndingStatus.Succeeded_Initial, EGameEndingStatus.Succeeded_Replace, EGameEndingStatus.Succeeded_Explosive });
 		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void BossStageSpoiledTileClearedInACascadeCostsNoMove()
+	{
+		GameHost host = PlayStageInTestMode("boss-moves", "INDEX:12/1-13", 12);
+		// the third swap's cascade clears a spoiled tile (a blast of its match): still one move each
+		Assert.Equal(3, HuntDwarfs(host, 3));
+		Assert.Equal(1, AchievementExManager.sharedManager.getValue(AchievementExManager.ACHIV_CATEGORY_DECAY));
+		Assert.Equal(3, GameManager.Instance.getMoveCount());
 	}
 
 	[Fact]
 	public void MakeExplosiveStageWonWhenTheCauldronCombinesTwoBombs()
 	{
-		GameHost host = Play("explosive", "INDEX:13/1-14", 2);
+		GameHost host = PlayStageInTestMode("explosive", "INDEX:13/1-14", 2);
 		Assert.Equal("0/1", Target());
 		Tile cauldron = UnityEngine.Object.FindObjectsOfType<Tile>().Single(t => t.name == "3,3");
 		Assert.Equal(ETileType.Cauldron, cauldron.getTileType());
-		Assert.Equal(2, ItemTests.CountTiles(ETileType.Bomb_M4));
+		Assert.Equal(2, CountTiles(ETileType.Bomb_M4));
 		// once a move has settled, the cauldron eats the two M4s beside it and brews one explosive
 		PlayUntilEnded(host, 3, (run, color) => 0);
 		Assert.Equal(ETileType.Bomb_Explosive_3COMBO, cauldron.getTileType());

@@ -2,6 +2,8 @@ using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
+using static BoardTestKit;
+using static GameTestHost;
 
 /// <summary>
 /// Items on stage 1-5 (mapdata index 4): its start popup offers pre-game items, its game bar
@@ -11,61 +13,18 @@ using Xunit;
 [Collection("game")]
 public class ItemTests
 {
-	/// <summary>Intro -> test-version switch -> map -> the stage's button -> its start popup.</summary>
-	internal static GameHost OpenStagePopup(string test, string stageButton)
-	{
-		GameHost host = GameTestHost.Start(test);
-		host.Wait(3);
-		Assert.True(host.Click("TestModeButton"));
-		Assert.True(host.Click("StartButton"));
-		host.Wait(3);
-		Assert.Equal("map new", Engine.LoadedScene);
-		Assert.True(host.Click(stageButton));
-		host.Wait(2);
-		return host;
-	}
-
-	/// <summary>From the start popup into the game, past the opening.</summary>
-	internal static void StartFromPopup(GameHost host)
-	{
-		Assert.True(host.Click("StartButton"));
-		host.Wait(5);
-		Assert.Equal("game", Engine.LoadedScene);
-	}
-
 	/// <summary>The retry: the same stage readied again and the game scene loaded anew.</summary>
-	internal static void Retry(GameHost host)
+	static void Retry(GameHost host)
 	{
 		GameManager.Instance.readyGame(false);
 		Application.LoadLevel("game");
 		host.Wait(5);
 	}
 
-	internal static ItemButton GameItemButton(EItemType type)
-	{
-		return Object.FindObjectsOfType<ItemButton>().First(b => b.itemData != null && b.itemData.itemType == type);
-	}
-
-	internal static void Tap(GameHost host, Component c)
-	{
-		Assert.True(UICamera.Click(c.gameObject));
-		host.Step();
-	}
-
-	internal static Tile TileAt(int row, int col)
-	{
-		return Object.FindObjectsOfType<Tile>().FirstOrDefault(t => t.row == row && t.col == col && t.gameObject.activeInHierarchy);
-	}
-
 	// 7 x 7 board: cell (r,c) is drawn at screen (144 + 72 r, 424 + 72 c)
-	internal static Vector2 CellOnScreen(int row, int col)
+	static Vector2 CellOnScreen(int row, int col)
 	{
 		return new Vector2(144 + 72 * row, 424 + 72 * col);
-	}
-
-	internal static int CountTiles(ETileType type)
-	{
-		return Object.FindObjectsOfType<Tile>().Count(t => t.gameObject.activeInHierarchy && t.getTileType() == type);
 	}
 
 	/// <summary>Stage 1-5 entered once (the in-game items are seen, so unlocked from now on), the given items bought, then the retry.</summary>
@@ -74,7 +33,7 @@ public class ItemTests
 		GameHost host = OpenStagePopup(test, "INDEX:4/1-5");
 		StartFromPopup(host);
 		// first sight of the in-game items: queued for their unlock, locked this time
-		Assert.False(GameItemButton(EItemType.InGame_RemoveOneArea).isUnlocked);
+		Assert.False(ItemButtonFor(EItemType.InGame_RemoveOneArea).isUnlocked);
 		foreach (EItemType item in items)
 			Assert.True(UserDataManager.Instance.buyItem(item, true));
 		Retry(host);
@@ -87,7 +46,7 @@ public class ItemTests
 	{
 		UnityEngine.Random.InitState(17);
 		GameHost host = PlayWithInGameItems("pickaxe", EItemType.InGame_RemoveOneArea);
-		ItemButton pickaxe = GameItemButton(EItemType.InGame_RemoveOneArea);
+		ItemButton pickaxe = ItemButtonFor(EItemType.InGame_RemoveOneArea);
 		Assert.True(pickaxe.isUnlocked);
 		Assert.Equal("1", pickaxe.countLabel.text);
 
@@ -114,14 +73,14 @@ public class ItemTests
 	public void PickaxeCancelGivesTheItemBack()
 	{
 		GameHost host = PlayWithInGameItems("pickaxe-cancel", EItemType.InGame_RemoveOneArea);
-		Tap(host, GameItemButton(EItemType.InGame_RemoveOneArea));
+		Tap(host, ItemButtonFor(EItemType.InGame_RemoveOneArea));
 		Assert.Equal(0, UserDataManager.Instance.getItemCount(EItemType.InGame_RemoveOneArea));
 
 		Assert.True(host.Click("CancelButton"));
 		host.Wait(1);
 
 		Assert.Equal(1, UserDataManager.Instance.getItemCount(EItemType.InGame_RemoveOneArea));
-		Assert.Equal("1", GameItemButton(EItemType.InGame_RemoveOneArea).countLabel.text);
+		Assert.Equal("1", ItemButtonFor(EItemType.InGame_RemoveOneArea).countLabel.text);
 		Assert.Equal(EGameStatus.Stopped, GameManager.Instance.gameStatus);
 		Assert.Empty(Engine.Exceptions);
 	}
@@ -133,19 +92,19 @@ public class ItemTests
 		GameHost host = PlayWithInGameItems("bomb-items", EItemType.InGame_M5, EItemType.InGame_8Combo, EItemType.InGame_Shuffle);
 		Assert.Equal(0, CountTiles(ETileType.Bomb_M5));
 
-		Tap(host, GameItemButton(EItemType.InGame_M5));
+		Tap(host, ItemButtonFor(EItemType.InGame_M5));
 		// while the bought bomb flies the board is busy: another item tap is refused
 		Assert.Equal(EGameStatus.ItemAnimating, GameManager.Instance.gameStatus);
-		Tap(host, GameItemButton(EItemType.InGame_8Combo));
+		Tap(host, ItemButtonFor(EItemType.InGame_8Combo));
 		Assert.Equal(1, UserDataManager.Instance.getItemCount(EItemType.InGame_8Combo));
 		host.Wait(3);
 		Assert.Equal(1, CountTiles(ETileType.Bomb_M5));
-		Tap(host, GameItemButton(EItemType.InGame_8Combo));
+		Tap(host, ItemButtonFor(EItemType.InGame_8Combo));
 		host.Wait(3);
 		Assert.Equal(1, CountTiles(ETileType.Explosive_7COMBO));
 
 		string before = string.Join(" ", Object.FindObjectsOfType<Tile>().OrderBy(t => t.row * 10 + t.col).Select(t => t.getTileColor()));
-		Tap(host, GameItemButton(EItemType.InGame_Shuffle));
+		Tap(host, ItemButtonFor(EItemType.InGame_Shuffle));
 		host.Wait(4);
 		string after = string.Join(" ", Object.FindObjectsOfType<Tile>().OrderBy(t => t.row * 10 + t.col).Select(t => t.getTileColor()));
 		Assert.NotEqual(before, after);
@@ -190,7 +149,7 @@ public class ItemTests
 	{
 		UnityEngine.Random.InitState(9);
 		GameHost host = PlayWithInGameItems("ignite-all", EItemType.InGame_8Combo);
-		Tap(host, GameItemButton(EItemType.InGame_8Combo));
+		Tap(host, ItemButtonFor(EItemType.InGame_8Combo));
 		host.Wait(3);
 		Assert.Equal(1, CountTiles(ETileType.Explosive_7COMBO));
 		// MapData keeps item types from 107 (gravity freeze, virus, shield, power, ignite-all) off the

@@ -17,15 +17,11 @@ public class LoseTests
 		GameHost host = GameTestHost.Start(name);
 		host.Wait(3);
 		GameDataManager.Instance.SaveStageNumber(14, true);
-		Assert.True(host.Click("StartButton"));
-		host.Wait(3);
-		Assert.True(host.Click("GetButton"));
-		host.Wait(2);
+		GameTestHost.IntroToMap(host);
+		GameTestHost.TakeDailyBonus(host);
 		Assert.True(host.Click(stageButton));
 		host.Wait(2);
-		Assert.True(host.Click("StartButton"));
-		host.Wait(4);
-		Assert.Equal("game", Engine.LoadedScene);
+		GameTestHost.StartFromPopup(host, 4);
 		return host;
 	}
 
@@ -98,9 +94,7 @@ public class LoseTests
 		Assert.True(recommend.visible);
 
 		// the start popup's start button plays the stage again from its start
-		Assert.True(host.Click("StartButton"));
-		host.Wait(4);
-		Assert.Equal("game", Engine.LoadedScene);
+		GameTestHost.StartFromPopup(host, 4);
 		Assert.Equal(0, GameManager.Instance.getMoveCount());
 		Assert.Empty(Engine.Exceptions);
 	}

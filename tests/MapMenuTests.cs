@@ -19,10 +19,8 @@ public class MapMenuTests
 			GameDataManager.Instance.SaveStageNumber(14, true);
 		if (ticketUnlocked)
 			ProcessSaveManager.sharedManager.setTicketUnlocked(0);
-		Assert.True(host.Click("StartButton"));
-		host.Wait(3);
-		Assert.True(host.Click("GetButton"));
-		host.Wait(2);
+		GameTestHost.IntroToMap(host);
+		GameTestHost.TakeDailyBonus(host);
 		return host;
 	}
 
@@ -102,14 +100,12 @@ public class MapMenuTests
 	{
 		GameHost host = GameTestHost.Start("daily-bonus");
 		host.Wait(3);
-		Assert.True(host.Click("StartButton"));
-		host.Wait(3);
+		GameTestHost.IntroToMap(host);
 		DailyBonusPopup popup = Object.FindObjectOfType<DailyBonusPopup>();
 		Assert.Equal("event_coin", popup.dayRewardObjects[0].nameLabel.text);
 		int coins = UserDataManager.Instance.money;
 
-		Assert.True(host.Click("GetButton"));
-		host.Wait(2);
+		GameTestHost.TakeDailyBonus(host);
 		Assert.Equal(coins + 50, UserDataManager.Instance.money);	// daily-table phase 0, day 1
 		Assert.False(UserDataManager.Instance.canDailyBonusGet);
 		Assert.Null(Object.FindObjectOfType<DailyBonusPopup>());

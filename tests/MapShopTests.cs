@@ -3,7 +3,7 @@ using Facebook.Unity;
 using Host;
 using UnityEngine;
 using Xunit;
-using static MapStageTests;
+using static GameTestHost;
 
 /// <summary>
 /// Hearts and the shops of the map: the heart count and its charge timer, the hearts shop in its

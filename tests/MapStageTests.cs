@@ -2,6 +2,7 @@ using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
+using static GameTestHost;
 
 /// <summary>
 /// The map's stage jobs: a stage tap opens the start popup (with the rank popup under it), its
@@ -11,45 +12,6 @@ using Xunit;
 [Collection("game")]
 public class MapStageTests
 {
-	/// <summary>Intro -> map of a clean save, past the daily bonus it opens with.</summary>
-	internal static GameHost OpenMap(string test, bool allStages = false)
-	{
-		// the SDK stand-in's session outlives a test; a new install has none
-		Facebook.Unity.FB.LogOut();
-		GameHost host = GameTestHost.Start(test);
-		host.Wait(3);
-		if (allStages)
-			Assert.True(host.Click("TestModeButton"));
-		Assert.True(host.Click("StartButton"));
-		host.Wait(3);
-		Assert.Equal("map new", Engine.LoadedScene);
-		Assert.True(host.Click("GetButton"));
-		host.Wait(2);
-		return host;
-	}
-
-	internal static T One<T>() where T : Object
-	{
-		return Object.FindObjectsOfType<T>().SingleOrDefault();
-	}
-
-	internal static void Tap(GameHost host, Component c)
-	{
-		Assert.True(UICamera.Click(c.gameObject));
-		host.Step();
-	}
-
-	/// <summary>A popup on screen: its darkness faded in and its body at full size.</summary>
-	internal static bool Shown(PopupBase popup)
-	{
-		return popup != null && popup.darkness.alpha > 0.1f && popup.popupObject.transform.localScale.x > 0.5f;
-	}
-
-	static ItemButton StartPopupItem(EItemType type)
-	{
-		return Object.FindObjectsOfType<ItemButton>().First(b => b.itemData != null && b.itemData.itemType == type);
-	}
-
 	[Fact]
 	public void StageTapOpensStartPopupWithRankAndBackButtonClosesThem()
 	{
@@ -82,10 +44,8 @@ public class MapStageTests
 		Assert.Equal(5, UserDataManager.Instance.currentHeart);
 		Assert.True(host.Click("INDEX:0/1-1"));
 		host.Wait(2);
-		Assert.True(host.Click("StartButton"));
-		host.Wait(4);
+		StartFromPopup(host, 4);
 
-		Assert.Equal("game", Engine.LoadedScene);
 		Assert.Equal(4, UserDataManager.Instance.currentHeart);
 		// the stage played is saved one-based
 		Assert.Equal(1, GameDataManager.Instance.LastPlayedStageNumber);
@@ -137,7 +97,7 @@ public class MapStageTests
 
 		ItemUnlockPopup unlock = One<ItemUnlockPopup>();
 		Assert.NotNull(unlock);
-		ItemButton m4 = StartPopupItem(EItemType.BGame_M4);
+		ItemButton m4 = ItemButtonFor(EItemType.BGame_M4);
 		Assert.Equal(0, UserDataManager.Instance.getItemCount(EItemType.BGame_M4));
 		Tap(host, unlock.nextButton.GetComponent<UIButton>());
 		host.Wait(1);
@@ -168,7 +128,7 @@ public class MapStageTests
 		host.Wait(2);
 		Assert.Null(One<ItemUnlockPopup>());
 
-		ItemButton m5 = StartPopupItem(EItemType.BGame_M5);
+		ItemButton m5 = ItemButtonFor(EItemType.BGame_M5);
 		Tap(host, m5);
 		ItemBuyComponent card = One<GameStartPopup>().itemComponent.buyComponent;
 		Assert.True(card.visible);

@@ -11,8 +11,7 @@ public static class ObstacleStage
 	{
 		GameHost host = GameTestHost.Start(name);
 		host.Wait(3);
-		Assert.True(host.Click("StartButton"));
-		host.Wait(3);
+		GameTestHost.IntroToMap(host);
 		UnityEngine.Random.InitState(seed);
 		GameManager.Instance.readyGame(chapter, level, EGameEntranceType.LatestStageOnMap, false);
 		GameManager.Instance.startGame();
@@ -26,11 +25,6 @@ public static class ObstacleStage
 	static TileManager Board()
 	{
 		return UnityEngine.Object.FindObjectOfType<TileManager>();
-	}
-
-	public static Tile At(int row, int col)
-	{
-		return Board().getTile(row, col);
 	}
 
 	// A tile a finger may drag into a swap.
@@ -105,36 +99,10 @@ public static class ObstacleStage
 		return FindSwap(run => run.Contains((row, col)));
 	}
 
-	public static Vector2 Screen(int row, int col)
-	{
-		return UICamera.WorldToScreen(At(row, col).transform.position);
-	}
-
-	/// <summary>Drags the tile at a onto b as a finger does, then lets the board settle.</summary>
-	public static void Swap(GameHost host, (int, int) a, (int, int) b)
-	{
-		Vector2 from = Screen(a.Item1, a.Item2);
-		Vector2 to = Screen(b.Item1, b.Item2);
-		host.Press(from.x, from.y);
-		host.Drag((from.x + to.x) / 2, (from.y + to.y) / 2);
-		host.Drag(to.x, to.y);
-		host.Release(to.x, to.y);
-		Settle(host);
-	}
-
-	/// <summary>Runs frames until the board has stopped (cascades and obstacle turns done), at most 15 s.</summary>
-	public static void Settle(GameHost host)
-	{
-		host.Wait(1);
-		for (int i = 0; i < 30 && GameManager.Instance.gameStatus != EGameStatus.Stopped; i++)
-			host.Wait(0.5f);
-		host.Wait(0.5f);
-	}
-
 	public static void Play(GameHost host, ((int, int), (int, int))? swap)
 	{
 		Assert.True(swap.HasValue, "no swap on this board makes the match");
-		Swap(host, swap.Value.Item1, swap.Value.Item2);
+		BoardTestKit.Swap(host, swap.Value.Item1, swap.Value.Item2);
 	}
 }
 
@@ -148,7 +116,7 @@ public class ObstacleTests
 {
 	static ETileType TypeAt(int row, int col)
 	{
-		Tile t = ObstacleStage.At(row, col);
+		Tile t = BoardTestKit.TileAt(row, col);
 		return t == null ? ETileType.Empty : t.getTileType();
 	}
 
@@ -217,10 +185,10 @@ public class ObstacleTests
 	public void DragFromAWireMovesNothing()
 	{
 		GameHost host = ObstacleStage.Enter("wiredrag", 2, 3, 1);
-		Tile wire = ObstacleStage.At(2, 3), right = ObstacleStage.At(2, 4);
-		ObstacleStage.Swap(host, (2, 3), (2, 4));
-		Assert.Same(wire, ObstacleStage.At(2, 3));
-		Assert.Same(right, ObstacleStage.At(2, 4));
+		Tile wire = BoardTestKit.TileAt(2, 3), right = BoardTestKit.TileAt(2, 4);
+		BoardTestKit.Swap(host, (2, 3), (2, 4));
+		Assert.Same(wire, BoardTestKit.TileAt(2, 3));
+		Assert.Same(right, BoardTestKit.TileAt(2, 4));
 		Assert.Equal(ETileType.Wire, wire.getTileType());
 		Assert.Equal(0, GameManager.Instance.getMoveCount());
 		Assert.Empty(Engine.Exceptions);
@@ -249,7 +217,7 @@ public class ObstacleTests
 	public void ChickenBesideAMatchLaysAnEggAndFliesOff()
 	{
 		GameHost host = ObstacleStage.Enter("chicken", 2, 7, 7);
-		Tile chicken = ObstacleStage.At(3, 3);
+		Tile chicken = BoardTestKit.TileAt(3, 3);
 		Assert.Equal(ETileType.Chicken, chicken.getTileType());
 		ObstacleStage.Play(host, ObstacleStage.SwapBeside(3, 3));
 		// it lands when its flight ends
@@ -279,10 +247,10 @@ public class ObstacleTests
 	{
 		GameHost host = ObstacleStage.Enter("cauldron", 2, 14, 7);
 		Assert.Equal(ETileType.Bomb_M4, TypeAt(3, 4));
-		Assert.Equal("cauldron", ObstacleStage.At(3, 3).tSprite.spriteName);
+		Assert.Equal("cauldron", BoardTestKit.TileAt(3, 3).tSprite.spriteName);
 		ObstacleStage.Play(host, ObstacleStage.SwapAway((3, 3)));
 		Assert.Equal(ETileType.Cauldron, TypeAt(3, 3));
-		Assert.Equal("cauldron_bomb_m4", ObstacleStage.At(3, 3).tSprite.spriteName);
+		Assert.Equal("cauldron_bomb_m4", BoardTestKit.TileAt(3, 3).tSprite.spriteName);
 		Assert.NotEqual(ETileType.Bomb_M4, TypeAt(3, 4));
 		Assert.Empty(Engine.Exceptions);
 	}
@@ -297,7 +265,7 @@ public class ObstacleTests
 		var rings = new Dictionary<Tile, ((int, int) gear, (int, int) cell)>();
 		foreach (var (gr, gc) in new[] { (1, 3), (5, 3) })
 			foreach (var (dr, dc) in Ring)
-				rings[ObstacleStage.At(gr + dr, gc + dc)] = ((gr, gc), (gr + dr, gc + dc));
+				rings[BoardTestKit.TileAt(gr + dr, gc + dc)] = ((gr, gc), (gr + dr, gc + dc));
 		// a match on the top two lines moves nothing below them
 		ObstacleStage.Play(host, ObstacleStage.FindSwap(run => run.TrueForAll(p => p.Item2 >= 5)));
 		Assert.Equal(ETileType.GearL, TypeAt(1, 3));
@@ -315,7 +283,7 @@ public class ObstacleTests
 		var cells = new List<(int, int)>();
 		for (int r = 0; r < 7; r++)
 			for (int c = 0; c < 7; c++)
-				if (ObstacleStage.At(r, c) == null)
+				if (BoardTestKit.TileAt(r, c) == null)
 					cells.Add((r, c));
 		return cells;
 	}
@@ -342,10 +310,10 @@ public class ObstacleTests
 	public void PortalFeedsItsExitColumnFromItsEntry()
 	{
 		GameHost host = ObstacleStage.Enter("portal", 2, 10, 7);
-		Tile entry = ObstacleStage.At(1, 0);
+		Tile entry = BoardTestKit.TileAt(1, 0);
 		ObstacleStage.Play(host, ObstacleStage.FindSwap(run => run.Exists(p => p.Item1 == 5) && !run.Exists(p => p.Item1 == 1)));
 		Assert.Equal(5, entry.getRow());
-		Assert.NotSame(entry, ObstacleStage.At(1, 0));
+		Assert.NotSame(entry, BoardTestKit.TileAt(1, 0));
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -387,7 +355,7 @@ public class ObstacleTests
 	public void TimeBombCountsDownAndLosesTheStageAtZero()
 	{
 		GameHost host = ObstacleStage.Enter("timebomb", 2, 13, 7);
-		Tile bomb = ObstacleStage.At(3, 3);
+		Tile bomb = BoardTestKit.TileAt(3, 3);
 		Assert.Equal(ETileType.TimeBomb, bomb.getTileType());
 		Assert.Equal(3, bomb.TimeBombCountdown);
 		ObstacleStage.Play(host, ObstacleStage.SwapAway((3, 3)));
@@ -439,8 +407,8 @@ public class ObstacleTests
 		Tile block = null;
 		for (int r = 0; r < 7; r++)
 			for (int c = 0; c < 7; c++)
-				if (ObstacleStage.At(r, c).gravityDirection != EGravityDirection.Invalid)
-					block = ObstacleStage.At(r, c);
+				if (BoardTestKit.TileAt(r, c).gravityDirection != EGravityDirection.Invalid)
+					block = BoardTestKit.TileAt(r, c);
 		Assert.NotNull(block);
 		Assert.Equal(EGravityDirection.Left, block.gravityDirection);
 		Assert.Equal(2, block.gravityCount);
@@ -460,17 +428,17 @@ public class ObstacleTests
 	public void BlindStageLightFollowsTheTorch()
 	{
 		GameHost host = ObstacleStage.Enter("blind", 2, 3, 7);
-		Tile torch = ObstacleStage.At(3, 6);
+		Tile torch = BoardTestKit.TileAt(3, 6);
 		Assert.Equal(ETileType.Torch, torch.getTileType());
-		Assert.True(ObstacleStage.At(3, 5).black > 0f);
-		Assert.Equal(0f, ObstacleStage.At(2, 3).black);
-		Assert.Equal(0f, ObstacleStage.At(0, 0).black);
+		Assert.True(BoardTestKit.TileAt(3, 5).black > 0f);
+		Assert.Equal(0f, BoardTestKit.TileAt(2, 3).black);
+		Assert.Equal(0f, BoardTestKit.TileAt(0, 0).black);
 		// a match under the torch, clear of the wires: the torch falls to (3,3), between them
 		ObstacleStage.Play(host, ObstacleStage.FindSwap(run => run.Exists(p => p.Item1 == 3) && !run.Contains((2, 3)) && !run.Contains((4, 3))));
 		Assert.Equal((3, 3), (torch.getRow(), torch.getCol()));
-		Assert.True(ObstacleStage.At(2, 3).black > 0f);
-		Assert.True(ObstacleStage.At(3, 2).black > 0f);
-		Assert.Equal(0f, ObstacleStage.At(0, 0).black);
+		Assert.True(BoardTestKit.TileAt(2, 3).black > 0f);
+		Assert.True(BoardTestKit.TileAt(3, 2).black > 0f);
+		Assert.Equal(0f, BoardTestKit.TileAt(0, 0).black);
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -482,7 +450,7 @@ public class ObstacleTests
 		{
 			for (int c = 0; c < 7; c++)
 			{
-				Tile t = ObstacleStage.At(r, c);
+				Tile t = BoardTestKit.TileAt(r, c);
 				sb.Append(t == null ? "  --" : " " + t.getTileType().ToString().Substring(0, 2) + (int)t.getTileColor());
 			}
 			sb.AppendLine();

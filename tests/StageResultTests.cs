@@ -2,32 +2,25 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The end of a stage: won when its goal is met, lost when its moves run out (MapStage in BoardTests.cs).</summary>
+/// <summary>The end of a stage: won when its goal is met, lost when its moves run out (BoardTestKit.PlayStage).</summary>
 [Collection("game")]
 public class StageResultTests
 {
-	static GameObject WaitFor(GameHost host, string name)
-	{
-		for (int i = 0; i < 900 && host.Find(name) == null; i++)
-			host.Step();
-		return host.Find(name);
-	}
-
 	// 1-1: the first match meets the 60-point goal; the 9 moves left turn into bombs that go off, the
 	// result popup shows the score, three stars and the coins; collected, Next goes to the map with 1-2
 	// open, and the stage's clear and score are saved.
 	[Fact]
 	public void GoalMetEndsInResultPopupAndOpensNextStage()
 	{
-		GameHost host = MapStage.Play("win", 0, 1);
+		GameHost host = BoardTestKit.PlayStage("win", 0, 1);
 		int coins = UserDataManager.Instance.money;
 
-		MapStage.Drag(host, 2, 0, 2, 1);
+		BoardTestKit.Drag(host, 2, 0, 2, 1);
 		for (int i = 0; i < 300 && GameManager.Instance.endingStatus == EGameEndingStatus.NotEnded; i++)
 			host.Step();
 		Assert.Equal(300, GameManager.Instance.getScore());
 
-		GameObject popup = WaitFor(host, "ResultPopup(Clone)");
+		GameObject popup = GameTestHost.WaitFor(host, "ResultPopup(Clone)");
 		Assert.NotNull(popup);
 		int score = GameManager.Instance.getScore();
 		Assert.True(score > 1200, "the rest moves' bombs score " + score);
@@ -58,20 +51,20 @@ public class StageResultTests
 	[Fact]
 	public void MovesOutLosesStage()
 	{
-		GameHost host = MapStage.Play("lose", 1, 1);
+		GameHost host = BoardTestKit.PlayStage("lose", 1, 1);
 
-		MapStage.Drag(host, 2, 0, 2, 1);
-		MapStage.Settle(host);
+		BoardTestKit.Drag(host, 2, 0, 2, 1);
+		BoardTestKit.StepUntilStill(host);
 		Assert.Equal(EGameEndingStatus.NotEnded, GameManager.Instance.endingStatus);
-		Vector2 bomb = MapStage.Screen(2, 0);
+		Vector2 bomb = BoardTestKit.Screen(2, 0);
 		host.Press(bomb.x, bomb.y);
 		host.Release(bomb.x, bomb.y);
-		MapStage.Settle(host);
+		BoardTestKit.StepUntilStill(host);
 
 		Assert.Equal(EGameEndingStatus.Failed, GameManager.Instance.endingStatus);
 		Assert.Equal(2, GameManager.Instance.getMoveCount());
 		Assert.Equal("0", host.Find("limitLabel").GetComponent<UILabel>().text);
-		GameObject popup = WaitFor(host, "ResultPopup(Clone)");
+		GameObject popup = GameTestHost.WaitFor(host, "ResultPopup(Clone)");
 		Assert.NotNull(popup);
 		int score = GameManager.Instance.getScore();
 		ResultPopup result = popup.GetComponent<ResultPopup>();

@@ -10,9 +10,7 @@ public class StartTests
 	{
 		GameHost host = GameTestHost.Start("start");
 		host.Wait(3);
-		Assert.True(host.Click("StartButton"));
-		host.Wait(3);
-		Assert.Equal("map new", Engine.LoadedScene);
+		GameTestHost.IntroToMap(host);
 		string dump = host.Dump("MapPlate");
 		Assert.Contains("INDEX:0/1-1", dump);
 		Assert.Contains("INDEX:13/1-14", dump);

@@ -21,10 +21,8 @@ public class TicketTests
 		GameDataManager.Instance.SaveStageNumber(14, true);
 		for (int i = 0; i < starredStages; i++)
 			UserDataManager.Instance.saveScore(i, GameDataManager.Instance.getMapData(i).getScoreLimit(3));
-		Assert.True(host.Click("StartButton"));
-		host.Wait(3);
-		Assert.True(host.Click("GetButton"));
-		host.Wait(2);
+		GameTestHost.IntroToMap(host);
+		GameTestHost.TakeDailyBonus(host);
 		Assert.True(host.Click("NextChapterButton"));
 		host.Wait(1);
 		Assert.NotNull(Object.FindObjectOfType<TicketBuyPopup>());

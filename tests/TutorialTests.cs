@@ -18,7 +18,7 @@ public class TutorialTests
 	[Fact]
 	public void TutorialStageShowsItsLayersAndAllowsOnlyTheTaughtSwap()
 	{
-		GameHost host = GoalTests.Play("tutorial", "INDEX:3/1-4", 4);
+		GameHost host = BoardTestKit.PlayStageInTestMode("tutorial", "INDEX:3/1-4", 4);
 		TileTutorialManager tutorial = Object.FindObjectOfType<TileTutorialManager>();
 		// the dialogue step pauses the game until its OK
 		Assert.Equal(ETutorialStatus.Paused, tutorial.tutorialStatus);
@@ -37,13 +37,13 @@ public class TutorialTests
 		// a swap other than the taught one is refused: the board and the moves stay
 		string before = Colors();
 		int moves = GameManager.Instance.getMoveCount();
-		GoalTests.Swap(host, (0, 4), (1, 4));
+		BoardTestKit.Swap(host, (0, 4), (1, 4));
 		Assert.Equal(before, Colors());
 		Assert.Equal(moves, GameManager.Instance.getMoveCount());
 		Assert.Equal(ETutorialStatus.Processing, tutorial.tutorialStatus);
 
 		// the taught swap clears the bottom row's three reds and ends the tutorial
-		GoalTests.Swap(host, (2, 1), (2, 0));
+		BoardTestKit.Swap(host, (2, 1), (2, 0));
 		host.Wait(2);
 		Assert.NotEqual(before, Colors());
 		Assert.NotEqual(moves, GameManager.Instance.getMoveCount());

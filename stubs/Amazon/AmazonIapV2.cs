@@ -24,9 +24,6 @@ namespace com.amazon.device.iap.cpt
 			}
 		}
 
-		// Receipts the game reported fulfilled.
-		public readonly List<NotifyFulfillmentInput> Fulfilled = new List<NotifyFulfillmentInput>();
-
 		event Action<PurchaseResponse> purchaseListeners = delegate { };
 		event Action<GetProductDataResponse> productDataListeners = delegate { };
 		int requests;
@@ -89,7 +86,6 @@ namespace com.amazon.device.iap.cpt
 
 		public void NotifyFulfillment(NotifyFulfillmentInput input)
 		{
-			Fulfilled.Add(input);
 		}
 	}
 

@@ -6,8 +6,7 @@ using StandIns;
 public enum AndroidDialogResult
 {
 	YES,
-	NO,
-	CLOSED
+	NO
 }
 
 public class AndroidDialog
@@ -19,14 +18,9 @@ public class AndroidDialog
 
 	public event Action<AndroidDialogResult> ActionComplete = delegate { };
 
-	public string title { get; private set; }
-	public string message { get; private set; }
-
 	public static AndroidDialog Create(string title, string message, string yes, string no)
 	{
 		AndroidDialog dialog = new AndroidDialog();
-		dialog.title = title;
-		dialog.message = message;
 		Shown.Add(title);
 		AndroidDialogResult answer = Answer;
 		StandInQueue.NextFrame(() => dialog.ActionComplete(answer));

@@ -3,14 +3,11 @@ using UnityEngine;
 
 public enum GPBoardTimeSpan
 {
-	TODAY,
-	WEEK,
 	ALL_TIME
 }
 
 public enum GPCollectionType
 {
-	GLOBAL,
 	FRIENDS
 }
 

@@ -9,7 +9,6 @@ namespace AudienceNetwork
 	{
 		bool disposed;
 
-		public string PlacementId { get; private set; }
 		public string Title { get; private set; }
 		public string Body { get; private set; }
 		public string CallToAction { get; private set; }
@@ -23,7 +22,6 @@ namespace AudienceNetwork
 
 		public NativeAd(string placementId)
 		{
-			PlacementId = placementId;
 		}
 
 		public void RegisterGameObjectWithUIButtonForImpression(GameObject gameObject, UIButton[] buttons, Camera camera)

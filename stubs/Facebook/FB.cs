@@ -1,4 +1,4 @@
-// Facebook SDK stand-in (Facebook.Unity.FB): sign-in as one local user, Graph answers from a small store, recorded app events.
+// Facebook SDK stand-in (Facebook.Unity.FB): sign-in as one local user, Graph answers from a small store; app events go nowhere.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,15 +13,6 @@ namespace Facebook.Unity
 
 	public static class FB
 	{
-		// One app event or purchase as the game logged it (a purchase is named "fb_mobile_purchase").
-		public class LoggedEvent
-		{
-			public string Name;
-			public float? Value;
-			public string Currency;
-			public Dictionary<string, object> Parameters;
-		}
-
 		// One person of the stand-in's store.
 		public class Person
 		{
@@ -35,7 +26,6 @@ namespace Facebook.Unity
 			}
 		}
 
-		public static readonly List<LoggedEvent> LoggedEvents = new List<LoggedEvent>();
 		// Every AppRequest's recipients, in order.
 		public static readonly List<string[]> SentRequests = new List<string[]>();
 		// Every story posted (the Graph path, e.g. "me/ns:completed"), in order.
@@ -301,14 +291,17 @@ namespace Facebook.Unity
 			}
 		}
 
+		/// <summary>App events and purchases logged, in order (no analytics service here).</summary>
+		public static readonly List<string> LoggedEvents = new List<string>();
+
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
 		{
-			LoggedEvents.Add(new LoggedEvent { Name = logEvent, Value = valueToSum, Parameters = parameters });
+			LoggedEvents.Add(logEvent);
 		}
 
 		public static void LogPurchase(float logPurchase, string currency = null, Dictionary<string, object> parameters = null)
 		{
-			LoggedEvents.Add(new LoggedEvent { Name = "fb_mobile_purchase", Value = logPurchase, Currency = currency, Parameters = parameters });
+			LoggedEvents.Add("purchase " + logPurchase + " " + currency);
 		}
 	}
 }

@@ -1,5 +1,4 @@
 // NGUI stand-in (UIButtonColor): base of UIButton; colours nothing, since nothing is drawn.
-using UnityEngine;
 
 public class UIButtonColor : UIWidgetContainer
 {

@@ -1,5 +1,5 @@
 // NGUI stand-in (UICamera): the touch state the game reads (lastTouchPosition, currentTouch,
-// fallThrough, hoveredObject) and the event dispatch.
+// fallThrough) and the event dispatch.
 //
 // Host-facing dispatch (not NGUI's API; the host calls it for its press/drag/release/click commands):
 //   Press(screen)   OnPress(true) to the object under the point, or to fallThrough when none
@@ -32,7 +32,6 @@ public class UICamera : MonoBehaviour
 	public static Vector2 lastTouchPosition = Vector2.zero;
 	public static MouseOrTouch currentTouch = null;
 	public static GameObject fallThrough;
-	public static GameObject hoveredObject;
 
 	// A release farther than this from the press is not a click (NGUI's touch default).
 	public static float clickThreshold = 40f;
@@ -45,7 +44,6 @@ public class UICamera : MonoBehaviour
 		if (target == null) target = fallThrough;
 		mTouch = new MouseOrTouch { pos = screen, pressed = target, current = target };
 		lastTouchPosition = screen;
-		hoveredObject = target;
 		Notify(mTouch, target, "OnPress", true);
 	}
 
@@ -74,7 +72,6 @@ public class UICamera : MonoBehaviour
 		Vector2 screen = WorldToScreen(target.transform.position);
 		MouseOrTouch touch = new MouseOrTouch { pos = screen, pressed = target, current = target };
 		lastTouchPosition = screen;
-		hoveredObject = target;
 		Notify(touch, target, "OnPress", true);
 		Notify(touch, target, "OnPress", false);
 		Notify(touch, target, "OnClick", null);
@@ -88,7 +85,6 @@ public class UICamera : MonoBehaviour
 		mTouch.totalDelta += mTouch.delta;
 		GameObject over = ObjectAt(screen);
 		mTouch.current = over != null ? over : fallThrough;
-		hoveredObject = mTouch.current;
 		lastTouchPosition = screen;
 	}
 

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UIGrid : UIWidgetContainer
 {
-	public enum Arrangement { Horizontal, Vertical }
+	public enum Arrangement { Horizontal }
 
 	public Arrangement arrangement = Arrangement.Horizontal;
 	public int maxPerLine = 0;
@@ -13,8 +13,6 @@ public class UIGrid : UIWidgetContainer
 	public bool hideInactive = true;
 
 	bool mReposition = false;
-
-	public bool repositionNow { set { if (value) { mReposition = true; enabled = true; } } }
 
 	protected virtual void Start()
 	{

@@ -9,31 +9,24 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
 		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13,
-		LinuxEditor = 16
+		Android = 11
 	}
 
 	public enum NetworkReachability
 	{
 		NotReachable = 0,
-		ReachableViaCarrierDataNetwork = 1,
 		ReachableViaLocalAreaNetwork = 2
 	}
 
 	public enum SystemLanguage
 	{
-		Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7,
-		Danish = 8, Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15,
-		Greek = 16, Hebrew = 17, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23,
-		Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30,
-		SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37,
-		Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42, Hungarian = 18
+		Chinese = 6, Czech = 7,
+		Dutch = 9, English = 10, French = 14, German = 15,
+		Greek = 16, Italian = 21, Japanese = 22, Korean = 23,
+		Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30,
+		Spanish = 34, Turkish = 37,
+		Hungarian = 18
 	}
 
 	public static class Application
@@ -45,17 +38,6 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		public static int targetFrameRate { get; set; } = -1;
-
-		public static bool isPlaying { get { return true; } }
-
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-
-		public static string version { get; set; } = "1.0";
-
-		// The URLs OpenURL was asked to open, in order.
-		public static readonly List<string> openedURLs = new List<string>();
-
-		public static bool quitRequested { get; private set; }
 
 		public static string persistentDataPath
 		{
@@ -69,16 +51,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static string temporaryCachePath
-		{
-			get
-			{
-				string path = Path.Combine(persistentDataPath, "cache");
-				Directory.CreateDirectory(path);
-				return path;
-			}
-		}
-
 		public static string loadedLevelName { get { return Engine.LoadedScene; } }
 
 		public static void LoadLevel(string name) { Engine.RequestLoad(name); }
@@ -87,14 +59,7 @@ namespace UnityEngine
 
 		public static void OpenURL(string url)
 		{
-			openedURLs.Add(url);
 			Debug.Log("Application.OpenURL: " + url);
-		}
-
-		public static void Quit()
-		{
-			quitRequested = true;
-			Debug.Log("Application.Quit");
 		}
 	}
 
@@ -118,10 +83,6 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static string deviceModel { get; set; } = "Stand-in";
-
-		public static string deviceUniqueIdentifier { get; set; } = "stand-in-device";
-
-		public static string operatingSystem { get; set; } = "Android OS";
 	}
 
 	public static class Caching
@@ -157,13 +118,7 @@ namespace UnityEngine
 
 		public static void Save() { File.WriteAllText(storeFile ?? Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonSerializer.Serialize(Data)); }
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
-
 		public static int GetInt(string key, int defaultValue) { int v; return Data.ints.TryGetValue(key, out v) ? v : defaultValue; }
-
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-		public static float GetFloat(string key, float defaultValue) { float v; return Data.floats.TryGetValue(key, out v) ? v : defaultValue; }
 
 		public static string GetString(string key) { return GetString(key, ""); }
 
@@ -171,21 +126,9 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { Remove(key); Data.ints[key] = value; Save(); }
 
-		public static void SetFloat(string key, float value) { Remove(key); Data.floats[key] = value; Save(); }
-
 		public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value ?? ""; Save(); }
 
 		public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
-
-		public static void DeleteKey(string key) { Remove(key); Save(); }
-
-		public static void DeleteAll()
-		{
-			Data.ints.Clear();
-			Data.floats.Clear();
-			Data.strings.Clear();
-			Save();
-		}
 
 		static void Remove(string key)
 		{

@@ -8,19 +8,8 @@ namespace UnityEngine
 	{
 	}
 
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute
-	{
-	}
-
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteInEditMode : Attribute
 	{
-	}
-
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public RequireComponent(Type requiredComponent) { }
 	}
 }

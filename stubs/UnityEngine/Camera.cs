@@ -1,6 +1,5 @@
 // Engine stand-in (UnityEngine.Camera, Collider, BoxCollider, Physics, Ray, RaycastHit, GUI): screen/world
 // mapping and ray casts against box colliders; nothing is drawn.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -12,22 +11,16 @@ namespace UnityEngine
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
 
 		public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
-
-		public Vector3 GetPoint(float distance) { return origin + dir * distance; }
 	}
 
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
 		public float distance { get; internal set; }
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
 	public class Collider : Behaviour
 	{
-		public bool isTrigger;
-
 		internal virtual bool Intersect(Ray ray, out float distance)
 		{
 			distance = 0f;
@@ -90,21 +83,9 @@ namespace UnityEngine
 				if (!c.enabled || !c.Intersect(ray, out d) || d > maxDistance || (any && d >= hitInfo.distance))
 					continue;
 				any = true;
-				hitInfo = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };
+				hitInfo = new RaycastHit { collider = c, distance = d };
 			}
 			return any;
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray)
-		{
-			List<RaycastHit> hits = new List<RaycastHit>();
-			foreach (Collider c in Object.FindObjectsOfType<Collider>())
-			{
-				float d;
-				if (c.enabled && c.Intersect(ray, out d))
-					hits.Add(new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) });
-			}
-			return hits.ToArray();
 		}
 	}
 
@@ -114,11 +95,6 @@ namespace UnityEngine
 		public float orthographicSize = 1f;
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public float depth;
-		public int cullingMask = -1;
-		public Color backgroundColor = Color.black;
-		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
 		// The camera tagged MainCamera; failing that (a host scene need not tag it), the first live camera.
 		public static Camera main
@@ -139,17 +115,9 @@ namespace UnityEngine
 			}
 		}
 
-		public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>(); } }
-
 		public float aspect { get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; } }
 
-		public int pixelWidth { get { return Screen.width; } }
-
-		public int pixelHeight { get { return Screen.height; } }
-
 		public Vector3 ScreenToViewportPoint(Vector3 position) { return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z); }
-
-		public Vector3 ViewportToScreenPoint(Vector3 position) { return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z); }
 
 		public Vector3 ViewportToWorldPoint(Vector3 position)
 		{
@@ -158,18 +126,7 @@ namespace UnityEngine
 			return transform.position + transform.rotation * local;
 		}
 
-		public Vector3 WorldToViewportPoint(Vector3 position)
-		{
-			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * local.z;
-			if (h == 0f)
-				return new Vector3(0.5f, 0.5f, local.z);
-			return new Vector3(local.x / (h * aspect) * 0.5f + 0.5f, local.y / h * 0.5f + 0.5f, local.z);
-		}
-
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
-
-		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
 
 		public Ray ScreenPointToRay(Vector3 position)
 		{
@@ -179,14 +136,11 @@ namespace UnityEngine
 			Vector3 near = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
 			return new Ray(near, near - transform.position);
 		}
-
-		public Ray ViewportPointToRay(Vector3 position) { return ScreenPointToRay(ViewportToScreenPoint(position)); }
 	}
 
 	public static class GUI
 	{
 		public static Color backgroundColor = Color.white;
-		public static Color color = Color.white;
 
 		public static bool Button(Rect position, string text) { return false; }
 	}

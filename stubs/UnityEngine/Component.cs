@@ -1,12 +1,10 @@
 // Engine stand-in (UnityEngine.Component): a part of a GameObject; forwards lookups and messages to it.
-using System;
 
 namespace UnityEngine
 {
 	public class Component : Object
 	{
 		internal GameObject owner;
-		internal int createdOrder;
 		internal bool awoken;
 		internal bool started;
 		internal bool enabledAnnounced;  // OnEnable was called and OnDisable not yet
@@ -15,7 +13,6 @@ namespace UnityEngine
 		internal void AttachTo(GameObject go)
 		{
 			owner = go;
-			createdOrder = Engine.NextOrder();
 		}
 
 		public GameObject gameObject { get { return owner; } }
@@ -24,55 +21,23 @@ namespace UnityEngine
 
 		public override string name { get { return owner == null ? base.name : owner.name; } set { if (owner != null) owner.name = value; else base.name = value; } }
 
-		public string tag { get { return owner.tag; } set { owner.tag = value; } }
-
 		public bool CompareTag(string tag) { return owner.tag == tag; }
 
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
 
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
-
-		public Component GetComponent(string type) { return owner.GetComponent(type); }
-
-		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-
-		public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
-
 		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
-
-		public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
-
-		public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
 
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
 
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return owner.GetComponentsInChildren(type, includeInactive); }
-
 		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-
-		public Component GetComponentInParent(Type type) { return owner.GetComponentInParent(type); }
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return owner.GetComponentsInParent<T>(includeInactive); }
 
 		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
 
 		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
 
 		public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessageUpwards(methodName, value, options); }
-
-		public void BroadcastMessage(string methodName) { owner.BroadcastMessage(methodName); }
-
-		public void BroadcastMessage(string methodName, object parameter) { owner.BroadcastMessage(methodName, parameter); }
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { owner.BroadcastMessage(methodName, parameter, options); }
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { owner.BroadcastMessage(methodName, options); }
 	}
 
 	public class Behaviour : Component

@@ -11,7 +11,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal IEnumerator routine;
 		internal string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object waitingFor;
@@ -29,14 +28,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
-	}
-
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -48,43 +39,10 @@ namespace UnityEngine
 		public virtual void Reset() { }
 	}
 
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float until;
-
-		public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly System.Func<bool> predicate;
-
-		public WaitUntil(System.Func<bool> predicate) { this.predicate = predicate; }
-
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly System.Func<bool> predicate;
-
-		public WaitWhile(System.Func<bool> predicate) { this.predicate = predicate; }
-
-		public override bool keepWaiting { get { return predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool done;
 
 		public bool isDone { get { return done; } }
-
-		public float progress { get { return done ? 1f : 0f; } }
-
-		public bool allowSceneActivation = true;
-
-		public int priority;
 	}
 }

@@ -6,8 +6,8 @@
 //                                    prefabs stay (prefab templates are built again on their next Load).
 //   Engine.RegisterScene(name, build) the build action creates the scene's root objects and components.
 //   Engine.LoadScene(name)           at once: destroys all objects not kept with DontDestroyOnLoad, then runs the
-//                                    scene's build inside a build batch. Application.LoadLevel(Async) and
-//                                    SceneManager.LoadScene ask for a load that is done at the end of the step.
+//                                    scene's build inside a build batch. Application.LoadLevel(Async) asks
+//                                    for a load that is done at the end of the step.
 //   Engine.LoadedScene               the name of the loaded scene ("" before any).
 //   Engine.Step(dt)                  one frame of dt seconds: clock, Start for new behaviours, Update, invokes,
 //                                    coroutines, LateUpdate, deferred destroys, one-frame Input, pending load.
@@ -19,8 +19,6 @@
 //                                    name says it is cloned (sample, prefab, template) gets an inactive template
 //                                    outside the scene; null arrays and lists become empty, null strings "".
 //                                    Then Awake and OnEnable run on the active ones in creation order.
-//   Engine.SendApplicationPause(bool) / SendApplicationFocus(bool) / SendApplicationQuit()
-//                                    OnApplicationPause/OnApplicationFocus/OnApplicationQuit to live behaviours.
 //   Engine.LeaveNull(c, fields...)    placeholder filling leaves those serialized fields of c null.
 //   Engine.Exceptions                exceptions thrown by game code inside engine calls (logged, as Unity does).
 //   Resources.RegisterPrefab(path, build), Input.Set*, Screen.width/height, Application.platform... are set
@@ -64,16 +62,12 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string), MethodInfo[]> methodCache = new Dictionary<(Type, string), MethodInfo[]>();
 		static string pendingScene;
 		static List<AsyncOperation> pendingOps = new List<AsyncOperation>();
-		static int order;
 		static bool stepping;
 		internal static double clock, unscaledClock;
-		internal static float sceneLoadTime;
 
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 
 		public static string LoadedScene { get; private set; } = "";
-
-		internal static int NextOrder() { return ++order; }
 
 		// ---------------------------------------------------------------- host API
 
@@ -92,8 +86,7 @@ namespace UnityEngine
 			pendingOps = new List<AsyncOperation>();
 			LoadedScene = "";
 			clock = unscaledClock = 0;
-			sceneLoadTime = 0f;
-			Time.timeValue = Time.unscaledTimeValue = Time.deltaValue = Time.unscaledDeltaValue = 0f;
+			Time.unscaledTimeValue = Time.deltaValue = Time.unscaledDeltaValue = 0f;
 			Time.frame = 0;
 			Time.timeScale = 1f;
 			Input.Clear();
@@ -117,7 +110,6 @@ namespace UnityEngine
 					DestroyNow(go);
 			Compact();
 			LoadedScene = name;
-			sceneLoadTime = Time.timeValue;
 			BeginBuild();
 			try
 			{
@@ -158,7 +150,6 @@ namespace UnityEngine
 				Time.deltaValue = dt * Time.timeScale;
 				clock += Time.deltaValue;
 				unscaledClock += dt;
-				Time.timeValue = (float)clock;
 				Time.unscaledTimeValue = (float)unscaledClock;
 				Time.frame++;
 
@@ -202,19 +193,6 @@ namespace UnityEngine
 					op.done = true;
 			}
 			Compact();
-		}
-
-		public static void SendApplicationPause(bool paused) { SendToAll("OnApplicationPause", paused); }
-
-		public static void SendApplicationFocus(bool focus) { SendToAll("OnApplicationFocus", focus); }
-
-		public static void SendApplicationQuit() { SendToAll("OnApplicationQuit", null); }
-
-		static void SendToAll(string method, object value)
-		{
-			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour mb && !mb.destroyed && mb.awoken && mb.gameObject.activeInHierarchy)
-					CallMethod(mb, method, value, true);
 		}
 
 		// ---------------------------------------------------------------- registry and life messages
@@ -498,14 +476,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in objects.ToArray())
-				if (!go.destroyed && go.tag == tag && go.activeInHierarchy)
-					return go;
-			return null;
-		}
-
 		// ---------------------------------------------------------------- messages by name
 
 		static MethodInfo[] Methods(Type type, string name)
@@ -618,7 +588,7 @@ namespace UnityEngine
 				Debug.LogWarning("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
-			Coroutine co = new Coroutine { owner = mb, routine = routine, methodName = name };
+			Coroutine co = new Coroutine { owner = mb, methodName = name };
 			co.stack.Push(routine);
 			coroutines.Add(co);
 			Advance(co);
@@ -722,14 +692,6 @@ namespace UnityEngine
 			foreach (InvokeEntry e in invokes)
 				if (e.owner == (object)mb && (method == null || e.method == method))
 					e.cancelled = true;
-		}
-
-		internal static bool IsInvoking(MonoBehaviour mb, string method)
-		{
-			foreach (InvokeEntry e in invokes)
-				if (!e.cancelled && e.owner == (object)mb && (method == null || e.method == method))
-					return true;
-			return false;
 		}
 
 		static void RunInvokes()

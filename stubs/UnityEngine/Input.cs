@@ -8,39 +8,18 @@ namespace UnityEngine
 		Began = 0,
 		Moved = 1,
 		Stationary = 2,
-		Ended = 3,
-		Canceled = 4
+		Ended = 3
 	}
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
-		Escape = 27,
-		Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127,
-		UpArrow = 273,
-		DownArrow = 274,
-		RightArrow = 275,
-		LeftArrow = 276,
-		Menu = 319,
-		Mouse0 = 323,
-		Mouse1 = 324,
-		Mouse2 = 325
+		Escape = 27
 	}
 
 	public static class Input
@@ -51,12 +30,6 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get; set; }
 
-		public static bool touchSupported { get; set; } = true;
-
-		public static bool multiTouchEnabled { get; set; } = true;
-
-		public static bool GetMouseButton(int button) { return held[button]; }
-
 		public static bool GetMouseButtonDown(int button) { return down[button]; }
 
 		public static bool GetMouseButtonUp(int button) { return up[button]; }
@@ -64,14 +37,6 @@ namespace UnityEngine
 		public static int touchCount { get { return touches.Length; } }
 
 		public static Touch GetTouch(int index) { return touches[index]; }
-
-		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
-
-		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-
-		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-
-		public static bool anyKeyDown { get { return keysDown.Count > 0 || down[0] || down[1] || down[2]; } }
 
 		// Host side: a button held or let go; Down/Up hold for the next step only.
 		public static void SetMouseButton(int button, bool pressed)
@@ -91,14 +56,6 @@ namespace UnityEngine
 		{
 			keysDown.Add(key);
 			keysUp.Add(key);
-		}
-
-		public static void SetKey(KeyCode key, bool pressed)
-		{
-			if (pressed && keysHeld.Add(key))
-				keysDown.Add(key);
-			if (!pressed && keysHeld.Remove(key))
-				keysUp.Add(key);
 		}
 
 		internal static void EndStep()

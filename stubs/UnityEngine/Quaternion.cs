@@ -60,14 +60,6 @@ namespace UnityEngine
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
 		}
 
-		public void ToAngleAxis(out float angle, out Vector3 axis)
-		{
-			Quaternion q = Normalize(this);
-			angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-			float s = (float)Math.Sqrt(1f - q.w * q.w);
-			axis = s < 1e-6f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
-		}
-
 		public static Quaternion Inverse(Quaternion q)
 		{
 			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
@@ -84,12 +76,6 @@ namespace UnityEngine
 
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-		}
-
 		public static Quaternion FromToRotation(Vector3 from, Vector3 to)
 		{
 			Vector3 f = from.normalized, t = to.normalized;
@@ -105,76 +91,6 @@ namespace UnityEngine
 			}
 			Vector3 c = Vector3.Cross(f, t);
 			return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
-		}
-
-		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-
-		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
-		{
-			Vector3 f = forward.normalized;
-			if (f.sqrMagnitude < 1e-6f)
-				return identity;
-			Vector3 r = Vector3.Cross(upwards, f).normalized;
-			if (r.sqrMagnitude < 1e-6f)
-				return FromToRotation(Vector3.forward, f);
-			Vector3 u = Vector3.Cross(f, r);
-			float m00 = r.x, m01 = u.x, m02 = f.x, m10 = r.y, m11 = u.y, m12 = f.y, m20 = r.z, m21 = u.z, m22 = f.z;
-			float trace = m00 + m11 + m22;
-			Quaternion q;
-			if (trace > 0f)
-			{
-				float s = (float)Math.Sqrt(trace + 1f) * 2f;
-				q = new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25f * s);
-			}
-			else if (m00 > m11 && m00 > m22)
-			{
-				float s = (float)Math.Sqrt(1f + m00 - m11 - m22) * 2f;
-				q = new Quaternion(0.25f * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s);
-			}
-			else if (m11 > m22)
-			{
-				float s = (float)Math.Sqrt(1f + m11 - m00 - m22) * 2f;
-				q = new Quaternion((m01 + m10) / s, 0.25f * s, (m12 + m21) / s, (m02 - m20) / s);
-			}
-			else
-			{
-				float s = (float)Math.Sqrt(1f + m22 - m00 - m11) * 2f;
-				q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s);
-			}
-			return Normalize(q);
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-
-		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			float d = Dot(a, b);
-			if (d < 0f)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-				d = -d;
-			}
-			if (d > 0.9995f)
-				return LerpUnclamped(a, b, t);
-			double theta = Math.Acos(d);
-			float sa = (float)(Math.Sin((1 - t) * theta) / Math.Sin(theta));
-			float sb = (float)(Math.Sin(t * theta) / Math.Sin(theta));
-			return new Quaternion(a.x * sa + b.x * sb, a.y * sa + b.y * sb, a.z * sa + b.z * sb, a.w * sa + b.w * sb);
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-
-		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			if (Dot(a, b) < 0f)
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-		}
-
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			return angle == 0f ? to : SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)
@@ -196,9 +112,6 @@ namespace UnityEngine
 				(xy + wz) * v.x + (1f - (xx + zz)) * v.y + (yz - wx) * v.z,
 				(xz - wy) * v.x + (yz + wx) * v.y + (1f - (xx + yy)) * v.z);
 		}
-
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
 		public bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
 		public override bool Equals(object other) { return other is Quaternion q && Equals(q); }

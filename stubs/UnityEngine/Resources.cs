@@ -48,17 +48,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
-
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			AsyncOperation op = new AsyncOperation();
-			op.done = true;
-			return op;
-		}
-
-		public static void UnloadAsset(Object assetToUnload) { }
-
 		static GameObject Template(string path)
 		{
 			GameObject template;

@@ -23,7 +23,6 @@ namespace UnityEngine.SocialPlatforms
 	{
 		string userID { get; }
 		string formattedValue { get; }
-		long value { get; }
 	}
 
 	public interface ISocialPlatform

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		RGB24 = 3,
 		RGBA32 = 4,
 		ARGB32 = 5
 	}
@@ -34,23 +32,7 @@ namespace UnityEngine
 
 		public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
 
-		public Color GetPixel(int x, int y) { return pixels[x + y * w]; }
-
-		public void SetPixel(int x, int y, Color color) { pixels[x + y * w] = color; }
-
 		public void Apply() { }
-
-		public void Apply(bool updateMipmaps) { }
-
-		public bool Resize(int width, int height)
-		{
-			w = width;
-			h = height;
-			pixels = new Color[width * height];
-			return true;
-		}
-
-		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 
 		internal override Object Duplicate()
 		{

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
 	public enum Space
 	{
-		World = 0,
 		Self = 1
 	}
 
@@ -40,15 +39,9 @@ namespace UnityEngine
 			set { localRot = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-
 		public Vector3 lossyScale { get { return parentValue == null ? localScl : Vector3.Scale(parentValue.lossyScale, localScl); } }
 
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 
 		public Transform parent { get { return parentValue; } set { SetParent(value, true); } }
 
@@ -66,31 +59,6 @@ namespace UnityEngine
 		public int childCount { get { return children.Count; } }
 
 		public Transform GetChild(int index) { return children[index]; }
-
-		public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
-
-		public void SetSiblingIndex(int index)
-		{
-			if (parentValue == null)
-				return;
-			List<Transform> list = parentValue.children;
-			list.Remove(this);
-			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t.parentValue)
-				if (t == parent)
-					return true;
-			return false;
-		}
-
-		public void SetParent(Transform parent) { SetParent(parent, true); }
 
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{
@@ -114,12 +82,6 @@ namespace UnityEngine
 				localScl = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
 			}
 			Engine.RefreshActive(owner);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in children.ToArray())
-				c.SetParent(null, true);
 		}
 
 		public Transform Find(string name)
@@ -149,49 +111,12 @@ namespace UnityEngine
 			return parentValue == null ? p : parentValue.TransformPoint(p);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
 		public Vector3 InverseTransformPoint(Vector3 point)
 		{
 			Vector3 p = parentValue == null ? point : parentValue.InverseTransformPoint(point);
 			p = Quaternion.Inverse(localRot) * (p - localPos);
 			return new Vector3(Div(p.x, localScl.x), Div(p.y, localScl.y), Div(p.z, localScl.z));
 		}
-
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-
-		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-
-		public Vector3 TransformVector(Vector3 vector) { return TransformPoint(vector) - TransformPoint(Vector3.zero); }
-
-		public Vector3 InverseTransformVector(Vector3 vector) { return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero); }
-
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			if (relativeTo == Space.Self)
-				position = position + TransformDirection(translation);
-			else
-				position = position + translation;
-		}
-
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-
-		public void Rotate(Vector3 eulers, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self)
-				localRot = localRot * q;
-			else
-				rotation = q * rotation;
-		}
-
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
 		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 
@@ -203,10 +128,6 @@ namespace UnityEngine
 			else
 				rotation = q * rotation;
 		}
-
-		public void LookAt(Transform target) { LookAt(target.position); }
-
-		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
 
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 

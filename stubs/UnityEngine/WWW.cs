@@ -1,5 +1,5 @@
 // Engine stand-in (UnityEngine.WWW, WWWForm): real HTTP through HttpClient, completed in the background;
-// coroutines that yield it wait until isDone.
+// coroutines that yield it wait until it is done.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -14,10 +14,6 @@ namespace UnityEngine
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
-		public byte[] data { get { return Encoding.UTF8.GetBytes(new FormUrlEncodedContent(fields).ReadAsStringAsync().Result); } }
 	}
 
 	public class WWW : CustomYieldInstruction, IDisposable
@@ -28,20 +24,16 @@ namespace UnityEngine
 		// How many requests are still on their way (the host may wait for them between steps).
 		public static int pendingRequests { get { return Volatile.Read(ref pending); } }
 
-		readonly Task task;
 		volatile bool done;
 		byte[] data = new byte[0];
 		string errorText;
-
-		public string url { get; private set; }
 
 		public WWW(string url) : this(url, (WWWForm)null) { }
 
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			Interlocked.Increment(ref pending);
-			task = Task.Run(async () =>
+			Task.Run(async () =>
 			{
 				try
 				{
@@ -64,10 +56,6 @@ namespace UnityEngine
 			});
 		}
 
-		public bool isDone { get { return done; } }
-
-		public float progress { get { return done ? 1f : 0f; } }
-
 		public override bool keepWaiting { get { return !done; } }
 
 		public string error { get { return done ? errorText : null; } }
@@ -77,10 +65,6 @@ namespace UnityEngine
 		public string text { get { return done ? Encoding.UTF8.GetString(data) : ""; } }
 
 		public Texture2D texture { get { return new Texture2D(2, 2); } }
-
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 
 		public void Dispose() { }
 	}
