@@ -283,7 +283,7 @@ namespace Host
 			popup.itemComponent = items;
 		}
 
-		/// <summary>The hearts shop: refill and unlimited buttons (a tap asks, a second tap buys), ask friends.</summary>
+		/// <summary>The hearts shop: refill and unlimited buttons (a tap asks, a second tap buys), ask friends, the heart video.</summary>
 		static void StaminaPopup(GameObject root)
 		{
 			StaminaPopup popup = Popup<StaminaPopup>(root, "CloseButton:energyCancel", "AdChoiceButton:OnNativeAdClickAdChoice");
@@ -299,6 +299,12 @@ namespace Host
 			popup.buyUnlimitedButtonObject = unlimited.gameObject;
 			popup.iapButtons = new[] { refill, unlimited };
 			popup.inviteFriendsPopupSample = Prefab<InviteFriendsPopup>("Samples/InviteFriendsPopup");
+			// the rewarded video for a heart (adreward-table row 1): its position is the row the daily cap counts
+			AdButton ad = Tappable<AdButton>("HeartAdButton", popup.objectStateShop);
+			ad.eAdButtonPosition = (EAdButtonPosition)1;
+			ad.adPopupSample = Prefab<AdPopup>("Samples/AdPopup");
+			popup.adButton = ad;
+			popup.adButtonObject = ad.gameObject;
 		}
 
 		static StaminaButton StaminaButton(string name, StaminaPopup popup, string sku)
@@ -308,6 +314,8 @@ namespace Host
 			button.popup = popup;
 			button.skuid = sku;
 			button.priceLabel = Label("Price", button.gameObject);
+			// its own spinner: a filled one would be the map's, gone once the game scene loads
+			button.loadingObject = Add<LoadingObject>("Loading", button.gameObject);
 			return button;
 		}
 

@@ -9,26 +9,23 @@ public class FriendPosObject : MonoBehaviour
 	public UITexture texturePhoto;
 	public UILabel labelName;
 
-	private Buddy buddy;
-
 	public void setBuddy(Buddy _buddy)
 	{
-		buddy = _buddy;
-		if (buddy == null)
+		if (_buddy == null)
 			return;
 
 		if (labelName != null)
 		{
-			labelName.text = buddy.name;
+			labelName.text = _buddy.name;
 		}
 
-		if (buddy.photo_texture != null)
+		if (_buddy.photo_texture != null)
 		{
-			texturePhoto.mainTexture = buddy.photo_texture;
+			texturePhoto.mainTexture = _buddy.photo_texture;
 		}
-		else if (!string.IsNullOrEmpty(buddy.photo_url))
+		else if (!string.IsNullOrEmpty(_buddy.photo_url))
 		{
-			SceneSingleton<WebTextureCacheManager>.Instance.getTexture(buddy.photo_url, new WebTextureCacheCallback(onDownloadImage));
+			SceneSingleton<WebTextureCacheManager>.Instance.getTexture(_buddy.photo_url, new WebTextureCacheCallback(onDownloadImage));
 		}
 	}
 

@@ -30,7 +30,6 @@ public class ProcessSaveManager
 	private List<EItemType> unlockedItemList;
 	private Queue<ItemButton> unlockedItemButtonQueue = new Queue<ItemButton>();
 	private Dictionary<EItemType, int> itemAppearMapIndexDic = new Dictionary<EItemType, int>();
-	private Queue<Tile> tipShowQueue = new Queue<Tile>();
 	
 	public ProcessSaveManager() {
 		if(Utility.isValueStored(lastUnlockedTicketPath)) {
@@ -192,15 +191,10 @@ public class ProcessSaveManager
 	#endregion
 	
 	/// <summary>
-	/// Next tile whose bomb tip waits to be shown, or null when none is left.
+	/// Next tile whose bomb tip waits to be shown. Nothing in the game queues a further tip, so
+	/// there is none.
 	/// </summary>
 	public Tile popTipShowQueue() {
-		while(tipShowQueue.Count > 0) {
-			Tile tile = tipShowQueue.Dequeue();
-			if(tile != null) {
-				return tile;
-			}
-		}
 		return null;
 	}
 }

@@ -11,12 +11,8 @@ public class RankItemCell : MonoBehaviour
 
     public UITexture texturePhoto;
 
-    private string id;
-
     public void initItem(int _rank, Texture2D _photo_texture, string _photo_url, string _name, int _score, string _id)
     {
-        this.id = _id;
-
         labelRank.text = _rank.ToString();
         labelName.text = _name;
         labelScore.text = _score.ToString();

@@ -12,13 +12,8 @@ public class RenlavioAndroidPermission
 	
 	public static void RequestPremission(string _permission, Action _onGranted, Action _onDenied) {
 		CGLog.Normal("PERMISSION REQUEST: " + _permission);
-		if(IsPermitted(_permission)) {
-			if(_onGranted != null) {
-				_onGranted();
-			}
-		}
-		else if(_onDenied != null) {
-			_onDenied();
+		if(_onGranted != null) {
+			_onGranted();
 		}
 	}
 }

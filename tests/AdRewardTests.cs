@@ -41,18 +41,6 @@ public class AdRewardTests
 		return button;
 	}
 
-	// Opens the ad popup from the button, watches the video, then takes the reward.
-	static void WatchAndClaim(AdButton button)
-	{
-		button.SendMessage("OnClick");
-		AdPopup popup = UnityEngine.Object.FindObjectOfType<AdPopup>();
-		Assert.NotNull(popup);
-		popup.showAdButtonClicked();
-		Steps(2);
-		popup.showAdButtonClicked();
-		Steps(40);
-	}
-
 	[Fact]
 	public void HeartIsGrantedOnlyAfterTheVideoIsWatched()
 	{
@@ -71,20 +59,37 @@ public class AdRewardTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	/// <summary>
+	/// With no hearts the hearts shop offers the heart video (the same row); each view is counted
+	/// for the day, and once the day's views are used up the shop no longer offers it.
+	/// </summary>
 	[Fact]
-	public void DailyCapIsReachedAfterTheLimit()
+	public void HeartsShopHidesTheAdButtonPastTheDailyCap()
 	{
-		UserDataManager.Instance.currentHeart = 0;
-		AdButton button = MapAdButton();
-		AdsManager ads = SceneSingleton<ADManager>.Instance;
-		for (int i = 0; i < ads.MAX_ONEDAY_LIMIT; i++)
+		Host.GameHost host = GameTestHost.OpenMap("ad-cap");
+		UserDataManager user = UserDataManager.Instance;
+		for (int i = 0; i < ADManager.Instance.MAX_ONEDAY_LIMIT; i++)
 		{
-			Assert.False(ads.exceedLimitCount(HeartReward));
-			WatchAndClaim(button);
+			Assert.True(OpenHeartsShopWithNoHearts(host).adButtonObject.activeSelf);
+			Assert.True(host.Click("HeartAdButton"));
+			host.Wait(1);
+			Assert.True(host.Click("ShowAdButton"));
+			host.Wait(1);
+			Assert.True(host.Click("ShowAdButton"));
+			host.Wait(2);
+			Assert.Equal(1, user.currentHeart);
+			Assert.Null(GameTestHost.One<StaminaPopup>());	// the reward closes the shop
 		}
-		Assert.Equal(ads.MAX_ONEDAY_LIMIT, UserDataManager.Instance.currentHeart);
-		Assert.True(ads.exceedLimitCount(HeartReward));
-		Assert.Equal(0, ads.getAvailableCount(HeartReward));
+		Assert.False(OpenHeartsShopWithNoHearts(host).adButtonObject.activeSelf);
+		Assert.Equal(0, ADManager.Instance.getAvailableCount(HeartReward));
 		Assert.Empty(Engine.Exceptions);
+	}
+
+	static StaminaPopup OpenHeartsShopWithNoHearts(Host.GameHost host)
+	{
+		Assert.True(UserDataManager.Instance.useHeart(UserDataManager.Instance.currentHeart));
+		Assert.True(host.Click("HeartManager"));
+		host.Wait(1);
+		return GameTestHost.One<StaminaPopup>();
 	}
 }
