@@ -827,7 +827,8 @@ namespace UnityEngine
 					}
 					else
 					{
-						if (ft != typeof(GameObject) && ft != typeof(Transform) && ft.Assembly != standIns)
+						// A prefab template holds no reference into a scene: it never borrows a scene component.
+						if (ft != typeof(GameObject) && ft != typeof(Transform) && ft.Assembly != standIns && !c.owner.transformValue.root.gameObject.isAsset)
 							foreach (Component other in components)
 								if (!other.destroyed && other != (object)c && ft.IsInstanceOfType(other) && other.owner != null && !other.owner.transformValue.root.gameObject.isAsset)
 								{
