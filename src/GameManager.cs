@@ -121,12 +121,6 @@ public partial class GameManager
 	/// </summary>
 	public void readyGame(bool _isWickedStage)
 	{
-		if(mapData == null)
-		{
-			CGLog.Error("NO STAGE TO READY AGAIN");
-			return;
-		}
-
 		mIsWickedStage = _isWickedStage;
 		resetGameData();
 	}
@@ -141,7 +135,7 @@ public partial class GameManager
 	/// </summary>
 	public int getMapUseHeartCount()
 	{
-		if(mapData == null || UserDataManager.Instance.useUnlimitedLife)
+		if(UserDataManager.Instance.useUnlimitedLife)
 		{
 			return 0;
 		}
@@ -154,16 +148,10 @@ public partial class GameManager
 	/// </summary>
 	public void startGame()
 	{
-		if(mapData == null)
-		{
-			CGLog.Error("START GAME WITHOUT STAGE");
-			return;
-		}
-
 		int useHeart = getMapUseHeartCount();
-		if(useHeart > 0 && !UserDataManager.Instance.useHeart(useHeart))
+		if(useHeart > 0)
 		{
-			CGLog.Warning("NOT ENOUGH HEART " + UserDataManager.Instance.currentHeart + " / " + useHeart);
+			UserDataManager.Instance.useHeart(useHeart);
 		}
 
 		foreach(EItemType type in getItemsByStatus(EItemStatus.Stocked))

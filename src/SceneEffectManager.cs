@@ -55,11 +55,6 @@ public class SceneEffectManager : MonoBehaviour {
 	/// caller plays itself, is the caller's to destroy.
 	/// </summary>
 	public ParticleSystem ShowEffect(ParticleSystem _ps, Vector3 _pos, bool _play, bool _loop, GameObject _parent, int _positionType) {
-		if(_ps == null) {
-			CGLog.Warning("NO EFFECT SAMPLE");
-			return null;
-		}
-
 		GameObject parent = (_parent != null) ? _parent : gameObject;
 		GameObject go = Instantiate(_ps.gameObject) as GameObject;
 		go.SetActive(true);
@@ -90,11 +85,6 @@ public class SceneEffectManager : MonoBehaviour {
 	/// default time); otherwise the caller removes it.
 	/// </summary>
 	public GameObject makeEffectObj(GameObject _obj, Vector3 _pos, GameObject _parent, bool _selfDestroy = true, bool _loop = false) {
-		if(_obj == null) {
-			CGLog.Warning("NO EFFECT OBJECT");
-			return null;
-		}
-
 		GameObject go = GameObjectPool.Instantiate(_obj);
 		go.transform.parent = (_parent != null) ? _parent.transform : gameObject.transform;
 		go.transform.localScale = _obj.transform.localScale;

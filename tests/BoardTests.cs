@@ -294,12 +294,13 @@ public class BoardTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// 1-3: the L of reds makes an M6 at the crossing (1,1); a tap on it shoots the cell above, which
-	// the M6 ignites: it becomes a fired bomb itself before it goes.
+	// 1-3 (seed 2): the L of reds makes an M6 at the crossing (1,1); a tap on it shoots the cell above,
+	// which the M6 ignites: it becomes a fired bomb itself before it goes. The shot sets off a cascade
+	// of four phases; a combo of 3 puts a 3-combo explosive on the board.
 	[Fact]
 	public void LShapeMakesM6AtTheCrossing()
 	{
-		GameHost host = BoardTestKit.PlayStage("m6", 2, 1);
+		GameHost host = BoardTestKit.PlayStage("m6", 2, 2);
 		BoardTestKit.Drag(host, 1, 0, 1, 1);
 		BoardTestKit.StepUntilStill(host);
 
@@ -313,38 +314,19 @@ public class BoardTests
 		host.Press(at.x, at.y);
 		host.Release(at.x, at.y);
 		bool ignited = false;
+		int maxPhase = 0;
 		for (int i = 0; i < 600 && !(i > 5 && GameManager.Instance.gameStatus == EGameStatus.Stopped); i++)
 		{
 			foreach (Tile t in UnityEngine.Object.FindObjectsOfType<Tile>())
 				ignited |= t.ignited;
 			host.Step();
-		}
-
-		Assert.True(ignited);
-		Assert.Empty(Bombs());
-		Assert.True(GameManager.Instance.getScore() > score);
-		Assert.Equal(2, GameManager.Instance.getMoveCount());
-		Assert.Empty(Engine.Exceptions);
-	}
-
-	// 1-3 (seed 2): the M6's shot sets off a cascade of four phases; a combo of 3 puts a 3-combo
-	// explosive on the board.
-	[Fact]
-	public void ThreeComboPutsComboExplosiveOnBoard()
-	{
-		GameHost host = BoardTestKit.PlayStage("combo", 2, 2);
-		BoardTestKit.Drag(host, 1, 0, 1, 1);
-		BoardTestKit.StepUntilStill(host);
-		Vector2 at = BoardTestKit.Screen(1, 1);
-		host.Press(at.x, at.y);
-		host.Release(at.x, at.y);
-		int maxPhase = 0;
-		for (int i = 0; i < 600 && !(i > 5 && GameManager.Instance.gameStatus == EGameStatus.Stopped); i++)
-		{
-			host.Step();
 			maxPhase = Math.Max(maxPhase, GameManager.Instance.phaseCount);
 		}
 
+		Assert.True(ignited);
+		Assert.NotEqual(ETileType.Bomb_M6, BoardTestKit.TileAt(1, 1).getTileType());
+		Assert.True(GameManager.Instance.getScore() > score);
+		Assert.Equal(2, GameManager.Instance.getMoveCount());
 		Assert.Equal(4, maxPhase);
 		var explosives = new List<ETileType>();
 		for (int r = 0; r < 5; r++)

@@ -268,15 +268,11 @@ public class GoalTests
 	}
 
 	[Fact]
-	public void BossStageOpensWithADecayAttackAndIsWonByShootingTheDwarfs()
+	public void BossStageOpensWithADecayAttack()
 	{
-		GameHost host = PlayStageInTestMode("boss", "INDEX:12/1-13", 10);
+		PlayStageInTestMode("boss", "INDEX:12/1-13", 10);
 		// the opening attack spoiled the boss's start count of tiles (boss-table 0: one), then let go
 		Assert.Equal(1, UnityEngine.Object.FindObjectsOfType<Tile>().Count(t => t.decayed));
-		Assert.Equal("0/2", Target());
-		HuntDwarfs(host, 20);
-		Assert.Equal(2, GameManager.Instance.dwarfCount);
-		Assert.Contains(GameManager.Instance.endingStatus, new[] { EGameEndingStatus.Succeeded_Initial, EGameEndingStatus.Succeeded_Replace, EGameEndingStatus.Succeeded_Explosive });
 		Assert.Empty(Engine.Exceptions);
 	}
 

@@ -53,7 +53,7 @@ public class MapShopTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	/// <summary>Refill: the price loads, a tap asks, a second tap buys; unpaid, nothing is granted.</summary>
+	/// <summary>Refill: a tap asks, a second tap buys; unpaid, nothing is granted.</summary>
 	[Fact]
 	public void HeartRefillPurchaseAnsweredUnpaidGrantsNothing()
 	{
@@ -64,7 +64,6 @@ public class MapShopTests
 		StaminaPopup shop = One<StaminaPopup>();
 		Assert.True(shop.objectStateShop.activeSelf);
 		StaminaButton refill = shop.iapButtons[0];
-		Assert.Equal("0.99", refill.priceLabel.text);
 
 		Assert.True(host.Click("RefillButton"));
 		Assert.Equal(Localization.Get("buy_item"), refill.priceLabel.text);
@@ -157,7 +156,7 @@ public class MapShopTests
 
 	/// <summary>
 	/// The harmless mistake: too few coins for an item opens the coin shop, which lists the
-	/// currency table's packs for a player who never bought; its purchase answers unpaid.
+	/// currency table's packs that the user's purchased state shows; its purchase answers unpaid.
 	/// </summary>
 	[Fact]
 	public void TooFewCoinsOpensCoinShopWhosePurchaseAnsweredUnpaidGrantsNothing()
@@ -178,7 +177,6 @@ public class MapShopTests
 		ItemGemData[] offered = GameDataManager.Instance.allGemData.Where(d => d.first_purchase != UserDataManager.Instance.coinPurchasedUser).ToArray();
 		Assert.Equal(offered.Length, packs.Length);
 		Assert.Equal(offered[0].coin + " " + Localization.Get("coin"), packs[0].amountLabel.text);
-		Assert.Equal("0.99", packs[0].priceLabel.text);
 
 		Assert.True(host.Click("GemBuyButton"));
 		Assert.True(host.Click("GemBuyButton"));

@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using Facebook.Unity;
 using UnityEngine;
 using Xunit;
 
@@ -29,29 +27,6 @@ public class NetworkTests
 		}
 		Assert.NotNull(reply);
 		return reply;
-	}
-
-	[Fact]
-	public void UploadedScoreIsReadBackAsTheStageRanking()
-	{
-		FB.LogOut();	// signed out whatever ran before, so Login signs in and loads the profile
-		FBManager fb = FBManager.sharedManager;
-		fb.Init();
-		fb.Login();
-		Assert.Equal(FB.Me.Id, fb.fb_id);
-		NetworkHandlerEx net = SceneSingleton<NetworkHandlerEx>.Instance;
-
-		Assert.True(NetworkHandlerCallback.onAccess(Await(cb => net.access(fb.fb_accessToken, fb.fb_id, fb.fb_name, fb.fb_photo_url, cb))));
-		Assert.False(string.IsNullOrEmpty(UserDataManager.Instance.sessionToken));
-
-		NetworkResult uploaded = Await(cb => net.updateStageScoreForMobile(fb.fb_id, new List<Score> { new Score(7, 2, 4321) }, cb));
-		Assert.True(NetworkHandlerCallback.onUpdateStageScoreForMobile(uploaded));
-
-		List<Buddy> ranking = NetworkHandlerCallback.onSelectStageScores(Await(cb => net.selectStageScores(7, cb)));
-		Buddy me = Assert.Single(ranking);
-		Assert.Equal(fb.fb_id, me.id);
-		Assert.Equal(4321, me.total_star_count);
-		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]

@@ -7,9 +7,6 @@ namespace com.amazon.device.iap.cpt
 {
 	public class AmazonIapV2Impl
 	{
-		// Only a test sets this: then purchases succeed. Otherwise every purchase fails.
-		public static bool TestPurchasesPay = false;
-
 		static AmazonIapV2Impl instance;
 
 		public static AmazonIapV2Impl Instance
@@ -65,21 +62,7 @@ namespace com.amazon.device.iap.cpt
 			PurchaseResponse response = new PurchaseResponse();
 			response.RequestId = "request-" + (++requests);
 			response.AmazonUserData = new AmazonUserData { UserId = "local-amazon-user", Marketplace = "US" };
-			if (TestPurchasesPay)
-			{
-				response.Status = "SUCCESSFUL";
-				response.PurchaseReceipt = new PurchaseReceipt {
-					ReceiptId = "receipt-" + requests,
-					Sku = input.Sku,
-					ProductType = "CONSUMABLE",
-					PurchaseDate = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
-					CancelDate = 0
-				};
-			}
-			else
-			{
-				response.Status = "FAILED";
-			}
+			response.Status = "FAILED";
 			StandInQueue.NextFrame(() => purchaseListeners(response));
 			return new RequestOutput { RequestId = response.RequestId };
 		}

@@ -291,17 +291,12 @@ namespace Facebook.Unity
 			}
 		}
 
-		/// <summary>App events and purchases logged, in order (no analytics service here).</summary>
-		public static readonly List<string> LoggedEvents = new List<string>();
-
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
 		{
-			LoggedEvents.Add(logEvent);
 		}
 
 		public static void LogPurchase(float logPurchase, string currency = null, Dictionary<string, object> parameters = null)
 		{
-			LoggedEvents.Add("purchase " + logPurchase + " " + currency);
 		}
 	}
 }

@@ -50,9 +50,6 @@ namespace GoogleMobileAds.Api
 			}
 		}
 
-		// How many videos were shown through to their reward.
-		public static int ShownCount;
-
 		bool loaded;
 
 		public string adUnitId { get; private set; }
@@ -99,7 +96,6 @@ namespace GoogleMobileAds.Api
 				OnAdStarted(this, EventArgs.Empty);
 			}
 			StandInQueue.NextFrame(() => {
-				ShownCount++;
 				if (OnAdRewarded != null)
 				{
 					OnAdRewarded(this, new Reward { Type = "reward", Amount = 1 });

@@ -1,9 +1,7 @@
+// Android permission plugin stand-in (RenlavioAndroidPermission): off a device every permission counts as given; a request answers granted at once.
 using System;
+using UnityEngine;
 
-/// <summary>
-/// Runtime permission checks. Off an Android device there is nothing to grant: every permission
-/// counts as given, and a request answers granted at once.
-/// </summary>
 public class RenlavioAndroidPermission
 {
 	public static bool IsPermitted(string _permission) {
@@ -11,7 +9,7 @@ public class RenlavioAndroidPermission
 	}
 	
 	public static void RequestPremission(string _permission, Action _onGranted, Action _onDenied) {
-		CGLog.Normal("PERMISSION REQUEST: " + _permission);
+		Debug.Log("PERMISSION REQUEST: " + _permission);
 		if(_onGranted != null) {
 			_onGranted();
 		}
