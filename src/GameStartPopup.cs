@@ -202,7 +202,8 @@ public class GameStartPopup : PopupNormalBig {
 					bool onBeforeGame = NetworkHandlerCallback.onBeforePlay(result);
 					if(onBeforeGame) {
 						// The saved stage number is 1-based (index + 1), as in the stage label.
-						GameDataManager.Instance.SaveStageNumber ( mapDataIndex + 1, false ) ;
+						if(_mapData.getStageType() != EStageType.EventStage)
+							GameDataManager.Instance.SaveStageNumber ( mapDataIndex + 1, false ) ;
 						move2GameScene();
 					} else if (result.code != null && result.code.Equals("InvalidSessionToken")) {
 						willBeDestroyed = true;
@@ -210,7 +211,8 @@ public class GameStartPopup : PopupNormalBig {
 					}
 				});
 			} else {
-				GameDataManager.Instance.SaveStageNumber ( mapDataIndex + 1, false ) ;
+				if(_mapData.getStageType() != EStageType.EventStage)
+					GameDataManager.Instance.SaveStageNumber ( mapDataIndex + 1, false ) ;
 				move2GameScene();
 			}
 		} else {

@@ -36,6 +36,8 @@ public class EventStageTests
 		BoardTestKit.Drag(host, 2, 0, 2, 1);
 		GameTestHost.WaitFor(host, "ResultPopup(Clone)");
 		Assert.Equal(2, events.CUR_STAGE);
+		// An event stage leaves the normal map's place as it was.
+		Assert.Equal(6, GameDataManager.Instance.LastPlayedStageNumber);
 		Assert.True(host.Click("CloseButton"));
 		host.Wait(4);
 		// Back on the map, the plate moves on from the last played row and opens its start popup.
