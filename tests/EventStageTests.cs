@@ -44,7 +44,7 @@ public class EventStageTests
 		Assert.True(host.Click("GameStartPopup(Clone)/PopupObject/CloseButton"));
 		host.Wait(2);
 
-		// Stages 2 to 5 are readied from the event map the same way and won through the game's decision.
+		// Stages 2 to 5 are readied from the event map the same way and won through the game's decision (goal and score met).
 		for (int stage = 2; stage <= 5; stage++)
 		{
 			if (host.Find("Stage" + stage) == null)
@@ -54,6 +54,8 @@ public class EventStageTests
 			host.Wait(1);
 			GameManager.Instance.clearGameManagerListenerList();
 			GameManager.Instance.startGame();
+			foreach (GameMissionChecker mission in GameManager.Instance.allMissionCheckers)
+				mission.currentCount = mission.maxCount;
 			GameManager.Instance.addScore(GameManager.mapData.getScoreLimit(1));
 			GameManager.Instance.endMoveAction();
 			Assert.Equal(stage + 1, events.CUR_STAGE);
