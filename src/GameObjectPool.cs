@@ -13,15 +13,22 @@ public class GameObjectPool
 	private static Dictionary<int, int> prefabIdOfObject = new Dictionary<int, int>();
 	// instance id of a prefab -> its deactivated objects
 	private static Dictionary<int, List<GameObject>> freeObjects = new Dictionary<int, List<GameObject>>();
+	// instance id of a pooled object -> the frame it was given back in
+	private static Dictionary<int, int> freedFrameOfObject = new Dictionary<int, int>();
 	
 	public static GameObject Instantiate(GameObject _prefab) {
 		int prefabId = _prefab.GetInstanceID();
 		
 		List<GameObject> freeList;
 		if(freeObjects.TryGetValue(prefabId, out freeList)) {
-			while(freeList.Count > 0) {
-				GameObject reused = freeList[freeList.Count - 1];
-				freeList.RemoveAt(freeList.Count - 1);
+			for(int i = freeList.Count - 1; i >= 0; i--) {
+				GameObject reused = freeList[i];
+				// As with Destroy, an object given back is free only after that frame: the call
+				// that gave it back may still be running in it.
+				if(reused != null && freedFrameOfObject[reused.GetInstanceID()] == Time.frameCount) {
+					continue;
+				}
+				freeList.RemoveAt(i);
 				if(reused == null) {
 					continue;
 				}
@@ -62,6 +69,7 @@ public class GameObjectPool
 		}
 		
 		_object.SetActive(false);
+		freedFrameOfObject[_object.GetInstanceID()] = Time.frameCount;
 		freeList.Add(_object);
 	}
 }

@@ -354,4 +354,18 @@ public class BoardTests
 		Assert.Equal(new List<ETileType> { ETileType.Explosive_3COMBO }, explosives);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// 1-6 (60 s, seed 33): the win's ending sets off M6 bombs in each other's blasts; one that
+	// ends while its blast still runs is not handed out again for the bomb it sets off.
+	[Fact]
+	public void TimedStageWonThroughAChainOfM6Bombs()
+	{
+		GameHost host = BoardTestKit.PlayStage("m6-chain", 5, 33);
+
+		BoardTestKit.Drag(host, 3, 1, 4, 1);
+		GameTestHost.WaitFor(host, "ResultPopup(Clone)");
+
+		Assert.True(GameManager.Instance.getIsSucceeded(EGameSuccessType.OverScore));
+		Assert.Empty(Engine.Exceptions);
+	}
 }

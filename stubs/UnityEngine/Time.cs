@@ -11,5 +11,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return deltaValue; } }
 		public static float unscaledDeltaTime { get { return unscaledDeltaValue; } }
 		public static float realtimeSinceStartup { get { return unscaledTimeValue; } }
+		public static int frameCount { get { return frame; } }
 	}
 }
