@@ -951,13 +951,12 @@ public class Tile : MonoBehaviour {
 	
 	public void moveTileBack() {
 		// Moves back by the difference to the saved position as a linear switch move, then
-		// restores row and column.
+		// restores row, column and name.
 		int xValue = prevRow - row;
 		int yValue = prevCol - col;
 		
 		readyToMove(xValue, yValue, true, true, 0);
-		row = prevRow;
-		col = prevCol;
+		moveTile(xValue, yValue, false);
 	}
 	
 	public void setGrowingBigger(bool _value) {

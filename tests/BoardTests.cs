@@ -123,6 +123,7 @@ public class BoardTests
 
 		Assert.Equal(EGameStatus.Stopped, GameManager.Instance.gameStatus);
 		Assert.Equal("4020040321030333303100120", Colours(5));
+		Assert.Equal("0,0", BoardTestKit.TileAt(0, 0).name);
 		Assert.Equal(0, GameManager.Instance.getMoveCount());
 		Assert.Equal(0, GameManager.Instance.getScore());
 		Assert.Equal("10", Label(host, "limitLabel"));
