@@ -123,6 +123,7 @@ public class BoardTests
 
 		Assert.Equal(EGameStatus.Stopped, GameManager.Instance.gameStatus);
 		Assert.Equal("4020040321030333303100120", Colours(5));
+		Assert.Equal("0,0", BoardTestKit.TileAt(0, 0).name);
 		Assert.Equal(0, GameManager.Instance.getMoveCount());
 		Assert.Equal(0, GameManager.Instance.getScore());
 		Assert.Equal("10", Label(host, "limitLabel"));
@@ -334,6 +335,20 @@ public class BoardTests
 				if (BoardTestKit.TileAt(r, c) != null && BoardTestKit.TileAt(r, c).isTileExplosive)
 					explosives.Add(BoardTestKit.TileAt(r, c).getTileType());
 		Assert.Equal(new List<ETileType> { ETileType.Explosive_3COMBO }, explosives);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// 1-6 (60 s, seed 33): the win's ending sets off M6 bombs in each other's blasts; one that
+	// ends while its blast still runs is not handed out again for the bomb it sets off.
+	[Fact]
+	public void TimedStageWonThroughAChainOfM6Bombs()
+	{
+		GameHost host = BoardTestKit.PlayStage("m6-chain", 5, 33);
+
+		BoardTestKit.Drag(host, 3, 1, 4, 1);
+		GameTestHost.WaitFor(host, "ResultPopup(Clone)");
+
+		Assert.True(GameManager.Instance.getIsSucceeded(EGameSuccessType.OverScore));
 		Assert.Empty(Engine.Exceptions);
 	}
 }
