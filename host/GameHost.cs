@@ -144,13 +144,6 @@ namespace Host
 			Input.SetTouches(new Touch { position = touchPosition, phase = phase });
 		}
 
-		/// <summary>The device's back key, for one frame.</summary>
-		public void Escape()
-		{
-			Input.SetKeyDown(KeyCode.Escape);
-			Step();
-		}
-
 		static List<Transform> Live()
 		{
 			List<Transform> list = new List<Transform>();
@@ -159,7 +152,7 @@ namespace Host
 			return list;
 		}
 
-		/// <summary>The active objects (below NAME): name, screen position, label text, sprite.</summary>
+		/// <summary>The active objects (below NAME): name, screen position, label text, sprite, alpha when below 1 (0: hidden).</summary>
 		public string Dump(string name = null)
 		{
 			var text = new StringBuilder();
@@ -192,6 +185,9 @@ namespace Host
 			UISprite sprite = t.GetComponent<UISprite>();
 			if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName))
 				text.Append(" [").Append(sprite.spriteName).Append(']');
+			UIRect rect = t.GetComponent<UIRect>();
+			if (rect != null && rect.finalAlpha < 1f)
+				text.Append(" alpha ").Append(rect.finalAlpha.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
 			text.AppendLine();
 			for (int i = 0; i < t.childCount; i++)
 				DumpTree(t.GetChild(i), depth + 1, text);
@@ -212,13 +208,6 @@ namespace Host
 				case "press": Press(float.Parse(words[1], inv), float.Parse(words[2], inv)); return true;
 				case "drag": Drag(float.Parse(words[1], inv), float.Parse(words[2], inv)); return true;
 				case "release": Release(float.Parse(words[1], inv), float.Parse(words[2], inv)); return true;
-				case "key":
-					if (rest == "escape")
-					{
-						Escape();
-						return true;
-					}
-					break;
 				case "dump": Output.Write(Dump(words.Length > 1 ? rest : null)); return true;
 				case "scene": Output.WriteLine(Engine.LoadedScene); return true;
 				// the random boards (O cells) come out the same on every run, as in the tests

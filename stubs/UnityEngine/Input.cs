@@ -1,5 +1,4 @@
 // Engine stand-in (UnityEngine.Input, Touch, TouchPhase, KeyCode): holds what the host injects.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -25,7 +24,6 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly bool[] held = new bool[3], down = new bool[3], up = new bool[3];
-		static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
 		static Touch[] touches = new Touch[0];
 
 		public static Vector3 mousePosition { get; set; }
@@ -51,19 +49,10 @@ namespace UnityEngine
 		// Host side: the touches of the next step only.
 		public static void SetTouches(params Touch[] current) { touches = current ?? new Touch[0]; }
 
-		// Host side: a key pressed for the next step only.
-		public static void SetKeyDown(KeyCode key)
-		{
-			keysDown.Add(key);
-			keysUp.Add(key);
-		}
-
 		internal static void EndStep()
 		{
 			for (int i = 0; i < 3; i++)
 				down[i] = up[i] = false;
-			keysDown.Clear();
-			keysUp.Clear();
 			touches = new Touch[0];
 		}
 
@@ -72,7 +61,6 @@ namespace UnityEngine
 			EndStep();
 			for (int i = 0; i < 3; i++)
 				held[i] = false;
-			keysHeld.Clear();
 			mousePosition = Vector3.zero;
 		}
 	}
