@@ -100,9 +100,44 @@ namespace Host
 				ItemRecommandComponent recommand = root.AddComponent<ItemRecommandComponent>();
 				Button("RecommandBuyButton", root, recommand, "okButtonClicked");
 				Button("RecommandCancelButton", root, recommand, "cancelButtonClicked");
+				// the item's rewarded video (adreward-table row 2: its position is the row the daily cap
+				// counts); its button is the recommendation's, not the AdButton's own popup
+				AdButton ad = Add<AdButton>("AdButton", root);
+				ad.eAdButtonPosition = (EAdButtonPosition)2;
+				ad.labelButton = Label("Label", ad.gameObject);
+				Button("ShowAdButton", ad.gameObject, recommand, "OnClickShowAd");
+				recommand.adButton = ad;
+				recommand.adButtonObject = ad.gameObject;
 			});
-			Resources.RegisterPrefab("Samples/WickedStageGameStartPopup", root =>
-				Popup<WickedStageGameStartPopup>(root, "StartButton:startButtonClicked", "CloseButton:cancelButtonClicked"));
+			Resources.RegisterPrefab("Samples/WickedStageGameStartPopup", root => WickedStageGameStartPopup(root));
+			// the popups the map's and game's buttons open (Kit.Opener)
+			Resources.RegisterPrefab("Samples/OptionPopup", root => OptionPopup(root));
+			Resources.RegisterPrefab("Samples/OptionTipPopup", root =>
+			{
+				OptionTipPopup tips = Popup<OptionTipPopup>(root, "OkButton:okButtonClicked", "CloseButton:closeButtonClicked");
+				tips.currentTipTexture = Add<UITexture>("Tip", tips.popupObject);
+				tips.tipTextureList = new System.Collections.Generic.List<Texture2D> { new Texture2D(2, 2) { name = "tip_1" }, new Texture2D(2, 2) { name = "tip_2" }, new Texture2D(2, 2) { name = "tip_3" } };
+				tips.buttonLabel = Label("Label", tips.transform.Find("PopupObject/OkButton").gameObject);
+			});
+			Resources.RegisterPrefab("Samples/AchievementPopup", root =>
+			{
+				AchievementPopup popup = Popup<AchievementPopup>(root, "CloseButton:closeButtonClicked", "GameCenterButton:onGameCenterButtonClicked");
+				popup.grid = Add<UIGrid>("Grid", popup.popupObject);
+				popup.achievementItem = Prefab("Samples/AchievementItemCell");
+			});
+			Resources.RegisterPrefab("Samples/OptionLeaderBoardPopup", root =>
+			{
+				OptionLeaderBoardPopup popup = Popup<OptionLeaderBoardPopup>(root, "OkButton:okButtonClicked", "CloseButton:closeButtonClicked", "GameCenterButton:gameCenterButtonClicked");
+				popup.grid = Add<UIGrid>("Grid", popup.popupObject);
+				popup.rankItem = Prefab("Samples/RankItemCell");
+			});
+			Resources.RegisterPrefab("Samples/MessageBoxPopup", root => MessageBoxPopup(root));
+			Resources.RegisterPrefab("Samples/OutGamePopup", root =>
+			{
+				OutGamePopup popup = Popup<OutGamePopup>(root, "OkButton:popupOKClicked", "RetryButton:popupRetryClicked", "CloseButton:closeButtonClicked");
+				popup.gStartPopupSample = Prefab<GameStartPopup>("Samples/GameStartPopup");
+				popup.gWickedStageStartPopupSample = Prefab<WickedStageGameStartPopup>("Samples/WickedStageGameStartPopup");
+			});
 			Resources.RegisterPrefab("Samples/LevelUpPopup", root =>
 				Popup<LevelUpPopup>(root, "OkButton:levelUpPopupClose"));
 			Resources.RegisterPrefab("Samples/DailyBonusPopup", root =>
@@ -204,7 +239,8 @@ namespace Host
 			Resources.RegisterPrefab("Samples/Tutorial/Dialogue", root =>
 			{
 				TutorialDialogueLayer layer = root.AddComponent<TutorialDialogueLayer>();
-				layer.dialogueObject = Obj("Dialogue", root);
+				// its collider holds the touches off the board while it shows (SetBlockInput)
+				layer.dialogueObject = Cover("Dialogue", root).gameObject;
 				layer.okButton = Button("OkButton", layer.dialogueObject, layer, "okButtonClicked");
 			});
 			Resources.RegisterPrefab("Samples/Tutorial/Guide", root =>
@@ -230,7 +266,7 @@ namespace Host
 		static T Popup<T>(GameObject root, params string[] buttons) where T : PopupBase
 		{
 			T popup = root.AddComponent<T>();
-			popup.darkness = Sprite("Darkness", root);
+			popup.darkness = Cover("Darkness", root);
 			popup.darkness.alpha = 0.5f;
 			popup.popupObject = Obj("PopupObject", root);
 			foreach (string b in buttons)
@@ -247,7 +283,7 @@ namespace Host
 		static T SmallPopup<T>(GameObject root, params string[] buttons) where T : PopupSmallAppear
 		{
 			T popup = root.AddComponent<T>();
-			popup.darkness = Sprite("Darkness", root);
+			popup.darkness = Cover("Darkness", root);
 			popup.darkness.alpha = 0.5f;
 			popup.popupObject = Obj("PopupObject", root);
 			for (int i = 0; i < buttons.Length; i++)
@@ -266,6 +302,10 @@ namespace Host
 		{
 			GameStartPopup popup = Popup<GameStartPopup>(root, "StartButton:startGame");
 			popup.closeButton = Button("CloseButton", popup.popupObject, popup, "cancelButtonClicked");
+			// the stage number goes in place of "##" (delaySetStage)
+			UILabel stage = Label("StageLabel", popup.popupObject);
+			stage.text = "Stage ##";
+			popup.stageLabelLocal = stage.gameObject.AddComponent<UILocalizeValue>();
 			// the map's back button on the popup: it unselects the stage
 			Tappable<MapBackButton>("BackButton", popup.popupObject);
 			popup.starSprite = Sprites("Star", popup.popupObject, 3);
@@ -281,6 +321,52 @@ namespace Host
 			buy.objectPlayButton = Button("PlayButton", buy.gameObject, buy, "PlayTutorialAnimation").gameObject;
 			items.buyComponent = buy;
 			popup.itemComponent = items;
+		}
+
+		/// <summary>The settings: sound and push switches, credits, and the tips button.</summary>
+		static void OptionPopup(GameObject root)
+		{
+			OptionPopup settings = Popup<OptionPopup>(root, "CloseButton:closeButtonClicked", "SfxButton:sfxButtonClicked", "BgmButton:bgmButtonClicked", "PushButton:pushButtonClicked");
+			settings.bgmIconSprite = Sprite("BgmIcon", settings.popupObject);
+			settings.sfxIconSprite = Sprite("SfxIcon", settings.popupObject);
+			settings.pushIconSprite = Sprite("PushIcon", settings.popupObject);
+			settings.creditObject = Obj("Credits", settings.popupObject);
+			Label("Text", settings.creditObject).text = "credits";
+			Button("CreditCloseButton", settings.creditObject, settings, "creditButtonClicked");
+			settings.creditObject.SetActive(false);
+			// shows the credits (NGUI's UIButtonActivate)
+			Tappable<UIButtonActivate>("CreditButton", settings.popupObject).target = settings.creditObject;
+			Opener("TipButton", settings.popupObject, "Samples/OptionTipPopup");
+		}
+
+		/// <summary>The mailbox: the grid of mail rows, the count badge, the no-mail and connect notices.</summary>
+		static void MessageBoxPopup(GameObject root)
+		{
+			MessageBoxPopup popup = Popup<MessageBoxPopup>(root, "OkButton:okButtonClicked", "CloseButton:closeButtonClicked");
+			popup.grid = Add<UIGrid>("Grid", popup.popupObject);
+			popup.messageItemSample = Prefab("Samples/MessageBoxItemCell");
+			popup.spriteMessageCountBg = Sprite("CountBg", popup.popupObject);
+			popup.labelMessageCount = Label("Count", popup.spriteMessageCountBg.gameObject);
+			popup.objectNoMessage = Obj("NoMessage", popup.popupObject);
+			popup.objectNoMessage.SetActive(false);
+			popup.objectFacebook = Obj("Facebook", popup.popupObject);
+			popup.objectFacebook.SetActive(false);
+		}
+
+		/// <summary>The wicked stage's start popup: start, close, and three invite slots (a friend's picture fills a slot).</summary>
+		static void WickedStageGameStartPopup(GameObject root)
+		{
+			WickedStageGameStartPopup popup = Popup<WickedStageGameStartPopup>(root, "StartButton:startButtonClicked", "CloseButton:cancelButtonClicked");
+			popup.inviteButtons = new FacebookFriendInviteButton[3];
+			for (int i = 0; i < 3; i++)
+			{
+				FacebookFriendInviteButton slot = Tappable<FacebookFriendInviteButton>("InviteButton" + i, popup.popupObject);
+				slot.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(slot, "onClickInviteButton"));
+				slot.popup = popup;
+				slot.spAdd = Sprite("Add", slot.gameObject);
+				slot.texturePhoto = Add<UITexture>("Photo", slot.gameObject);
+				popup.inviteButtons[i] = slot;
+			}
 		}
 
 		/// <summary>The hearts shop: refill and unlimited buttons (a tap asks, a second tap buys), ask friends, the heart video.</summary>
@@ -404,6 +490,8 @@ namespace Host
 			popup.loadObject.SetActive(false);
 			popup.objectNoFriends = Obj("NoFriends", popup.rankingObject);
 			popup.nativeAdObject = Obj("NativeAd", body);
+			// beside its start popup, whose darkness takes the touches: its own takes none
+			popup.darkness.GetComponent<BoxCollider>().enabled = false;
 		}
 
 		/// <summary>One ranking row: rank, name, score, photo, and the send-heart button with its waiting twin.</summary>

@@ -170,63 +170,20 @@ namespace Host
 			facebook.reachabilityPopupSample = Prefab("Samples/ReachabilityPopup");
 			plate.friendsPosObjSample = Prefab("Samples/FriendPosObject");
 
-			// the mailbox: the popup waits in the scene, its button shows it
-			GameObject box = Obj("MessageBoxPopup", ui);
-			box.SetActive(false);
-			MessageBoxPopup popup = box.AddComponent<MessageBoxPopup>();
-			popup.darkness = Sprite("Darkness", box);
-			popup.darkness.alpha = 0.5f;
-			popup.popupObject = Obj("PopupObject", box);
-			Button("OkButton", popup.popupObject, popup, "okButtonClicked");
-			Button("CloseButton", popup.popupObject, popup, "closeButtonClicked");
-			popup.grid = Add<UIGrid>("Grid", popup.popupObject);
-			popup.messageItemSample = Prefab("Samples/MessageBoxItemCell");
-			popup.spriteMessageCountBg = Sprite("CountBg", popup.popupObject);
-			popup.labelMessageCount = Label("Count", popup.spriteMessageCountBg.gameObject);
-			popup.objectNoMessage = Obj("NoMessage", popup.popupObject);
-			popup.objectNoMessage.SetActive(false);
-			popup.objectFacebook = Obj("Facebook", popup.popupObject);
-			popup.objectFacebook.SetActive(false);
-			LeaveNull(popup, "popupMain", "messageReceiver");
-			UIButtonActivate mail = Tappable<UIButtonActivate>("MessageBoxButton", ui);
-			mail.transform.localPosition = new Vector3(180f, -240f, 0f);
-			mail.target = box;
+			// the mailbox button opens the mailbox popup
+			Opener("MessageBoxButton", ui, "Samples/MessageBoxPopup").transform.localPosition = new Vector3(180f, -240f, 0f);
 		}
 
 		/// <summary>
-		/// The option bundle's popups (settings with tips and credits, achievements, leaderboard),
-		/// placed in the scene and shown by their buttons as the editor wires them; the roulette,
-		/// survey and rewarded-ad buttons.
+		/// The option bundle's buttons that open the settings (with tips and credits), achievements
+		/// and leaderboard popups; the roulette, survey and rewarded-ad buttons.
 		/// </summary>
 		static void MapMenus(GameObject ui, OptionButton option)
 		{
-			OptionPopup settings = ScenePopup<OptionPopup>("OptionPopup", ui, "CloseButton:closeButtonClicked", "SfxButton:sfxButtonClicked", "BgmButton:bgmButtonClicked", "PushButton:pushButtonClicked");
-			settings.bgmIconSprite = Sprite("BgmIcon", settings.popupObject);
-			settings.sfxIconSprite = Sprite("SfxIcon", settings.popupObject);
-			settings.pushIconSprite = Sprite("PushIcon", settings.popupObject);
-			settings.creditObject = Obj("Credits", settings.popupObject);
-			Label("Text", settings.creditObject).text = "credits";
-			Button("CreditCloseButton", settings.creditObject, settings, "creditButtonClicked");
-			settings.creditObject.SetActive(false);
-			ShowButton("CreditButton", settings.popupObject, settings.creditObject);
-			OptionTipPopup tips = ScenePopup<OptionTipPopup>("OptionTipPopup", ui, "OkButton:okButtonClicked", "CloseButton:closeButtonClicked");
-			tips.currentTipTexture = Add<UITexture>("Tip", tips.popupObject);
-			tips.tipTextureList = new List<Texture2D> { new Texture2D(2, 2) { name = "tip_1" }, new Texture2D(2, 2) { name = "tip_2" }, new Texture2D(2, 2) { name = "tip_3" } };
-			tips.buttonLabel = Label("Label", tips.transform.Find("PopupObject/OkButton").gameObject);
-			ShowButton("TipButton", settings.popupObject, tips.gameObject);
-
-			AchievementPopup achievements = ScenePopup<AchievementPopup>("AchievementPopup", ui, "CloseButton:closeButtonClicked", "GameCenterButton:onGameCenterButtonClicked");
-			achievements.grid = Add<UIGrid>("Grid", achievements.popupObject);
-			achievements.achievementItem = Prefab("Samples/AchievementItemCell");
-
-			OptionLeaderBoardPopup leaderboard = ScenePopup<OptionLeaderBoardPopup>("OptionLeaderBoardPopup", ui, "OkButton:okButtonClicked", "CloseButton:closeButtonClicked", "GameCenterButton:gameCenterButtonClicked");
-			leaderboard.grid = Add<UIGrid>("Grid", leaderboard.popupObject);
-			leaderboard.rankItem = Prefab("Samples/RankItemCell");
-
 			// in the option bundle, above the story book and event buttons
-			ShowButton("SettingButton", option.buttonBundle, settings.gameObject).transform.localPosition = new Vector3(0f, 400f, 0f);
-			ShowButton("AchievementButton", option.buttonBundle, achievements.gameObject).transform.localPosition = new Vector3(0f, 500f, 0f);
-			ShowButton("LeaderboardButton", option.buttonBundle, leaderboard.gameObject).transform.localPosition = new Vector3(0f, 600f, 0f);
+			Opener("SettingButton", option.buttonBundle, "Samples/OptionPopup").transform.localPosition = new Vector3(0f, 400f, 0f);
+			Opener("AchievementButton", option.buttonBundle, "Samples/AchievementPopup").transform.localPosition = new Vector3(0f, 500f, 0f);
+			Opener("LeaderboardButton", option.buttonBundle, "Samples/OptionLeaderBoardPopup").transform.localPosition = new Vector3(0f, 600f, 0f);
 
 			RouletteButton roulette = Tappable<RouletteButton>("RouletteButton", ui);
 			roulette.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(roulette, "OnButtonClicked"));
@@ -248,32 +205,6 @@ namespace Host
 			ad.adPopupSample = Prefab<AdPopup>("Samples/AdPopup");
 			ad.labelButton = Label("Label", ad.gameObject);
 			ad.labelReward = Label("Reward", ad.gameObject);
-		}
-
-		/// <summary>A popup placed in the scene, hidden until its button shows it.</summary>
-		static T ScenePopup<T>(string name, GameObject ui, params string[] buttons) where T : PopupBase
-		{
-			GameObject go = Obj(name, ui);
-			go.SetActive(false);
-			T popup = go.AddComponent<T>();
-			popup.darkness = Sprite("Darkness", go);
-			popup.darkness.alpha = 0.5f;
-			popup.popupObject = Obj("PopupObject", go);
-			foreach (string b in buttons)
-			{
-				string[] pair = b.Split(':');
-				Button(pair[0], popup.popupObject, popup, pair[1]);
-			}
-			LeaveNull(popup, "popupMain", "messageReceiver");
-			return popup;
-		}
-
-		/// <summary>A button that shows target (NGUI's UIButtonActivate).</summary>
-		static UIButtonActivate ShowButton(string name, GameObject parent, GameObject target)
-		{
-			UIButtonActivate button = Tappable<UIButtonActivate>(name, parent);
-			button.target = target;
-			return button;
 		}
 
 		/// <summary>The map plate: background, stage guides, marker, chapter buttons, samples.</summary>
@@ -433,16 +364,16 @@ namespace Host
 			popups.commonUIPanel = commonPanel;
 			// made from the sample when a tip shows
 			LeaveNull(popups, "tipPopup");
-			// the pause button at the top left shows the quit/retry popup
-			OutGamePopup outGame = ScenePopup<OutGamePopup>("OutGamePopup", ui, "OkButton:popupOKClicked", "RetryButton:popupRetryClicked", "CloseButton:closeButtonClicked");
-			outGame.gStartPopupSample = Prefab<GameStartPopup>("Samples/GameStartPopup");
-			outGame.gWickedStageStartPopupSample = Prefab<WickedStageGameStartPopup>("Samples/WickedStageGameStartPopup");
-			ShowButton("PauseButton", ui, outGame.gameObject).transform.localPosition = new Vector3(-190f, 370f, 0f);
+			// the pause button at the top left opens the quit/retry popup
+			Opener("PauseButton", ui, "Samples/OutGamePopup").transform.localPosition = new Vector3(-190f, 370f, 0f);
 
 			GameSceneItemUIManager items = Add<GameSceneItemUIManager>("GameSceneItemUIManager", ui);
 			ItemSideUIManager side = Add<ItemSideUIManager>("ItemSideUIManager", items.gameObject);
+			// the item bar below the board, where the pickaxe's using bar takes its turn (cards at screen y 163)
+			side.transform.localPosition = new Vector3(0f, -200f, 0f);
 			side.makingUIType = EItemSideUIType.GameItem;
 			side.unlockPopupSampleForGameScene = Prefab<ItemUnlockPopup>("Samples/ItemUnlockPopup");
+			side.buttonSample = Prefab<ItemButton>("Samples/ItemButton");
 			items.sideUIManager = side;
 			// an item's card when it has none left: buy (a tap asks, a second tap buys) or close
 			ItemBuyComponent buy = Add<ItemBuyComponent>("ItemBuyComponent", side.gameObject);

@@ -110,6 +110,20 @@ public class FacebookTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	/// <summary>An invite slot of the wicked stage's start popup sends a request; the friends it went to fill the slots.</summary>
+	[Fact]
+	public void WickedStageInviteSlotSendsARequestThatFillsTheSlots()
+	{
+		GameHost host = OpenMapSignedIn("fb-wicked");
+		Assert.True(host.Click("WICKED STAGE INDEX:0/1-1"));
+		host.Wait(1);
+		int sent = FB.SentRequests.Count;
+		Assert.True(host.Click("InviteButton0"));
+		Assert.Equal(sent + 1, FB.SentRequests.Count);
+		Assert.All(One<WickedStageGameStartPopup>().inviteButtons, slot => Assert.True(slot.IsSendInvitation()));
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	/// <summary>A stage's ranking lists the friends' scores from the server, best first; a heart goes to one of them.</summary>
 	[Fact]
 	public void StageRankPopupListsFriendsScoresAndSendsAHeart()
@@ -139,6 +153,11 @@ public class FacebookTests
 		Assert.True(rows[1].objectSendButtonOff.activeSelf);
 		Assert.EndsWith(" min", rows[1].labelRemainTime.text);
 		Assert.True(rows[0].objectSendButton.activeSelf);
+		// a touch on the waiting row, over the map's FacebookButton, stays on the popup: still signed in
+		Vector2 at = UICamera.WorldToScreen(rows[1].transform.position);
+		host.Press(at.x, at.y);
+		host.Release(at.x, at.y);
+		Assert.True(FB.IsLoggedIn);
 		Assert.Empty(Engine.Exceptions);
 	}
 

@@ -32,10 +32,10 @@ public static class GameTestHost
 		return host;
 	}
 
-	/// <summary>Sets every static field that holds its own class's single instance back to null (CGLog's settings stay).</summary>
+	/// <summary>Sets every static field (of the game or a stand-in) that holds its own class's single instance back to null (CGLog's settings stay).</summary>
 	public static void DropSingletons()
 	{
-		foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+		foreach (Type type in typeof(GameManager).Assembly.GetTypes().Concat(typeof(UICamera).Assembly.GetTypes()))
 		{
 			if (type.ContainsGenericParameters || type == typeof(CGLog))
 				continue;

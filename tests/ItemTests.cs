@@ -27,6 +27,14 @@ public class ItemTests
 		return new Vector2(144 + 72 * row, 424 + 72 * col);
 	}
 
+	/// <summary>A finger on the item's card, at its place on the game bar.</summary>
+	static void TouchCard(GameHost host, EItemType item)
+	{
+		Vector2 at = UICamera.WorldToScreen(ItemButtonFor(item).transform.position);
+		host.Press(at.x, at.y);
+		host.Release(at.x, at.y);
+	}
+
 	/// <summary>Stage 1-5 entered once (the in-game items are seen, so unlocked from now on), the given items bought, then the retry.</summary>
 	static GameHost PlayWithInGameItems(string test, params EItemType[] items)
 	{
@@ -92,19 +100,19 @@ public class ItemTests
 		GameHost host = PlayWithInGameItems("bomb-items", EItemType.InGame_M5, EItemType.InGame_8Combo, EItemType.InGame_Shuffle);
 		Assert.Equal(0, CountTiles(ETileType.Bomb_M5));
 
-		Tap(host, ItemButtonFor(EItemType.InGame_M5));
+		TouchCard(host, EItemType.InGame_M5);
 		// while the bought bomb flies the board is busy: another item tap is refused
 		Assert.Equal(EGameStatus.ItemAnimating, GameManager.Instance.gameStatus);
-		Tap(host, ItemButtonFor(EItemType.InGame_8Combo));
+		TouchCard(host, EItemType.InGame_8Combo);
 		Assert.Equal(1, UserDataManager.Instance.getItemCount(EItemType.InGame_8Combo));
 		host.Wait(3);
 		Assert.Equal(1, CountTiles(ETileType.Bomb_M5));
-		Tap(host, ItemButtonFor(EItemType.InGame_8Combo));
+		TouchCard(host, EItemType.InGame_8Combo);
 		host.Wait(3);
 		Assert.Equal(1, CountTiles(ETileType.Explosive_7COMBO));
 
 		string before = string.Join(" ", Object.FindObjectsOfType<Tile>().OrderBy(t => t.row * 10 + t.col).Select(t => t.getTileColor()));
-		Tap(host, ItemButtonFor(EItemType.InGame_Shuffle));
+		TouchCard(host, EItemType.InGame_Shuffle);
 		host.Wait(4);
 		string after = string.Join(" ", Object.FindObjectsOfType<Tile>().OrderBy(t => t.row * 10 + t.col).Select(t => t.getTileColor()));
 		Assert.NotEqual(before, after);

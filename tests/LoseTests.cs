@@ -4,8 +4,8 @@ using Xunit;
 
 /// <summary>
 /// Losing a stage: the continue offer after the time runs out (its purchase answered unpaid), giving
-/// up to the fail result and the map; the pause popup's quit and retry; the failures the start
-/// popup counts for its item recommendation.
+/// up to the fail result and the map; the pause popup's resume, quit and retry; the failures the
+/// start popup counts for its item recommendation.
 /// </summary>
 [Collection("game")]
 public class LoseTests
@@ -63,12 +63,17 @@ public class LoseTests
 	}
 
 	[Fact]
-	public void PauseQuitLeavesTheStageAsAFailure()
+	public void PauseResumedOpensAgainAndQuitLeavesTheStageAsAFailure()
 	{
 		GameHost host = Play("quit", "INDEX:5/1-6");
 		Assert.True(host.Click("PauseButton"));
 		host.Wait(1);
-		Assert.True(host.Click("OkButton"));
+		Assert.True(host.Click("OutGamePopup/PopupObject/CloseButton"));
+		host.Wait(1);
+		Assert.Null(Object.FindObjectOfType<OutGamePopup>());
+		Assert.True(host.Click("PauseButton"));
+		host.Wait(1);
+		Assert.True(host.Click("OutGamePopup/PopupObject/OkButton"));
 		host.Wait(4);
 		Assert.Equal("map new", Engine.LoadedScene);
 		Assert.Equal(1, Failures(5));

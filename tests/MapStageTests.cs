@@ -25,6 +25,7 @@ public class MapStageTests
 		GameStartPopup start = One<GameStartPopup>();
 		StageRankPopup rank = One<StageRankPopup>();
 		Assert.True(Shown(start));
+		Assert.Equal("Stage 1", start.stageLabelLocal.GetComponent<UILabel>().text);
 		Assert.NotNull(rank);
 		Assert.Same(start, rank.popupMain);
 		Assert.Equal(0, GameManager.Instance.getCurrentMapData().GetIndex());
@@ -170,6 +171,21 @@ public class MapStageTests
 		Assert.Equal(money - 70, UserDataManager.Instance.money);
 		Assert.Equal(1, UserDataManager.Instance.getItemCount(EItemType.BGame_AddMoveCount));
 		Assert.False(recommand.visible);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void ItemRecommandComponentsVideoGivesTheItem()
+	{
+		GameHost host = OpenMap("item-recommand-ad", allStages: true);
+		for (int i = 0; i < 5; i++)
+			SceneSingleton<DataTracker>.Instance.StageFail(4);
+		Assert.True(host.Click("INDEX:4/1-5"));
+		host.Wait(2);
+		Assert.True(host.Click("ShowAdButton"));
+		host.Wait(3);
+		Assert.Equal(1, UserDataManager.Instance.getItemCount(EItemType.BGame_AddMoveCount));
+		Assert.False(One<ItemRecommandComponent>().visible);
 		Assert.Empty(Engine.Exceptions);
 	}
 }

@@ -24,6 +24,9 @@ public class TutorialTests
 		Assert.Equal(ETutorialStatus.Paused, tutorial.tutorialStatus);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.Contains("Swap two blocks", host.Dump("Dialogue(Clone)"));
+		// the dialogue takes a finger's swap: the board stays still
+		BoardTestKit.Drag(host, 1, 4, 2, 4);
+		Assert.Equal(EGameStatus.Stopped, GameManager.Instance.gameStatus);
 		Assert.True(host.Click("Dialogue(Clone)/Dialogue/OkButton"));
 		host.Wait(1);
 

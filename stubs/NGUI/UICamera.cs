@@ -10,7 +10,8 @@
 //   ObjectAt(screen) the hit test: active objects with an enabled BoxCollider or a UIButton, whose
 //                   area (its widget, else the widgets below it, else the collider's box) holds the
 //                   point, visible (final alpha > 0.001) and not a disabled button; the topmost by
-//                   panel depth, then widget depth.
+//                   panel depth, then widget depth, then the one made last (a popup over what was
+//                   there before it, a popup's buttons over its background).
 //   WorldToScreen(world) screen pixels of a world point: the UIRoot maps manualHeight units to
 //                   Screen.height, origin at the screen centre, y up.
 // Messages go to every component of the object (SendMessage, no receiver required); currentTouch
@@ -135,7 +136,7 @@ public class UICamera : MonoBehaviour
 			UIPanel panel = go.GetComponentInParent<UIPanel>();
 			int pd = panel != null ? panel.depth : 0;
 			int wd = RaycastDepth(go);
-			if (best == null || pd > bestPanel || (pd == bestPanel && wd > bestDepth))
+			if (best == null || pd > bestPanel || (pd == bestPanel && (wd > bestDepth || (wd == bestDepth && go.GetInstanceID() > best.GetInstanceID()))))
 			{
 				best = go;
 				bestPanel = pd;
