@@ -83,7 +83,7 @@ public class LoseTests
 	[Fact]
 	public void FifthFailureRetriedShowsTheItemRecommendation()
 	{
-		// 1-5 lists its recommended item (4) among its pre-game items; four failures are on record
+		// 1-5 lists its recommended item (2, the M6) among its pre-game items; four failures are on record
 		GameHost host = Play("recommend", "INDEX:4/1-5");
 		for (int i = 0; i < 4; i++)
 			SceneSingleton<DataTracker>.Instance.StageFail(4);

@@ -147,44 +147,46 @@ public class MapStageTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	/// <summary>After five failures in a row on 1-5 the start popup suggests its item (moves +3).</summary>
-	[Fact]
-	public void ItemRecommandComponentShowsAfterFiveFailuresAndSellsTheItem()
+	/// <summary>After five failures in a row on 1-5 its start popup suggests its item (M6), whose card the game has unlocked on an earlier visit.</summary>
+	static GameHost OpenRecommandation(string test)
 	{
-		GameHost host = OpenMap("item-recommand", allStages: true);
+		GameHost host = OpenMap(test, allStages: true);
 		foreach (EItemType type in new[] { EItemType.BGame_M4, EItemType.BGame_M5, EItemType.BGame_M6, EItemType.BGame_RemoveOneColorPermanant })
 			ProcessSaveManager.sharedManager.addUnlockItem(type);
 		for (int i = 0; i < 5; i++)
 			SceneSingleton<DataTracker>.Instance.StageFail(4);
-		int money = UserDataManager.Instance.money;
 		Assert.True(host.Click("INDEX:4/1-5"));
 		host.Wait(2);
+		Assert.True(One<ItemRecommandComponent>().visible);
+		return host;
+	}
 
+	[Fact]
+	public void ItemRecommandComponentSellsTheItemAndTicksItsCard()
+	{
+		GameHost host = OpenRecommandation("item-recommand");
+		int money = UserDataManager.Instance.money;
 		ItemRecommandComponent recommand = One<ItemRecommandComponent>();
-		Assert.NotNull(recommand);
-		Assert.True(recommand.visible);
-		Assert.Equal("70", recommand.priceLabel.text);
+		Assert.Equal("50", recommand.priceLabel.text);
 		Assert.True(host.Click("RecommandBuyButton"));
 		Assert.True(host.Click("RecommandBuyButton"));
 		host.Wait(3);
 
-		Assert.Equal(money - 70, UserDataManager.Instance.money);
-		Assert.Equal(1, UserDataManager.Instance.getItemCount(EItemType.BGame_AddMoveCount));
+		Assert.Equal(money - 50, UserDataManager.Instance.money);
+		Assert.Equal(1, UserDataManager.Instance.getItemCount(EItemType.BGame_M6));
+		Assert.True(ItemButtonFor(EItemType.BGame_M6).IsChecked);
 		Assert.False(recommand.visible);
 		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
-	public void ItemRecommandComponentsVideoGivesTheItem()
+	public void ItemRecommandComponentsVideoGivesTheItemAndTicksItsCard()
 	{
-		GameHost host = OpenMap("item-recommand-ad", allStages: true);
-		for (int i = 0; i < 5; i++)
-			SceneSingleton<DataTracker>.Instance.StageFail(4);
-		Assert.True(host.Click("INDEX:4/1-5"));
-		host.Wait(2);
+		GameHost host = OpenRecommandation("item-recommand-ad");
 		Assert.True(host.Click("ShowAdButton"));
 		host.Wait(3);
-		Assert.Equal(1, UserDataManager.Instance.getItemCount(EItemType.BGame_AddMoveCount));
+		Assert.Equal(1, UserDataManager.Instance.getItemCount(EItemType.BGame_M6));
+		Assert.True(ItemButtonFor(EItemType.BGame_M6).IsChecked);
 		Assert.False(One<ItemRecommandComponent>().visible);
 		Assert.Empty(Engine.Exceptions);
 	}
