@@ -162,7 +162,7 @@ public class AdsManager : MonoBehaviour
 
     /// <summary>
     /// Every placement is registered under the single "admob" key; on Amazon builds the Amazon ids
-    /// replace the default table, and the iOS table is built but never registered.
+    /// replace the default table, and on iOS the iOS ids replace it.
     /// </summary>
     void InitPlacement()
     {
@@ -187,6 +187,10 @@ public class AdsManager : MonoBehaviour
         if (Utility.ANDROID_AMAZON)
         {
             zoneIdDictByAdsPlatform.Add("admob", zoneIdDictByAmazon);
+        }
+        else if (Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            zoneIdDictByAdsPlatform.Add("admob", zoneIdDictByIos);
         }
         else
         {
@@ -596,9 +600,14 @@ public class AdsManager : MonoBehaviour
         }
 
         ++count;
-        // Clearing first keeps only today's entry for this index, so other indexes' counts for
-        // today are wiped and earlier days are dropped from the saved file.
-        dicUserAccceptReward.Clear();
+        // Entries from earlier days are dropped from the saved file; today's counts for every
+        // index are kept.
+        string today = System.DateTime.Now.ToString("yyyyMMdd");
+        foreach (string oldKey in new List<string>(dicUserAccceptReward.Keys))
+        {
+            if (!oldKey.StartsWith(today))
+                dicUserAccceptReward.Remove(oldKey);
+        }
         dicUserAccceptReward[key] = count;
 
         Utility.saveDictionary<string, int>(accecptRewardHistoryFile, dicUserAccceptReward);

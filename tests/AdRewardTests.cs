@@ -25,15 +25,22 @@ public class AdRewardTests
 	// The map's ad button under a UI root that holds the popup manager.
 	static AdButton MapAdButton()
 	{
+		return MapAdButton(HeartReward);
+	}
+
+	// The map's ad button for the given row; row 0's coins fly through the coin animator.
+	static AdButton MapAdButton(int reward)
+	{
 		Engine.BeginBuild();
 		GameObject root = new GameObject("UI Root");
 		root.AddComponent<UIPanel>();
 		root.AddComponent<UIPanelFinder>();
 		root.AddComponent<PopupManager>();
+		root.AddComponent<MoneyAniManager>();
 		GameObject buttonObject = new GameObject("AdButton");
 		buttonObject.transform.parent = root.transform;
 		AdButton button = buttonObject.AddComponent<AdButton>();
-		button.eAdButtonPosition = (EAdButtonPosition)HeartReward;
+		button.eAdButtonPosition = (EAdButtonPosition)reward;
 		// the host's popup prefab, which leaves its main popup null
 		button.adPopupSample = Host.Kit.Prefab<AdPopup>("Samples/AdPopup");
 		Engine.EndBuild();
@@ -83,6 +90,29 @@ public class AdRewardTests
 		Assert.False(OpenHeartsShopWithNoHearts(host).adButtonObject.activeSelf);
 		Assert.Equal(0, ADManager.Instance.getAvailableCount(HeartReward));
 		Assert.Empty(Engine.Exceptions);
+	}
+
+	/// <summary>
+	/// A video of another row (row 0: coins) leaves the heart row's count for the day.
+	/// </summary>
+	[Fact]
+	public void AnotherRowsVideoKeepsTheHeartCount()
+	{
+		UserDataManager.Instance.currentHeart = 0;
+		WatchAndTake(MapAdButton(HeartReward));
+		WatchAndTake(MapAdButton(0));
+		Assert.Equal(ADManager.Instance.MAX_ONEDAY_LIMIT - 1, ADManager.Instance.getAvailableCount(HeartReward));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static void WatchAndTake(AdButton button)
+	{
+		button.SendMessage("OnClick");
+		AdPopup popup = UnityEngine.Object.FindObjectOfType<AdPopup>();
+		popup.showAdButtonClicked();
+		Steps(2);
+		popup.showAdButtonClicked();
+		Steps(30);
 	}
 
 	static StaminaPopup OpenHeartsShopWithNoHearts(Host.GameHost host)
