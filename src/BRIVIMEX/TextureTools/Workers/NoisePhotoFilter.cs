@@ -83,7 +83,7 @@ namespace BRIVIMEX.TextureTools.Workers {
                     ft0.X *= ft1.Y;
 
                     ft0.Y = (float)Math.Sin(ft0.Z);
-                    ft0.Z = ft1.Y/ft1.X;
+                    ft0.Z = ft1.X != 0f ? ft1.Y/ft1.X : 0f;
                     ft0.Y *= ft0.Z;
 
                     // Combine: (cos()/(y*y) * sin() * y*y/z*z)*B + NXNY
@@ -92,10 +92,10 @@ namespace BRIVIMEX.TextureTools.Workers {
 
                     // Convert back to Int32:
                     nx = (int)(ft0.X * output.width);
-                    while (nx >= output.width) nx -= output.width;
+                    nx %= output.width;
                     while (nx < 0) nx += output.width;
                     ny = (int)(ft0.Y * output.height);
-                    while (ny >= output.height) ny -= output.height;
+                    ny %= output.height;
                     while (ny < 0) ny += output.height;
 
 
