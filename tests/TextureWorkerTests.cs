@@ -67,7 +67,7 @@ public class TextureWorkerTests
 		var result = Run(new Warm70PhotoFilter(), new[] { new Color(0f, 0f, 0f, 1f) }, new TextureInfo(1, 1)).GetPixels();
 		Assert.Equal(0.05685f, result[0].r, 3);
 		Assert.Equal(0.15518f, result[0].g, 3);
-		Assert.Equal(0.00980f, result[0].b, 3);
+		Assert.Equal(0.40232f, result[0].b, 3);
 	}
 
 	[Fact]

@@ -64,7 +64,7 @@ namespace BRIVIMEX.TextureTools.Workers {
 					ft0.Y += fc1.Y;
 
 					ft0.Z *= fc1.Z;
-					ft0.Z *= fc1.W;
+					ft0.Z += fc1.W;
 
 					ft0 *= fc2.XYZ;
 
