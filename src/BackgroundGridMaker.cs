@@ -152,6 +152,7 @@ public class BackgroundGridMaker : MonoBehaviour, IGameManager
 						}
 					}
 					// Cells with tiles get only the background, never a border piece.
+					hideCornerSprite(_row, _col);
 					continue;
 				}
 
@@ -182,7 +183,20 @@ public class BackgroundGridMaker : MonoBehaviour, IGameManager
 					UISprite _sprCornerEdge = makeSprite(_row, _col, cornerSpriteName, EEdgeDirection.BottomLeft, 0, reuse);
 					_sprCornerEdge.flip = cornerFlip;
 				}
+				else
+				{
+					hideCornerSprite(_row, _col);
+				}
 			}
+		}
+	}
+
+	private void hideCornerSprite(int _row, int _col)
+	{
+		UISprite _spr;
+		if(allSpriteDic.TryGetValue(key(_row, _col, EEdgeDirection.BottomLeft), out _spr))
+		{
+			_spr.gameObject.SetActive(false);
 		}
 	}
 
@@ -414,6 +428,10 @@ public class BackgroundGridMaker : MonoBehaviour, IGameManager
 					else if(_edgeRotation == EEdgeDirection.TopLeft)
 					{
 						_cornerSprite = "grid_edge_v";
+					}
+					else if(_edgeRotation == EEdgeDirection.BottomRight)
+					{
+						_cornerSprite = "grid_edge_h";
 					}
 				}
 			}
