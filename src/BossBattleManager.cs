@@ -176,8 +176,8 @@ public class BossBattleManager : MonoBehaviour {
 	
 	/// <summary>
 	/// Picks a random tile from the colour with the most unspoiled normal tiles outside swamps. On
-	/// a tie, the colour enumerated first wins. Returns null only when no unspoiled normal tile
-	/// exists.
+	/// a tie, the colour enumerated first wins. Returns null when no unspoiled normal tile lies
+	/// outside a swamp.
 	/// </summary>
 	Tile findDecayTargetTile() {
 		List<Tile> allTile = tManager.GetTiles(ETileType.Normal);
@@ -219,7 +219,7 @@ public class BossBattleManager : MonoBehaviour {
 			}
 		}
 		
-		if (maxTiles == null) {
+		if (maxTiles == null || maxTiles.Count == 0) {
 			return null;
 		}
 
@@ -294,7 +294,7 @@ public class BossBattleManager : MonoBehaviour {
 		Action appearEnded = new Action(armAppearEnded);
 		armMove.callWhenFinished = appearEnded.Method.Name;
 		armMove.eventReceiver = gameObject;
-		// Incremented as each projectile lands and decremented in decayTileEnded. Zero marks the
+		// Incremented as each projectile is launched and decremented in decayTileEnded. Zero marks the
 		// end of the attack.
 		decayAniCount = 0;
 	}
@@ -336,6 +336,7 @@ public class BossBattleManager : MonoBehaviour {
 		if (effectMgr == null) {
 			yield break ;
 		}
+		++decayAniCount;
 
 		ParticleSystem effect = effectMgr.ShowEffect(effectMgr.bossAttack, effectStartPos, false);
 		effect.transform.position = effectStartPos;
@@ -358,7 +359,6 @@ public class BossBattleManager : MonoBehaviour {
 		}
 
         effect.transform.position = dstTile.transform.position;
-		++decayAniCount;
 
 		// The tile is spoiled one frame after the projectile lands.
 		yield return null;
