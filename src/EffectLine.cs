@@ -52,9 +52,9 @@ public class EffectLine : Effect {
 			zAngle = (Mathf.Atan2(diff.y, diff.x) *180/Mathf.PI) - 90f;
 		}
 		else if (diff.y > 0f)
-			zAngle = 90f;
+			zAngle = 0f;
 		else if (diff.y < 0f)
-			zAngle = -90f;
+			zAngle = 180f;
 		
 		Quaternion q = Quaternion.Euler(new Vector3(0, 0, zAngle));
 		lineSprite.transform.localRotation = q;
