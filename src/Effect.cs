@@ -42,7 +42,7 @@ public class Effect : MonoBehaviour {
 
 	}
 
-	void Awake () {
+	protected void Awake () {
 		status = EEffectStatus.Stopped;
 		// Finished effects destroy their GameObject unless a subclass clears this.
 		destroyAuto = true;

@@ -9,6 +9,7 @@ public class EffectNumberLabel : Effect {
 	float upperValue;
 
 	void Awake () {
+		base.Awake();
 		label = gameObject.GetComponent<NumberLabel>();
 		if (label == null) {
 			CGLog.Error ("ATTACH EffectNumberLabel to NumberLabel");
