@@ -247,6 +247,7 @@ public class EventStageManager : Singleton<EventStageManager> {
 		LocalNotification.RemovePushNotification ("event_push_notclear");
 
 		if (clearCount >= eventStageDataList.Count) {
+			StopCoroutine ("ClockStart");
 			EventOver ();
 		} else {
 			DateTime endTime;
