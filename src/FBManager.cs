@@ -95,6 +95,7 @@ public class FBManager
 			if (FB.IsLoggedIn)
 			{
 				LoadingPanel.Show();
+				_fb_accessToken = Facebook.Unity.AccessToken.CurrentAccessToken.TokenString;
 				RequestFBUserData();
 			}
 			
