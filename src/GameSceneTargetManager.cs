@@ -233,10 +233,11 @@ public class GameSceneTargetManager : MonoBehaviour {
 			// For these goal types, reaching full progress does not trigger success mode here.
 			if (targetSuccessType != EGameSuccessType.OverScore
 			&& targetSuccessType != EGameSuccessType.CollectSomething
-			&& targetSuccessType != EGameSuccessType.MakeExplosiveBomb) {
+			&& targetSuccessType != EGameSuccessType.MakeExplosiveBomb
+			&& !gameCompleted && !IsInvoking("setTargetToSuccessMode")) {
 				targetObjectSet.checkAnimation();
-				// The 0.6 s delay lets the check animation play first; it may be scheduled again
-				// if more gains arrive at full progress.
+				// The 0.6 s delay lets the check animation play first; it is scheduled only once
+				// even if more gains arrive at full progress.
 				Invoke("setTargetToSuccessMode", 0.6f);
 			}
 		}

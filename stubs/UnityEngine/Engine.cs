@@ -694,6 +694,11 @@ namespace UnityEngine
 					e.cancelled = true;
 		}
 
+		internal static bool IsInvoking(MonoBehaviour mb, string method)
+		{
+			return invokes.Exists(e => !e.cancelled && e.owner == (object)mb && e.method == method);
+		}
+
 		static void RunInvokes()
 		{
 			foreach (InvokeEntry e in invokes.ToArray())

@@ -28,5 +28,7 @@ namespace UnityEngine
 		public void CancelInvoke() { Engine.CancelInvokes(this, null); }
 
 		public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }
+
+		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
 	}
 }
