@@ -181,6 +181,7 @@ public class GravityManager : MonoBehaviour, IGameManager {
             else
             {
                 currentDirection = findNextGravityDirection();
+                gravityChanged = true;
                 tManager.setGravityDirType(currentDirection);
             }
         }
