@@ -84,9 +84,9 @@ public class IntroSceneTransformManager : MonoBehaviour
 			return false;
 		}
 
-		// A screen that is still dark means the intro fade has not finished, so the request falls
-		// back to a direct load.
-		if (darkness.alpha > 0f)
+		// A screen that is still dark before any transition has begun means the intro fade has not
+		// finished, so the request falls back to a direct load.
+		if (darkness.alpha > 0f && sceneName == null)
 		{
 			return false;
 		}
