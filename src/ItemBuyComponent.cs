@@ -239,9 +239,9 @@ public class ItemBuyComponent : MonoBehaviour, IIAPHelperListener
 		get {
 			string text = string.Empty;
 			if (isFreeItem == true) {
-				text = this.itemData.description;
+				text = Utility.lineChangeConvertedString(Localization.Get(this.itemData.description));
 			} else {
-				text = this.itemData.description + "\n";
+				text = Utility.lineChangeConvertedString(Localization.Get(this.itemData.description)) + "\n";
 				int second = restSecond;
 				int hour = second / 3600;
 				second -= hour * 3600;
