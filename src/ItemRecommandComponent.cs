@@ -222,9 +222,9 @@ public class ItemRecommandComponent : MonoBehaviour, IIAPHelperListener {
 		get{
 			string descText = string.Empty;
 			if(isFreeItem){
-				descText = itemData.description;
+				descText = Utility.lineChangeConvertedString(Localization.Get(itemData.description));
 			}else{
-				descText = itemData.description + "\n";
+				descText = Utility.lineChangeConvertedString(Localization.Get(itemData.description)) + "\n";
 				int leftSec = restSecond;
 				int hour = leftSec / 3600;
 				leftSec -= hour * 3600;
