@@ -1526,7 +1526,8 @@ public class MapPlateDraggable : MonoBehaviour {
 
     public void moveToHighest() {
         int index = GameDataManager.Instance.MaxReachedStageNumber;
-        MapSelectButton button = buttons[index];
+        MapData md = GameDataManager.Instance.getMapData(index);
+        MapSelectButton button = buttons[md.GetLevel() - 1];
         setZoom(true, button);
     }
 
