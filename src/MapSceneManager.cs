@@ -131,7 +131,7 @@ public class MapSceneManager : MonoBehaviour
 
             plate.gameReady();
         }
-        else if (this.staminaPopup != null)
+        else if (!_value && this.staminaPopup != null)
         {
             plate.gameResume();
 
