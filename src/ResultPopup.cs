@@ -479,6 +479,7 @@ public class ResultPopup : PopupNormalBig
 		{
 			int rewardMoney = GameManager.Instance.rewardMoney;
 			UserDataManager.Instance.addMoney (rewardMoney);
+			isCompleteCollectCoin = true;
 		}
 		
 		moveToMap();

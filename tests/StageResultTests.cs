@@ -46,6 +46,26 @@ public class StageResultTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// 1-1 won and closed before collecting: Close pays the coins; a second tap while the scene fades
+	// out pays nothing more.
+	[Fact]
+	public void CloseTappedTwicePaysTheCoinsOnce()
+	{
+		GameHost host = BoardTestKit.PlayStage("close-twice", 0, 1);
+		BoardTestKit.Drag(host, 2, 0, 2, 1);
+		Assert.NotNull(GameTestHost.WaitFor(host, "ResultPopup(Clone)"));
+		host.Wait(2);
+		int coins = UserDataManager.Instance.money;
+
+		Assert.True(host.Click("CloseButton"));
+		Assert.True(host.Click("CloseButton"));
+		host.Wait(4);
+
+		Assert.Equal("map new", Engine.LoadedScene);
+		Assert.Equal(coins + 10, UserDataManager.Instance.money);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// 1-2 has two moves: the swap that makes the M4 and its shot. Then the moves are out with the goal
 	// far off: the stage is lost, the fail result shows the score, and nothing is saved as cleared.
 	[Fact]
