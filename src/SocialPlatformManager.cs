@@ -25,7 +25,7 @@ public class SocialPlatformManager : Singleton< SocialPlatformManager > {
 
 	public bool IsPlayerAuthenticated{
 		get{
-			return ((activePlatform != null && activePlatform.localUser != null) ? true : false);
+			return ((activePlatform != null && activePlatform.localUser != null && activePlatform.localUser.authenticated) ? true : false);
 		}
 	}
 
@@ -43,6 +43,7 @@ public class SocialPlatformManager : Singleton< SocialPlatformManager > {
 			Social.Active = GameCircleSocial.Instance;
 		}
 
+		activePlatform = Social.Active;
 		Social.localUser.Authenticate(DefaultAuthenticateCallback);
 	}
 
