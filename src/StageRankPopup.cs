@@ -77,7 +77,7 @@ public class StageRankPopup : PopupBottomAppear {
                     _listRank.Add(b);
                 }
 
-                if(!bFindMe) {
+                if(!bFindMe && me != null) {
                     int songpyeonScore = UserDataManager.Instance.maxScore(_stage);
                     // If the player is missing from the list, a row for them is added with their
                     // local max score.
@@ -275,7 +275,7 @@ public class StageRankPopup : PopupBottomAppear {
             }
         }
 
-        if(!bFindMe) {
+        if(!bFindMe && me != null) {
             int songpyeonScore = UserDataManager.Instance.maxScore(_stage);
             Buddy meBuddy = new Buddy(me.buddy_type, me.id, me.name, me.photo_url, me.photo_texture, songpyeonScore, -1, true, 0);
             _listRank.Add(meBuddy);
