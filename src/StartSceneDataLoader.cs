@@ -86,8 +86,15 @@ public class StartSceneDataLoader : MonoBehaviour
 		WWW url = new WWW( src );		
 		yield return url;
 		
-		loadGameDataManagerWithSrc(_obj.ToString(), url.text);
-		NGUITools.Save(_obj.ToString(), url.bytes);
+		if (string.IsNullOrEmpty(url.error) && url.bytes != null && url.bytes.Length > 0)
+		{
+			loadGameDataManagerWithSrc(_obj.ToString(), url.text);
+			NGUITools.Save(_obj.ToString(), url.bytes);
+		}
+		else
+		{
+			CGLog.Normal("Data Load Failed : " + _obj.ToString() + " " + url.error);
+		}
 
 		loadCount--;
 		
