@@ -128,6 +128,7 @@ public class Tile : MonoBehaviour {
 	public void resetTile() {
 		if(dwarfComponent != null) {
 			Destroy(dwarfComponent);
+			dwarfComponent = null;
 		}
 		if(timeBombComponent != null) {
 			Destroy(timeBombComponent);
@@ -267,6 +268,7 @@ public class Tile : MonoBehaviour {
 			if((int)_type < 100) {
 				if(dwarfComponent != null) {
 					Destroy (dwarfComponent);
+					dwarfComponent = null;
 				}
 			}
 		}
