@@ -182,6 +182,7 @@ public class TileAnimationMaker : MonoBehaviour {
             scoreType = EScoreAddType.Invalid;
         }
         else if(combineType > 0) {
+            scoreType = EScoreAddType.Invalid;
             if(combineType == ETileType.Bomb_Edge) {
                 animType = EAnimatingType.Composition_M4_M5;
                 type = DataLogType.BombCompose45;
