@@ -52,9 +52,9 @@ public class TileAnimationObjectC45 : TileAnimationObject{
                 edge.topCol = col;
             }
         }
-        // The centre is the midpoint in row/column units, e.g. rows 2..6 give 4.
-        float xPos = (edge.leftRow + edge.rightRow)*0.5f;
-        float yPos = (edge.botCol + edge.topCol)*0.5f;
+        // The centre is the midpoint of the corner tiles' board positions.
+        float xPos = (Utility.PositionWithRowNCol(edge.leftRow, edge.botCol).x + Utility.PositionWithRowNCol(edge.rightRow, edge.topCol).x)*0.5f;
+        float yPos = (Utility.PositionWithRowNCol(edge.leftRow, edge.botCol).y + Utility.PositionWithRowNCol(edge.rightRow, edge.topCol).y)*0.5f;
         square.transform.localPosition = new Vector3(xPos, yPos, 0);
     }
 
