@@ -63,11 +63,11 @@ public class TileAnimationObjectDecay : TileAnimationObject {
     }
 
     /// <summary>
-    /// Waits until the first flyer starts, then until every started tile has ended, so the end
-    /// check does not fire on an empty list.
+    /// Waits until the target's turn (the last launch) starts, then until every started tile has
+    /// ended, so the end check does not fire while launches are still pending.
     /// </summary>
     IEnumerator CheckDecayAnimationEnd(){
-        while (playingList.Count == 0) 
+        while (!playingList.Contains(targetTile)) 
             yield return null;
 
         while (true) {
