@@ -450,21 +450,21 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 		bool hasNoDecayed = false;
 		foreach( Tile t in tNormalTiles )
 		{
-			if( !t.decayed )
+			if( !t.decayed && !treasureOpenerDic.ContainsKey( makeHashKey( t.getRow(), t.getCol() ) ) )
 			{
 				hasNoDecayed = true;
 				break;
 			}
 		}
 		
-		// Without this check the loop below would never end when every normal tile is decayed.
+		// Without this check the loop below would never end when every normal tile is decayed
+		// or already has a pending opener.
 		if( !hasNoDecayed )
 			return;
 		
 		Tile dTile = null;
 		string key = null;
-		// This loop has no way out when every non-decayed normal tile already has a pending
-		// opener.
+		// The check above ensures at least one non-decayed normal tile has no pending opener.
 		while( true )
 		{
 			int i = UnityEngine.Random.Range( 0, tNormalTiles.Count );
