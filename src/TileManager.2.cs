@@ -302,6 +302,7 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 				tile.gameObject.SetActive(true);
 			}
 		}
+		chickenMoveOriginDic.Clear();
 	}
 
 
@@ -343,10 +344,11 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 
 			Tile chickenMoveTargetTile = null;
 
-			while (true)
+			while (tileListToProtect.Count > 0)
 			{
 				int randomIndex = UnityEngine.Random.Range(0, tileListToProtect.Count);
 				Tile tileToProtect = tileListToProtect[randomIndex];
+				tileListToProtect.RemoveAt(randomIndex);
 
 				if (chickenMoveTargetDic.ContainsValue(tileToProtect)) continue;
 				if (chickenMoveOriginDic.ContainsValue(tileToProtect)) continue;
@@ -354,6 +356,13 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 
 				chickenMoveTargetTile = tileToProtect;
 				break;
+			}
+
+			if (null == chickenMoveTargetTile)
+			{
+				if (chicken) Destroy(chicken);
+				if (originTile) originTile.gameObject.SetActive(true);
+				continue;
 			}
 
 			float duration = 0.5f;
@@ -600,26 +609,29 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 		List<Tile> fxTileList = new List<Tile>();
 
 		// set tiles for applying effect (no swamp)
-		for (int nExp = 0; nExp < endingEffectCount; nExp++)
+		for (int nExp = 0; nExp < endingEffectCount && normalTiles.Count > 0; nExp++)
 		{
-			while (true)
+			while (normalTiles.Count > 0)
 			{
 				int randomIndex = UnityEngine.Random.Range(0, normalTiles.Count);
 
 				Tile randomTile = normalTiles[randomIndex];
+				normalTiles.Remove(randomTile);
 				if (!swampManager.isSwampExist(randomTile.getRow(), randomTile.getCol()))
 				{
 					fxTileList.Add(randomTile);
-					normalTiles.Remove(randomTile);
 					break;
 				}
 			}
 		}
 
+		if (fxTileList.Count == 0)
+			GameManager.Instance.endingStatus = EGameEndingStatus.Succeeded_Explosive;
+
 		float interval = 0.35f / Mathf.Sqrt(fxTileList.Count);
 		int magicEffectCount = 0;// magic is large effect.
 		currentEffectCount = 0;
-		maxEffectCount = endingEffectCount;
+		maxEffectCount = fxTileList.Count;
 
 		foreach (Tile t in fxTileList)
 		{
