@@ -920,6 +920,9 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 			int maxCount = _md.startCount;
 			int i = 0;
 			while(i < maxCount) {
+				if(!hasFreeBasketCell()) {
+					break;
+				}
 				int row = UnityEngine.Random.Range(0, maxRow);
 				int col = UnityEngine.Random.Range(0, maxCol);
 				string hk = makeHashKey(row, col);
@@ -947,6 +950,15 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 				i = GameManager.Instance.marbleMake(_md.marbleID);
 			}
 		}
+	}
+
+	bool hasFreeBasketCell() {
+		foreach(string k in basketSpriteDic.Keys) {
+			if(tileTable.ContainsKey(k) && tileTable[k].BlockID < 0) {
+				return true;
+			}
+		}
+		return false;
 	}
 
 	void makeGravityBomb() {
