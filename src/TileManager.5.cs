@@ -383,7 +383,7 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
                 }
                 return;
             }
-            if (GameManager.Instance.gameStatus != EGameStatus.Stopped)
+            if (GameManager.Instance.gameStatus != EGameStatus.Stopped && GameManager.Instance.gameStatus != EGameStatus.TouchItemUsing)
                 return;
 
             if (GameManager.Instance.endingStatus != EGameEndingStatus.NotEnded)
@@ -693,7 +693,7 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 
                     // This flushes the final run of the whole grid. It fires only on the last cell
                     // of the Vertical pass. In the Horizontal pass the last run is flushed at the
-                    // top of the next iteration or the next pass.
+                    // top of the next iteration or after the pass ends.
                     if (row == maxRow - 1 && col == maxCol - 1 && direction == EMovingDirection.Vertical)
                     {
                         setTileListStatus(matchableBlockList, direction);
@@ -706,6 +706,7 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
                 else if (direction == EMovingDirection.Vertical)
                     prevLC = row;
             }
+            setTileListStatus(matchableBlockList, direction);
         }
 
         // Scoring duration defaults to the normal value. Below it is raised to bombMakeScoringTime

@@ -263,8 +263,8 @@ public class BoardTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// 1-2 (seed 1): five yellows on the top row leave an M5 at (4,4). Aimed one cell down, at (4,3),
-	// its shot takes every tile of that tile's colour.
+	// 1-2 (seed 1): five yellows on the top row leave an M5 at (2,4), where the swap put the yellow.
+	// Aimed one cell down, at (2,3), its shot takes every tile of that tile's colour.
 	[Fact]
 	public void FiveInARowMakesM5ThatClearsAColour()
 	{
@@ -272,8 +272,8 @@ public class BoardTests
 		BoardTestKit.Drag(host, 2, 4, 2, 3);
 		BoardTestKit.StepUntilStill(host);
 
-		Assert.Equal(ETileType.Bomb_M5, BoardTestKit.TileAt(4, 4).getTileType());
-		ETileColor colour = BoardTestKit.TileAt(4, 3).getTileColor();
+		Assert.Equal(ETileType.Bomb_M5, BoardTestKit.TileAt(2, 4).getTileType());
+		ETileColor colour = BoardTestKit.TileAt(2, 3).getTileColor();
 		var sameColour = new List<(int, int)>();
 		for (int r = 0; r < 5; r++)
 			for (int c = 0; c < 5; c++)
@@ -281,8 +281,8 @@ public class BoardTests
 					sameColour.Add((r, c));
 		Assert.True(sameColour.Count >= 3);
 
-		Vector2 bomb = BoardTestKit.Screen(4, 4);
-		Vector2 finger = BoardTestKit.Screen(4, 2);
+		Vector2 bomb = BoardTestKit.Screen(2, 4);
+		Vector2 finger = BoardTestKit.Screen(2, 2);
 		host.Press(bomb.x, bomb.y);
 		host.Drag(finger.x, (bomb.y + finger.y) / 2);
 		host.Drag(finger.x, finger.y);
@@ -291,7 +291,7 @@ public class BoardTests
 
 		foreach (var cell in sameColour)
 			Assert.Contains(cell, removed);
-		Assert.Contains((4, 4), removed);
+		Assert.Contains((2, 4), removed);
 		Assert.Empty(Engine.Exceptions);
 	}
 

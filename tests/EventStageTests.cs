@@ -31,7 +31,9 @@ public class EventStageTests
 		Assert.Equal(EStageType.EventStage, GameManager.mapData.getStageType());
 		Assert.True(host.Click("GameStartPopup(Clone)/PopupObject/StartButton"));
 		UnityEngine.Random.InitState(1);
-		for (int i = 0; i < 600 && (Engine.LoadedScene != "game" || GameManager.Instance.gameStatus != EGameStatus.Stopped); i++)
+		for (int i = 0; i < 600 && (Engine.LoadedScene != "game" || GameManager.Instance.gameStatus != EGameStatus.Appearing); i++)
+			host.Step();
+		for (int i = 0; i < 600 && GameManager.Instance.gameStatus != EGameStatus.Stopped; i++)
 			host.Step();
 		BoardTestKit.Drag(host, 2, 0, 2, 1);
 		GameTestHost.WaitFor(host, "ResultPopup(Clone)");
