@@ -942,6 +942,7 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 						t.BlockID = _data.marbleID;
 						break;
 					}
+					t = null;
 				}
 			}
 		} else {
