@@ -720,7 +720,7 @@ public partial class TileManager : MonoBehaviour , IGameManager , IUserDataManag
 		tileTable.Remove(key);
 		
 		// 실제의 타일도 없앤다
-		DestroyObject(tile);
+		DestroyObject(tile.gameObject);
 		
 		// 맵 정보도 바꾼다
 		List<ETileType> _data = GameManager.mapData.getTileDataList();
@@ -997,20 +997,22 @@ public partial class TileManager : MonoBehaviour , IGameManager , IUserDataManag
 	
 	private void pickaxeTouchBegan(Vector2 _touchedPos)
 	{
-		findTouchRowNCol(_touchedPos , out pickAxeRow , out pickAxeCol);
+		int touchRow , touchCol;
+		findTouchRowNCol(_touchedPos , out touchRow , out touchCol);
 		
 		// Checks run only when the touched cell changes, and a blocked cell leaves the aim and the
 		// previous cell unchanged.
-		if (pickAxeRow != prevPickAxeRow || pickAxeCol != prevPickAxeCol)
+		if (touchRow != prevPickAxeRow || touchCol != prevPickAxeCol)
 		{	
 			// 터치 제한
-			if (!canRemoveOneTileByItem(pickAxeRow , pickAxeCol))
+			if (!canRemoveOneTileByItem(touchRow , touchCol))
 			{
 				// 못한다면 리턴
 				return;
 			}
 			
-			
+			pickAxeRow = touchRow;
+			pickAxeCol = touchCol;
 			Vector3 pos = Utility.PositionWithRowNCol(pickAxeRow , pickAxeCol);
 			pickaxeAimSprite.transform.localPosition = pos;
 			
