@@ -331,6 +331,11 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
         {
             GameManager.Instance.addBannedColor(mostColor);
         }
+        if (mostCount == 0)
+        {
+            moveTileDown();
+            return;
+        }
 
         // The replacement colour is drawn after the ban has been added. Every recoloured tile gets
         // this same colour.
