@@ -90,6 +90,10 @@ public class TileTutorialManager : MonoBehaviour {
 			return false;
 		}
 
+		if (currentTutorialIndex < 0){
+			return false;
+		}
+
 		// 튜토리얼 종료
 		if (currentTutorialIndex >= tutorialDataList.Count){
 			// Running past the last entry ends the tutorial; tutorialEnd sets the index to -1,
