@@ -59,7 +59,7 @@ public class UIButtonAnimationSH : MonoBehaviour {
 		
 		float accumTime = 0;
 
-		Vector3 scale = Vector3.one;
+		Vector3 scale = originScale;
 		// The random delay keeps several buttons from wobbling in sync.
 		float randWaitTime = Random.Range(0.0f,1.00f);
 		
@@ -69,11 +69,11 @@ public class UIButtonAnimationSH : MonoBehaviour {
 		
 		while(true) {
 			accumTime += Time.deltaTime;
-			// One full sine cycle per second. x and y swing out of phase between 1.0 and 1.04.
+			// One full sine cycle per second. x and y swing out of phase between 1.0 and 1.04 times the original scale.
 			float degree = accumTime * 360f * Mathf.Deg2Rad;
 			
-			scale.x = 1f + (1f + Mathf.Sin(degree)) / 2f * size;
-			scale.y = 1f + (1f + Mathf.Cos(degree)) / 2f * size;
+			scale.x = originScale.x * (1f + (1f + Mathf.Sin(degree)) / 2f * size);
+			scale.y = originScale.y * (1f + (1f + Mathf.Cos(degree)) / 2f * size);
 			
 			transform.localScale = scale;
 			
