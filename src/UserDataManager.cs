@@ -387,8 +387,8 @@ public class UserDataManager {
 			// time 1800, dif 4000 gives 2 hearts and 400 seconds of progress.
 			int added = (int)(dif / mHeartChargeTime);
 			mCurHeart = savedHeart + added;
-        	// The heart is written back only when clamped; otherwise the stored value stays the
-        	// pre-refill count and the refill is recomputed from the saved mark on every load.
+        	// The heart is written back when clamped, and also whenever the saved mark moves
+        	// forward below, so the stored count always matches the stored mark.
         	if (mCurHeart > maxHeart)
         	{
             	mCurHeart = maxHeart;
@@ -399,6 +399,7 @@ public class UserDataManager {
 				// leftover part of an interval is kept for the next load.
 				double sub = (double)added * (double)mHeartChargeTime;
 				double seconds = savedSeconds + sub;
+				this.saveHeart(mCurHeart);
 				this.saveTime(seconds);
 			}
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Facebook.Unity;
 using Host;
 using UnityEngine;
@@ -32,6 +33,25 @@ public class MapShopTests
 		Assert.Equal(5, UserDataManager.Instance.currentHeart);
 		Assert.Equal("5", hearts.heartLabel.text);
 		Assert.Equal("FULL", hearts.timeLabel.text);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Hearts charged while the app was closed are saved with the moved mark, so the next start keeps them.
+	[Fact]
+	public void HeartsChargedWhileClosedStayAtTheNextStart()
+	{
+		OpenMap("heart-closed");
+		UserDataManager user = UserDataManager.Instance;
+		Assert.True(user.useHeart(3));
+		// the mark moved back by two charge intervals and a minute
+		BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+		double now = (double)typeof(UserDataManager).GetProperty("secondsFromBeginning", flags).GetValue(user);
+		typeof(UserDataManager).GetMethod("saveTime", flags).Invoke(user, new object[] { now - 2 * user.heartChargeTime - 60 });
+
+		user.reloadTimeNHeart();
+		Assert.Equal(4, user.currentHeart);
+		user.reloadTimeNHeart();
+		Assert.Equal(4, user.currentHeart);
 		Assert.Empty(Engine.Exceptions);
 	}
 
