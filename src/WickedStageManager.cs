@@ -29,6 +29,7 @@ public class WickedStageManager : MonoBehaviour {
 	private void checkWickedStage()
 	{
 		int _count = 0;
+		mIndex = -1;
 		List<MapData> _wickedMapList = GameDataManager.Instance.getAllWickedStageMapData();
 		foreach(MapData m in _wickedMapList)
 		{
