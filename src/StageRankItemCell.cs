@@ -38,7 +38,8 @@ public class StageRankItemCell : MonoBehaviour
     public void initItem(int _rank, Texture2D _photo_texture, string _photo_url, string _name, int _score, string _id)
     {
         // The player's own row never gets a send-heart button, on or off.
-        if(_id.Equals(BuddyManager.Instance.Me().id))
+        Buddy me = BuddyManager.Instance.Me();
+        if(me != null && _id.Equals(me.id))
         {
             if(objectSendButton != null)
             {
@@ -86,7 +87,7 @@ public class StageRankItemCell : MonoBehaviour
             WebTextureCacheManager.Instance.getTexture(photo, new WebTextureCacheCallback(onDownloadImage));
         }
 
-        if(!_id.Equals(BuddyManager.Instance.Me().id))
+        if(me == null || !_id.Equals(me.id))
         {
             UpdateSendHeartButton();
         }
