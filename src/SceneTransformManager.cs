@@ -362,9 +362,9 @@ public class SceneTransformManager : MonoBehaviour {
 		if (darkness == null)
 			return false;
 		
-		// A cover still visible means a transition is in progress, so the caller loads
-		// synchronously instead.
-		if (darkness.alpha > 0)
+		// A cover still visible before any transition has begun means the arrival fade has not
+		// finished, so the caller loads synchronously instead.
+		if (darkness.alpha > 0 && sceneName == null)
 			return false;
 		
 		// Returning true while fading makes repeated calls no-ops instead of triggering a direct
