@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// registered IGameManager listener of each change, and decides when the stage is won or lost.
 /// Its clock is driven by TileManager (update), not by the engine.
 /// Split in parts: this file holds the stage flow, listeners, moves, time and the decision;
-/// GameManager.2.cs the goals; GameManager.3.cs items, colours, combos, score and board geometry.
+/// GameManager.Goals.cs the goals; GameManager.ItemsColorsScore.cs items, colours, combos, score and board geometry.
 /// </summary>
 public partial class GameManager
 {
