@@ -41,7 +41,7 @@ public class EventStageManager : Singleton<EventStageManager> {
 	private bool isResetFullTime = false;
 	private bool isFullTimeClockStart = false;
 	private bool isTimeOver = false;
-	private bool isEventOverCheachForBugFix = false;
+	private bool isEventOverCheck = false;
 
 	private EventWorldMapPopup worldPopup;
 	private EventButton eventButton;
