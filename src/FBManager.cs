@@ -279,11 +279,11 @@ public class FBManager
 			Debug.Log("name : "+name);
 			Debug.Log("id : "+uid);
 			
-			var picture1 = list["picture"] as Dictionary<string, object>;
-			if (picture1 != null)
+			var picture = list["picture"] as Dictionary<string, object>;
+			if (picture != null)
 			{
-				var datax = picture1["data"] as Dictionary<string, object>;
-				string picUrl = (string)datax["url"];
+				var pictureData = picture["data"] as Dictionary<string, object>;
+				string picUrl = (string)pictureData["url"];
 				photo_url = picUrl;
 			}
 			
@@ -372,8 +372,8 @@ public class FBManager
 				Dictionary<string, object> picture = dict["picture"] as Dictionary<string, object>;
 				if (picture != null)
 				{
-					var datax = picture["data"] as Dictionary<string, object>;
-					string picUrl = (string)datax["url"];
+					var pictureData = picture["data"] as Dictionary<string, object>;
+					string picUrl = (string)pictureData["url"];
 					photo_url = picUrl;
 				}
 				
@@ -472,9 +472,9 @@ public class FBManager
 				Dictionary<string, object> picture = dict["picture"] as Dictionary<string, object>;
 				if (picture != null)
 				{
-					var datax = picture["data"] as Dictionary<string, object>;
+					var pictureData = picture["data"] as Dictionary<string, object>;
 					
-					string picUrl = (string)datax["url"];
+					string picUrl = (string)pictureData["url"];
 					photo_url = picUrl;	
 				}
 				
@@ -549,12 +549,12 @@ public class FBManager
 			originJson.Add("fb:app_id", Facebook.Unity.FB.AppId);
 			string jsonStr = Json.Serialize(originJson);
 			
-			Dictionary<string, string> datass = new Dictionary<string, string>();
+			Dictionary<string, string> formData = new Dictionary<string, string>();
 			// The Open Graph object goes as a JSON string under the object type name, and the
 			// action is marked explicitly shared.
-			datass.Add(og_object, jsonStr);
-			datass.Add("fb:explicitly_shared", "true");
-			FB.API("me/wickedsw:" + og_action + "?", HttpMethod.POST, ShareCallback, datass);
+			formData.Add(og_object, jsonStr);
+			formData.Add("fb:explicitly_shared", "true");
+			FB.API("me/wickedsw:" + og_action + "?", HttpMethod.POST, ShareCallback, formData);
 		}
 	}
 	
@@ -608,10 +608,10 @@ public class FBManager
 					originJson.Add("fb:app_id", Facebook.Unity.FB.AppId);
 					string jsonStr = Json.Serialize(originJson);
 					
-					Dictionary<string, string> datass = new Dictionary<string, string>();
-					datass.Add(_og_object, jsonStr);
-					datass.Add("fb:explicitly_shared", "true");
-					FB.API("me/wickedsw:" + _og_action + "?", HttpMethod.POST, ShareCallback, datass);
+					Dictionary<string, string> formData = new Dictionary<string, string>();
+					formData.Add(_og_object, jsonStr);
+					formData.Add("fb:explicitly_shared", "true");
+					FB.API("me/wickedsw:" + _og_action + "?", HttpMethod.POST, ShareCallback, formData);
 				}
 			}
 			else
