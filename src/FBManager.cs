@@ -524,9 +524,9 @@ public class FBManager
 			return;
 		}
 		
-		string prevTokenString = Facebook.Unity.Utilities.ToCommaSeparateList(Facebook.Unity.AccessToken.CurrentAccessToken.Permissions);
+		string grantedPermissions = Facebook.Unity.Utilities.ToCommaSeparateList(Facebook.Unity.AccessToken.CurrentAccessToken.Permissions);
 		// A plain substring test on the comma-separated list of granted permissions.
-		if (prevTokenString.Contains("publish_actions") == false)
+		if (grantedPermissions.Contains("publish_actions") == false)
 		{
 			_og_action = og_action;
 			_og_object = og_object;
@@ -596,8 +596,8 @@ public class FBManager
 			{
 				_fb_accessToken = Facebook.Unity.AccessToken.CurrentAccessToken.TokenString;
 				
-				string tokenString = Facebook.Unity.Utilities.ToCommaSeparateList(Facebook.Unity.AccessToken.CurrentAccessToken.Permissions);
-				if (tokenString.Contains("publish_actions"))
+				string grantedPermissions = Facebook.Unity.Utilities.ToCommaSeparateList(Facebook.Unity.AccessToken.CurrentAccessToken.Permissions);
+				if (grantedPermissions.Contains("publish_actions"))
 				{
 					Dictionary<string, string> originJson = new Dictionary<string, string>();
 					originJson.Add("og:url", "https://apps.facebook.com/wickedsw");
