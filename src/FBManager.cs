@@ -283,8 +283,7 @@ public class FBManager
 			if (picture != null)
 			{
 				var pictureData = picture["data"] as Dictionary<string, object>;
-				string picUrl = (string)pictureData["url"];
-				photo_url = picUrl;
+				photo_url = (string)pictureData["url"];
 			}
 			
 			_fb_id = uid;
@@ -373,8 +372,7 @@ public class FBManager
 				if (picture != null)
 				{
 					var pictureData = picture["data"] as Dictionary<string, object>;
-					string picUrl = (string)pictureData["url"];
-					photo_url = picUrl;
+					photo_url = (string)pictureData["url"];
 				}
 				
 				_listFbFriend.Add(new Buddy(Buddy.BuddyType.TYPE_FACEBOOK, id, name, photo_url, null, -1, -1, false, 0));
@@ -474,8 +472,7 @@ public class FBManager
 				{
 					var pictureData = picture["data"] as Dictionary<string, object>;
 					
-					string picUrl = (string)pictureData["url"];
-					photo_url = picUrl;	
+					photo_url = (string)pictureData["url"];	
 				}
 				
 				_listInvitableFbFriend.Add(new Buddy(Buddy.BuddyType.TYPE_FACEBOOK, id, name, photo_url, null, -1, -1, false, 0));
