@@ -41,8 +41,7 @@ public class EffectAfterMatch : Effect {
 		}
 		
 		
-		string name = "jelly_map_icon";
-		bg.spriteName = name;
+		bg.spriteName = "jelly_map_icon";
 	}
 	
 	protected override void effectBegan () {
