@@ -385,9 +385,9 @@ public class EventStageManager : Singleton<EventStageManager> {
 
 		Facebook.Unity.FB.LogAppEvent("eventstart", 1f, eventValues);
 
-		DateTime discoutDate = start.AddHours (48);
+		DateTime reminderDate = start.AddHours (48);
 		string eventPush = Localization.Get ("event_push_notclear");
-		LocalNotification.AddPushNotification (discoutDate, "Wicked Snow White", eventPush, "event_push_notclear");
+		LocalNotification.AddPushNotification (reminderDate, "Wicked Snow White", eventPush, "event_push_notclear");
 	}
 
 	private void SetClock()
