@@ -498,9 +498,9 @@ public class EventStageManager : Singleton<EventStageManager> {
 	/// Every state change that must survive a restart goes through here so the field and storage
 	/// stay equal.
 	/// </summary>
-	private void SetNSave<T> (ref T key, T value, EEventSaveFilePath path) {
-		key = value;
+	private void SetNSave<T> (ref T field, T value, EEventSaveFilePath path) {
+		field = value;
 
-		Utility.saveValue<T> (path.ToString(), key);
+		Utility.saveValue<T> (path.ToString(), field);
 	}
 }
