@@ -47,8 +47,7 @@ public class FacebookButton : MonoBehaviour
 		{
 			if (labelButton != null)
 			{
-				string changeLabel = Localization.Get("facebook_connect");
-				labelButton.text = changeLabel;
+				labelButton.text = Localization.Get("facebook_connect");
 			}
 		}
 		else if (_isChangeLabel == false)
@@ -59,8 +58,7 @@ public class FacebookButton : MonoBehaviour
 		{
 			if (labelButton != null)
 			{
-				string changeLabel = Localization.Get("facebook_disconnect");
-				labelButton.text = changeLabel;
+				labelButton.text = Localization.Get("facebook_disconnect");
 			}
 		}
 	}
@@ -154,16 +152,14 @@ public class FacebookButton : MonoBehaviour
 				{
 					if (labelButton != null)
 					{
-						string changeLabel = Localization.Get("facebook_connect");
-						labelButton.text = changeLabel;
+						labelButton.text = Localization.Get("facebook_connect");
 					}
 				}
 				else
 				{
 					if (labelButton != null)
 					{
-						string changeLabel = Localization.Get("facebook_disconnect");
-						labelButton.text = changeLabel;
+						labelButton.text = Localization.Get("facebook_disconnect");
 					}
 				}
 			}
@@ -192,8 +188,7 @@ public class FacebookButton : MonoBehaviour
 			
 			if (labelButton != null)
 			{
-				string changeLabel = Localization.Get("facebook_connect");
-				labelButton.text = changeLabel;
+				labelButton.text = Localization.Get("facebook_connect");
 			}
 		}
 		else
