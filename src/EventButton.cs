@@ -46,14 +46,12 @@ public class EventButton : MonoBehaviour
 	      	if( ProcessSaveManager.sharedManager.getLastUnlockedTicketIndex() >= 0)
 	        {
 	            sprite.spriteName = "wsw_icon_normal";
-				string text = Localization.Get("event_title");
-				label.text = text;
+				label.text = Localization.Get("event_title");
 	        }
 	        else
 	        {
 	               sprite.spriteName = "wsw_icon_lock";
-					string text = Localization.Get("event_button_unlock");
-	                label.text = text;
+					label.text = Localization.Get("event_button_unlock");
 	        }
 		}
     }
