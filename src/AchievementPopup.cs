@@ -76,13 +76,13 @@ public class AchievementPopup : PopupNormalBig {
 			}
 			
 			if(target != null) {
-				GameObject gameObject = Instantiate(achievementItem, new Vector3(0f, 0f, 1f), Quaternion.identity) as GameObject;
-				gameObject.transform.parent = grid.transform;
-				gameObject.transform.position = new Vector3(0f, 0f, 0f);
-				gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+				GameObject itemObject = Instantiate(achievementItem, new Vector3(0f, 0f, 1f), Quaternion.identity) as GameObject;
+				itemObject.transform.parent = grid.transform;
+				itemObject.transform.position = new Vector3(0f, 0f, 0f);
+				itemObject.transform.localScale = new Vector3(1f, 1f, 1f);
 				
-				AchievementItemCell cs = gameObject.GetComponent<AchievementItemCell>();
-				cs.initItem(target, AchievementExManager.sharedManager.getValue(target.category),
+				AchievementItemCell cell = itemObject.GetComponent<AchievementItemCell>();
+				cell.initItem(target, AchievementExManager.sharedManager.getValue(target.category),
 				            AchievementExManager.sharedManager.isClearAchievement(target.index),
 				            AchievementExManager.sharedManager.isAcceptRewardAchievement(target.index));	
 			}
