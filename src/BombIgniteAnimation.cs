@@ -12,7 +12,7 @@ public class BombIgniteAnimation : MonoBehaviour
 	int loop_index = -1;
 	private int index = 0;
 	private List<float> listAngles;
-	private List<float> listVelocity;
+	private List<float> listDurations;
 
 	// Use this for initialization
 	void Start ()
@@ -41,18 +41,18 @@ public class BombIgniteAnimation : MonoBehaviour
 		listAngles.Add(-30f);
 		listAngles.Add(30f);
 
-		listVelocity = new List<float>();
+		listDurations = new List<float>();
 		// Duration in seconds for each matching step in the angle list; both lists must be the
 		// same length.
-		listVelocity.Add(0.08f);
-		listVelocity.Add(0.10f);
-		listVelocity.Add(0.10f);
-		listVelocity.Add(0.08f);
-		listVelocity.Add(0.08f);
-		listVelocity.Add(0.08f);
-		listVelocity.Add(0.08f);
-		listVelocity.Add(0.08f);
-		listVelocity.Add(0.08f);
+		listDurations.Add(0.08f);
+		listDurations.Add(0.10f);
+		listDurations.Add(0.10f);
+		listDurations.Add(0.08f);
+		listDurations.Add(0.08f);
+		listDurations.Add(0.08f);
+		listDurations.Add(0.08f);
+		listDurations.Add(0.08f);
+		listDurations.Add(0.08f);
 
 		// After the last step, playback restarts from step 5, so the swing repeats the tail
 		// forever.
@@ -82,7 +82,7 @@ public class BombIgniteAnimation : MonoBehaviour
 		float abs_target_angle = Mathf.Abs(target_angle);
 
 		// Degrees per second, e.g. 60 degrees over 0.10 s gives 600.
-		float cur_velocity = abs_target_angle / listVelocity[index];
+		float cur_velocity = abs_target_angle / listDurations[index];
 		float moved_angle = 0f;
 
 		while(moved_angle < abs_target_angle)
