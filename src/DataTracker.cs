@@ -270,8 +270,8 @@ public class DataTracker : SceneSingleton<DataTracker> {
 			object obj = dicAppTracker[KEY_INSTALL_DATE];
 			// Converts through the string form instead of casting, so it works whether the stored
 			// object is a DateTime or text.
-			DateTime releaseDate = Convert.ToDateTime(obj.ToString());
-			return releaseDate;
+			DateTime installDate = Convert.ToDateTime(obj.ToString());
+			return installDate;
 		}
 
 		return DateTime.Now;
