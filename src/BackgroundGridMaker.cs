@@ -235,16 +235,16 @@ public class BackgroundGridMaker : MonoBehaviour, IGameManager
 				// 2*3 + 0 = 6, TopLeft; so in this enum "Top" means one column further, not one
 				// row.
 				int _num = (_colD + 1) * 3 + (_rowD + 1); 
-				EEdgeDirection _enum = (EEdgeDirection)_num;
+				EEdgeDirection _neighbourDir = (EEdgeDirection)_num;
 				// Even values 0, 2, 6 and 8 are the diagonal neighbours; 4 (NoDir) is skipped
 				// above, so odd values 1, 3, 5 and 7 are the four side neighbours.
 				if(_num % 2 == 0)
 				{
-					_cornerDirs.Add(_enum);
+					_cornerDirs.Add(_neighbourDir);
 				}
 				else
 				{
-					_edgeDirs.Add(_enum);
+					_edgeDirs.Add(_neighbourDir);
 				}
 			}
 		}
@@ -577,14 +577,14 @@ public class BackgroundGridMaker : MonoBehaviour, IGameManager
 					continue;
 				
 				int _num = (_colD + 1) * 3 + (_rowD + 1); 
-				EEdgeDirection _enum = (EEdgeDirection)_num;
+				EEdgeDirection _neighbourDir = (EEdgeDirection)_num;
 				if(_num % 2 == 0)
 				{
-					_cornerDirs.Add(_enum);
+					_cornerDirs.Add(_neighbourDir);
 				}
 				else
 				{
-					_edgeDirs.Add(_enum);
+					_edgeDirs.Add(_neighbourDir);
 				}
 			}
 		}
