@@ -9,9 +9,9 @@ public class BackgroundGravityAnimation : MonoBehaviour
 		
 	bool spriteMade;
 
-	void makeSprite(TweenPosition _pos) {
+	void makeSprite(TweenPosition _tween) {
 		UISprite sprite = null;
-		if (_pos == null)
+		if (_tween == null)
 		{			
 			sprite = NGUITools.AddSprite(gameObject, atlas, "m4_m6_center");
 			sprite.width = 56;
@@ -19,7 +19,7 @@ public class BackgroundGravityAnimation : MonoBehaviour
 			sprite.depth = -1;
 			
 		}else{
-			sprite = _pos.cachedTransform.gameObject.GetComponent<UISprite>();
+			sprite = _tween.cachedTransform.gameObject.GetComponent<UISprite>();
 		}
 
 		Vector3 pos = GameManager.Instance.getTileAreaPosition();
