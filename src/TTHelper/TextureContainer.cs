@@ -7,13 +7,13 @@ namespace TTHelper {
 	/// </summary>
 	public class TextureContainer {
 
-		private Dictionary<string, Texture> tList;
+		private Dictionary<string, Texture> textureDic;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="TTHelper.TextureContainer"/> class.
 		/// </summary>
 		public TextureContainer() {
-			tList = new Dictionary<string, Texture>();
+			textureDic = new Dictionary<string, Texture>();
 		}
 
 		/// <summary>
@@ -23,7 +23,7 @@ namespace TTHelper {
 		/// <param name="texture">Texture.</param>
 		public void Add(string name, Texture texture) {
 			// Dictionary.Add throws on a duplicate name; it does not replace the existing entry.
-			tList.Add(name, texture);
+			textureDic.Add(name, texture);
 		}
 
 		/// <summary>
@@ -33,9 +33,9 @@ namespace TTHelper {
 		/// <param name="name">Name.</param>
 		public Texture GetTexture(string name) {
 			// A missing name returns null instead of throwing.
-			if(!tList.ContainsKey(name))
+			if(!textureDic.ContainsKey(name))
 				return null;
-			return tList [name];
+			return textureDic [name];
 		}
 	}
 }
