@@ -11,8 +11,7 @@ public class AdRewardData
     public AdRewardData(XmlNode _n)
     {
         mIndex = Utility.XmlParseInt(_n, "index");
-        int type = Utility.XmlParseInt(_n, "type");
-        mType = (EAdRewardType)type;
+        mType = (EAdRewardType)Utility.XmlParseInt(_n, "type");
 
         mRewardValue = Utility.XmlParseInt(_n, "value");
         mMaxCount = Utility.XmlParseInt(_n, "maxcount");

@@ -49,8 +49,7 @@ public class AndroidLinkManager {
         {
             if (androidObject == null)
                 return null;
-            var activityContext = androidObject.Call<AndroidJavaObject>("getApplicationContext");
-            return activityContext;
+            return androidObject.Call<AndroidJavaObject>("getApplicationContext");
         }
     }
 }

@@ -11,9 +11,7 @@ public class AtlasLoader : MonoBehaviour
     {
         get
         {
-            AtlasLoader loader = UnityEngine.Object.FindObjectOfType(typeof(AtlasLoader)) as AtlasLoader;
-
-            return loader;
+            return UnityEngine.Object.FindObjectOfType(typeof(AtlasLoader)) as AtlasLoader;
         }
     }
 }

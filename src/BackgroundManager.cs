@@ -36,8 +36,7 @@ public class BackgroundManager : MonoBehaviour
 			bg_num = (episodeNum % 9) + 1;
 		}
 
-		Texture texture2 = Resources.Load<Texture> ("map_bg_canvas/map_" + bg_num);
-		texture.mainTexture = texture2;
+		texture.mainTexture = Resources.Load<Texture> ("map_bg_canvas/map_" + bg_num);
         Vector2 window_size = Utility.WindowSize;
 
         texture.MakePixelPerfect();
