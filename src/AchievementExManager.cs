@@ -239,7 +239,7 @@ public class AchievementExManager
 		try {
 			// Percentage of the goal reached, at least 1 and not capped. For example, 30 of 120
 			// gives 25, and 150 of 100 gives 150.
-			float value = (float)_value / (float)_data.value * 100; 
+			float value = (float)_value / _data.value * 100; 
 			if(value < 1) {
 				value = 1;
 			}

@@ -71,7 +71,7 @@ public class AchievementItemCell : MonoBehaviour {
 		labelGoalStatus.text = currentValue.ToString() + "/" + achievement.value.ToString();
 		
 		// For example, 30 of 120 gives a fill of 0.25.
-		float progress = (float)currentValue / (float)achievement.value;
+		float progress = (float)currentValue / achievement.value;
 		spriteGauge.fillAmount = progress;
 		
 		if(isCleardAchievement) {

@@ -144,11 +144,11 @@ public class BombIgniteAnimation : MonoBehaviour
 		
 		// Reads the current size as full size; calling again mid-scale would shrink from the
 		// already reduced size.
-		float target_width = ((float)tSprite.width) * end_scale;
-		float target_height = ((float)tSprite.height) * end_scale;
+		float target_width = tSprite.width * end_scale;
+		float target_height = tSprite.height * end_scale;
 		
-		float start_width = ((float)tSprite.width) * start_scale;
-		float start_height = ((float)tSprite.height) * start_scale;
+		float start_width = tSprite.width * start_scale;
+		float start_height = tSprite.height * start_scale;
 
 		tSprite.width = (int)start_width;
 		tSprite.height = (int)start_height;

@@ -24,7 +24,7 @@ public class BossAIAimObject : MonoBehaviour
 	void Awake()
 	{
 		// Scale is relative to a 480-wide reference, e.g. a 960-wide window gives 0.5.
-		float screenRatio = (float)480 / Utility.WindowSize.x;
+		float screenRatio = 480f / Utility.WindowSize.x;
 		gameObject.transform.localScale = new Vector3(screenRatio, screenRatio,1);
 
 		darkness.alpha = 0f;
