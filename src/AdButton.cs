@@ -98,8 +98,7 @@ public class AdButton : MonoBehaviour {
 			return;
 		
 		// The enum's integer value is the lookup key into the reward table.
-		int iButtonPos = (int)eAdButtonPosition;
-		adRewardData = GameDataManager.Instance.getAdRewardData(iButtonPos);
+		adRewardData = GameDataManager.Instance.getAdRewardData((int)eAdButtonPosition);
 		
 		if (adRewardData == null)
 			return ;

@@ -230,9 +230,7 @@ public class BalanceAutomationManager : SceneSingleton<BalanceAutomationManager>
 			return null;
 		}
 
-		MapBalanceTierSelectData data = mapBalanceTierSelectDataDic [episodeNumber];
-
-		return data;
+		return mapBalanceTierSelectDataDic [episodeNumber];
 	}
 
 
