@@ -447,19 +447,19 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 		if( tNormalTiles == null || tNormalTiles.Count <= 0 )
 			return;
 		
-		bool hasNoDecayed = false;
+		bool hasTargetableTile = false;
 		foreach( Tile t in tNormalTiles )
 		{
 			if( !t.decayed && !treasureOpenerDic.ContainsKey( makeHashKey( t.getRow(), t.getCol() ) ) )
 			{
-				hasNoDecayed = true;
+				hasTargetableTile = true;
 				break;
 			}
 		}
 		
 		// Without this check the loop below would never end when every normal tile is decayed
 		// or already has a pending opener.
-		if( !hasNoDecayed )
+		if( !hasTargetableTile )
 			return;
 		
 		Tile dTile = null;
