@@ -1036,7 +1036,7 @@ public partial class TileManager : MonoBehaviour , IGameManager , IUserDataManag
                     introSprite.transform.localPosition = tile.transform.localPosition;
 
                     float animDuration = 1.5f;
-                    float burekMove = 0.2f;
+                    float regenDelay = 0.2f;
 
                     TweenScale tScale = TweenScale.Begin(introSprite.gameObject, animDuration, new Vector3(0.5f, 0.5f, 1.0f));
 
@@ -1066,18 +1066,18 @@ public partial class TileManager : MonoBehaviour , IGameManager , IUserDataManag
                     TweenScale regenScale = TweenScale.Begin(tile.tSprite.gameObject, animDuration, new Vector3(1.0f, 1.0f, 1.0f));
                     regenScale.steeperCurves = true;
                     regenScale.method = UITweener.Method.EaseIn;
-                    regenScale.delay = burekMove;
+                    regenScale.delay = regenDelay;
 
                     TweenRotation regenRotation = TweenRotation.Begin(tile.tSprite.gameObject, animDuration, rotation);
                     regenRotation.steeperCurves = true;
                     regenRotation.method = UITweener.Method.EaseIn;
-                    regenRotation.delay = burekMove;
+                    regenRotation.delay = regenDelay;
 
                     tile.tSprite.alpha = 0;
                     TweenAlpha regenAlpha = TweenAlpha.Begin(tile.tSprite.gameObject, animDuration, 1.0f);
                     regenAlpha.steeperCurves = true;
                     regenAlpha.method = UITweener.Method.EaseIn;
-                    regenAlpha.delay = burekMove;
+                    regenAlpha.delay = regenDelay;
 
                     // purchased 컴포넌트가 첨부 되어 있다면 떼어서 구매 상태를 무시함 
                     TilePurchased targetComp = tile.gameObject.GetComponent<TilePurchased>();
