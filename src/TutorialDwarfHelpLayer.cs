@@ -114,12 +114,12 @@ public class TutorialDwarfHelpLayer : TutorialLayer
 		if (_sp == null) return;
 		
 		// Fades out over the other half of the cycle, so each full cycle takes animationTime.
-		TweenAlpha tawlpa = TweenAlpha.Begin(_sp.gameObject, animationTime * 0.5f, 0);
+		TweenAlpha fadeOut = TweenAlpha.Begin(_sp.gameObject, animationTime * 0.5f, 0);
 		
-		tawlpa.steeperCurves = true;
-		tawlpa.method = UITweener.Method.EaseIn;
-		tawlpa.callWhenFinished = "spriteReAnimationEnded";
-		tawlpa.eventReceiver = gameObject;
+		fadeOut.steeperCurves = true;
+		fadeOut.method = UITweener.Method.EaseIn;
+		fadeOut.callWhenFinished = "spriteReAnimationEnded";
+		fadeOut.eventReceiver = gameObject;
 	}
 	
 	private void spriteReAnimationEnded(TweenAlpha _alpha)
