@@ -117,7 +117,7 @@ public class UIButtonAnimationSH : MonoBehaviour {
 		float pushingTime = (_isPressed) ? 0.2f : this.scaleSmallerTime;
 		// On release the target scale is 1 minus the hold factor, for example 0.77 at most. Auto
 		// presses take the 0.51 power of it, which softens the dip.
-		float hashScale = (_isPressed) ? biggerScaleValue : 1f - this.scaleSmallerTime;
+		float scaleFactor = (_isPressed) ? biggerScaleValue : 1f - this.scaleSmallerTime;
 		
 		if (_isAuto) {
 			if (!_isPressed) {
@@ -127,10 +127,10 @@ public class UIButtonAnimationSH : MonoBehaviour {
 				pushingTime *= 1.25f;
 			}
 			
-			hashScale = Mathf.Pow(hashScale, 0.51f);
+			scaleFactor = Mathf.Pow(scaleFactor, 0.51f);
 		}
 		
-		Vector3 targetScale = originScale * hashScale;
+		Vector3 targetScale = originScale * scaleFactor;
 		targetScale.z = originScale.z;
 		
 		TweenScale tScale = TweenScale.Begin(gameObject, pushingTime, targetScale);
