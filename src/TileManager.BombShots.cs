@@ -718,10 +718,10 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
             {
                 int gabRow = rowDif / 2;
                 int gabCol = colDif / 2;
-                string hashKeyAlpha = makeHashKey(currentRow + gabRow, currentCol + gabCol);
-                if (tileTable.ContainsKey(hashKeyAlpha))
+                string midHashKey = makeHashKey(currentRow + gabRow, currentCol + gabCol);
+                if (tileTable.ContainsKey(midHashKey))
                 {
-                    Tile tile = tileTable[hashKeyAlpha];
+                    Tile tile = tileTable[midHashKey];
                     GatherOneTileForAnimation(tile, _target, _aiming, _actionType);
                 }
             }
