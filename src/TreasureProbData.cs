@@ -85,7 +85,7 @@ public class TreasureProbData
 		get
 		{
 			// 0~summary 의 값을 구한다
-			int r = Random.Range(0, (int)summary);
+			int r = Random.Range(0, summary);
 			int sum = 0;
 			
 			// Stays Invalid only when there are no weights, since Range(0, 0) returns 0 and the
