@@ -374,7 +374,7 @@ public class UserDataManager {
 		Utility.resetSavedData (this.backgroundTimeFileName);	
 
 		// Heart recouping
-		double savedSeconds = (double)Utility.loadValue<double>(this.secondsFileName);
+		double savedSeconds = Utility.loadValue<double>(this.secondsFileName);
 		// A missing or non-positive mark counts as "now", so a fresh install refills nothing.
 		if (savedSeconds <= 0) {
 			savedSeconds = this.secondsFromBeginning;
