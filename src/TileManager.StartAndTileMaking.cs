@@ -72,7 +72,7 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 
 		// The arrow points along the board's gravity values, while the _xValue/_yValue arguments
 		// only shift its position.
-		Vector3 sTmp = new Vector3((float)xGravityValue, (float)yGravityValue, 0f);
+		Vector3 sTmp = new Vector3(xGravityValue, yGravityValue, 0f);
 		arrow.SetDirection(sTmp);
 
 		Vector3 p = Utility.PositionWithRowNCol(_row, _col);
