@@ -868,9 +868,9 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
 
 	private float distanceFromCenter(Tile _t)
 	{
-		float center = (gravityMovingDirection == EMovingDirection.Vertical) ? (float)maxRow : (float)maxCol;
+		float center = (gravityMovingDirection == EMovingDirection.Vertical) ? maxRow : maxCol;
 		center = center * 0.5f;
-		float targetValue = (gravityMovingDirection == EMovingDirection.Vertical) ? (float)_t.getRow() : (float)_t.getCol();
+		float targetValue = (gravityMovingDirection == EMovingDirection.Vertical) ? _t.getRow() : _t.getCol();
 
 		return Mathf.Abs(center - targetValue);
 	}
