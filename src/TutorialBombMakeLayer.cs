@@ -109,7 +109,7 @@ public class TutorialBombMakeLayer : TutorialLayer {
 	{
 		Vector3 retScale = Vector3.one;
 		
-		Vector3 window = (Vector3)Utility.WindowSize;
+		Vector3 window = Utility.WindowSize;
 		// Scale is relative to a 480-wide layout, e.g. a 720-wide window gives 1.5.
 		retScale = retScale * (window.x / 480f);		// 전체 크기 조정 (가로 기준)
 		
