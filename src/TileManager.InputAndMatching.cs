@@ -102,7 +102,7 @@ public partial class TileManager : MonoBehaviour, IGameManager, IUserDataManager
         if (!tile.isTileBombCanShoot(true) && !tile.isTileExplosive ) return false;
 
         
-        TileAnimationObject tao = TileAimingAction(tile, tile, ETileActionType.Remove);
+        TileAimingAction(tile, tile, ETileActionType.Remove);
 
         return true;
     }
