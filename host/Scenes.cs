@@ -297,7 +297,7 @@ namespace Host
 			Add<EffectManager>("EffectManager", ui);
 
 			// what TileManager.Awake looks up, made before it; TimeBombManager's Start must run before
-			// TileManager's (issue 14)
+			// TileManager's
 			Add<TimeBombManager>("TimeBombManager", ui).tileBoard = board;
 			Add<GravityManager>("GravityManager", ui);
 			MirrorManager mirror = Add<MirrorManager>("MirrorManager", ui);
