@@ -10,7 +10,7 @@ public class UIScrollView : MonoBehaviour
 		{
 			Vector2 min, max;
 			UIWidget.RelativeRect(transform, out min, out max);
-			return new Bounds((Vector3)((min + max) * 0.5f), (Vector3)(max - min));
+			return new Bounds((min + max) * 0.5f, max - min);
 		}
 	}
 
