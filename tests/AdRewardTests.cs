@@ -19,7 +19,7 @@ public class AdRewardTests
 	static void Steps(int n)
 	{
 		for (int i = 0; i < n; i++)
-			Engine.Step(1f / 30f);
+			Engine.Step(Host.GameHost.FrameTime);
 	}
 
 	// The map's ad button under a UI root that holds the popup manager.

@@ -22,7 +22,7 @@ public class NetworkTests
 		send(r => reply = r);
 		for (int i = 0; reply == null && i < 500; i++)
 		{
-			Engine.Step(1f / 30f);
+			Engine.Step(Host.GameHost.FrameTime);
 			System.Threading.Thread.Sleep(5);
 		}
 		Assert.NotNull(reply);
