@@ -37,7 +37,7 @@ public class GameObjectPool
 			}
 		}
 		
-		GameObject newObject = Object.Instantiate(_prefab) as GameObject;
+		GameObject newObject = Object.Instantiate(_prefab);
 		newObject.SetActive(true);
 		prefabIdOfObject[newObject.GetInstanceID()] = prefabId;
 		return newObject;

@@ -263,7 +263,7 @@ public class GameSceneItemUIManager : MonoBehaviour
 	public void refreshItem()
 	{
 		// Uses an exact type match, so subclasses of ItemSideUIUsingItem are not refreshed.
-		if( ( ( object )sideUIManager.component ).GetType() == typeof( ItemSideUIUsingItem ) )
+		if( sideUIManager.component.GetType() == typeof( ItemSideUIUsingItem ) )
 		{
 			ItemSideUIUsingItem usingSide = ( ItemSideUIUsingItem )( sideUIManager.component );
 			

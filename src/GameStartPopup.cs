@@ -237,7 +237,7 @@ public class GameStartPopup : PopupNormalBig {
 
 	private void showRecommandItemPopup() {
 		if(recommandComponent == null && recommandComponentSample != null) {
-			GameObject go = NGUITools.AddChild(popupObject, recommandComponentSample.gameObject) as GameObject;
+			GameObject go = NGUITools.AddChild(popupObject, recommandComponentSample.gameObject);
 			recommandComponent = go.GetComponent<ItemRecommandComponent> ();
 			if(recommandComponent == null) {
 				Debug.LogError("WRONG PREFAB " + go);

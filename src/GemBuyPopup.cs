@@ -129,7 +129,7 @@ public class GemBuyPopup : PopupNormalBig, IIAPHelperListener {
 			if( UserDataManager.Instance.coinPurchasedUser != d.first_purchase)
 			{
 				skuList.Add(d.inAppPurchaseProductSKUID);
-				makeGemButton(d, (int)i++);
+				makeGemButton(d, i++);
 			}
 		}
 		string [] arrSkuList = skuList.ToArray();

@@ -57,7 +57,7 @@ IUserDataManager
 			else
 			{
 				long day = s / (1 * 24 * 3600);
-				s = (int)s % (1 * 24 * 3600);
+				s = s % (1 * 24 * 3600);
 				long time = s / 3600;
 				s %= 3600;
 				long min = s / 60;

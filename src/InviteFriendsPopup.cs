@@ -183,7 +183,7 @@ public class InviteFriendsPopup : PopupNormalBig
         {
             Buddy _buddy = fbFriendList[i];
 
-            GameObject new_contents = (GameObject)Instantiate(inviteFriendsCellSample, new Vector3(0, 0, 1), Quaternion.identity);
+            GameObject new_contents = Instantiate(inviteFriendsCellSample, new Vector3(0, 0, 1), Quaternion.identity);
 
             new_contents.transform.parent = grid.transform;
             new_contents.transform.position = new Vector3(0, 0, 0);

@@ -18,7 +18,7 @@ public class ItemMetaData {
 	public ItemMetaData(XmlNode _n ,EItemKindType _kindType)
 	{
 		mIndex = Utility.XmlParseInt(_n, "index");
-		mItemType = (EItemType)Utility.FindItemType(mIndex,_kindType);
+		mItemType = Utility.FindItemType(mIndex,_kindType);
 		mItemKindType = _kindType;
 		mName = Utility.XmlParseString(_n, "name");
 		mPrice = Utility.XmlParseInt(_n, "price");
