@@ -143,7 +143,7 @@ public class GameStartManager : MonoBehaviour {
 
 
 		// Only data loading type 0 needs translateAllData.
-		if(GameDataManager.Instance.gameDataLoadingType == 0){
+		if(GameDataManager.Instance.gameDataLoadingType == EGameDataLoadingType.InResource){
 			GameDataManager.Instance.translateAllData();
 		}
 

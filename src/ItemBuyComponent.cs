@@ -364,7 +364,7 @@ public class ItemBuyComponent : MonoBehaviour, IIAPHelperListener
 					ItemMetaData metaData = GameDataManager.Instance.getItemData(itemData.itemType);
 
 					Dictionary<string, object> parameterDic = new Dictionary<string, object>();
-					if((int)itemData.itemType > -1 && (int)itemData.itemType < 7) {
+					if(itemData.itemType > EItemType.BeforeGameIndexStart && itemData.itemType < EItemType.BeforeGameIndexEnd) {
 						parameterDic.Add("place", "beforeitem");
 					} else {
 						parameterDic.Add("place", "ingameitem");

@@ -363,7 +363,7 @@ public class ItemRecommandComponent : MonoBehaviour, IIAPHelperListener {
 				if(isFree == false){
 					ItemMetaData iData = GameDataManager.Instance.getItemData(itemData.itemType);
 					var parameters = new Dictionary<string, object>();
-					if((int)itemData.itemType > -1 && (int)itemData.itemType < 7){
+					if(itemData.itemType > EItemType.BeforeGameIndexStart && itemData.itemType < EItemType.BeforeGameIndexEnd){
 						parameters.Add("place", "beforeitem");
 					}else{
 						parameters.Add("place", "ingameitem");
