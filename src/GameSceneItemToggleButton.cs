@@ -19,9 +19,7 @@ public class GameSceneItemToggleButton : MonoBehaviour
 		
 		// Flips the plate's x about movingPosition/2. For example, with movingPosition 0, x 200
 		// goes to -200 and back, so each click toggles between two spots.
-		float m = movingPosition - tv.x;
-		
-		tv.x = m;
+		tv.x = movingPosition - tv.x;
 		
 		TweenPosition tp = TweenPosition.Begin( itemPlate, 0.31f, tv );
 		tp.method = UITweener.Method.EaseOut;

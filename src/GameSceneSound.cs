@@ -92,9 +92,7 @@ public class GameSceneSound : SoundManager
 	/// Every sound currently plays at full volume, 1.
 	/// </summary>
 	float volume(EGameSceneSound _s) {
-		float v = 1f;
-
-		return v;
+		return 1f;
 	}
 	#endregion
 

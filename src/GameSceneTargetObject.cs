@@ -379,8 +379,7 @@ public class GameSceneTargetObject : MonoBehaviour, IGameManager
 		int maxScore = GameManager.mapData.getScoreLimit(1);
 		if (targetLabel != null)
 		{
-			string tmp = Localization.Get("score");
-			targetLabel.text = tmp + "\n" + _currentScore.ToString() + " / " + maxScore.ToString();
+			targetLabel.text = Localization.Get("score") + "\n" + _currentScore.ToString() + " / " + maxScore.ToString();
 			// Turns green only once the score is strictly above the limit; equal stays white.
 			if(_currentScore > maxScore)
 			{

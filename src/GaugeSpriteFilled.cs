@@ -61,8 +61,7 @@ public class GaugeSpriteFilled : MonoBehaviour {
 				if(animating){
 					setPercent(_percent, false);
 				}
-				float unit = distance/Mathf.Abs(distance);
-				direction = unit;
+				direction = distance/Mathf.Abs(distance);
 				
 				// Deceleration from this speed to zero over aniTime covers about distance * 1.005,
 				// just past the target, so the overshoot check is sure to end the run.

@@ -19,9 +19,7 @@ IUserDataManager
 	string heartString
 	{
 		get{
-			string heart = manager.currentHeart.ToString();
-
-			return heart;
+			return manager.currentHeart.ToString();
 		}
 	}
 	string secondString

@@ -325,8 +325,6 @@ public class InviteFriendsPopup : PopupNormalBig
 
         string[] toArr = inviteList.ToArray();
 
-        string title = titleKey;
-
 
         FacebookDelegate<IAppRequestResult> AppRequsetCallback = FacebookAppRequsetCallback;
         FB.AppRequest(
@@ -336,7 +334,7 @@ public class InviteFriendsPopup : PopupNormalBig
             null,
             null,
             string.Empty,
-            title,
+            titleKey,
             AppRequsetCallback
         );
     }

@@ -22,25 +22,22 @@ public class ItemMetaData {
 		mItemKindType = _kindType;
 		mName = Utility.XmlParseString(_n, "name");
 		mPrice = Utility.XmlParseInt(_n, "price");
-		string itemValueName = "value";
 		try
 		{
-			mValue = Utility.XmlParseInt(_n, itemValueName);
+			mValue = Utility.XmlParseInt(_n, "value");
 		}catch(Exception){
 			mValue = 0;
 		}
-		string descName = "desc";
 		try
 		{
-			string desc = Utility.XmlParseString(_n, descName);
+			string desc = Utility.XmlParseString(_n, "desc");
 			mDescription = Utility.lineChangeConvertedString(desc);
 		}catch(Exception){
 			mDescription = string.Empty;
 		}
-		string name = "activate_time";
 		try
 		{
-			mActivateTime = Utility.XmlParseFloat(_n, name);
+			mActivateTime = Utility.XmlParseFloat(_n, "activate_time");
 		}catch(Exception){
 			mActivateTime = 0;
 		}

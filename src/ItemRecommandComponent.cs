@@ -58,8 +58,7 @@ public class ItemRecommandComponent : MonoBehaviour, IIAPHelperListener {
 		}
 		set
 		{
-			Vector3 v = (value == false ? hidePosition : originPosition);
-			gameObject.transform.localPosition = v;
+			gameObject.transform.localPosition = (value == false ? hidePosition : originPosition);
 		}
 	}
 

@@ -84,9 +84,7 @@ public class ItemSideUIManager : MonoBehaviour {
 	//pair method
 	public void setUIVisible(bool _value)
 	{
-		Vector3 vv = (_value == false ? disappearPosition : appearPosition);
-		
-		gameObject.transform.localPosition = vv;
+		gameObject.transform.localPosition = (_value == false ? disappearPosition : appearPosition);
 		
 	}
 
