@@ -304,9 +304,9 @@ public class GameStartManager : MonoBehaviour {
 					
 					bool access = NetworkHandlerCallback.onAccess( parseResult );
 					if(access) {
-						Notification notification2 = new Notification();
-						notification2.message = Message.NetworkHandler_LoginCompleted;
-						SceneSingleton<NotificationCenter>.Instance.PostNotification(notification2, 0.01f);
+						Notification loginNotification = new Notification();
+						loginNotification.message = Message.NetworkHandler_LoginCompleted;
+						SceneSingleton<NotificationCenter>.Instance.PostNotification(loginNotification, 0.01f);
 					} else {
 						LoadingPanel.Status(Localization.Get("fail_load_user"));
 						LoadingPanel.Hide();

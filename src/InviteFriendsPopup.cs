@@ -289,18 +289,18 @@ public class InviteFriendsPopup : PopupNormalBig
     public void SendInvite()
     {
         // 최대 50명만 보냅니다.
-        string titleKey = string.Empty;
-        string messageKey = string.Empty;
+        string title = string.Empty;
+        string message = string.Empty;
 
         if (action_type == ACTION_TYPE.TYPE_INVITE)
         {
-            titleKey = Localization.Get("fb_request_invite_title");
-            messageKey = Localization.Get("fb_request_invite_desc");
+            title = Localization.Get("fb_request_invite_title");
+            message = Localization.Get("fb_request_invite_desc");
         }
         else if (action_type == ACTION_TYPE.TYPE_ASK)
         {
-            titleKey = Localization.Get("fb_request_ask_title");
-            messageKey = Localization.Get("fb_request_ask_desc");
+            title = Localization.Get("fb_request_ask_title");
+            message = Localization.Get("fb_request_ask_desc");
         }
 
         // Selections are sent fifty per request, selectedPageIndex counting the batches already
@@ -328,13 +328,13 @@ public class InviteFriendsPopup : PopupNormalBig
 
         FacebookDelegate<IAppRequestResult> AppRequsetCallback = FacebookAppRequsetCallback;
         FB.AppRequest(
-            messageKey,
+            message,
             toArr,
             null,
             null,
             null,
             string.Empty,
-            titleKey,
+            title,
             AppRequsetCallback
         );
     }

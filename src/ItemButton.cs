@@ -416,8 +416,8 @@ public class ItemButton : MonoBehaviour, IIAPHelperListener
 		if (mItemData == null) {
 			return;
 		}
-		EItemType userData = (EItemType)(int) notification.userInfo ["item_type"];
-		if (userData == mItemData.itemType) {
+		EItemType selectedItemType = (EItemType)(int) notification.userInfo ["item_type"];
+		if (selectedItemType == mItemData.itemType) {
 			buyComponentOkButtonClicked();
 		}
 	}
