@@ -112,31 +112,31 @@ public class MiniMapPopup : PopupDrawMove
 
 		for (int i=0; i < ticketDataList.Count; i++)
 		{
-			TicketData log = ticketDataList[i];
+			TicketData ticketData = ticketDataList[i];
 
 			// Tickets whose index matches no chapter key are skipped, so a chapter with no ticket
 			// never gets a cell.
-			if( ! MiniMapDic.ContainsKey(log.index) )
+			if( ! MiniMapDic.ContainsKey(ticketData.index) )
 				continue;
 			
-			MiniMapItem minimap = MiniMapDic[log.index];
+			MiniMapItem minimap = MiniMapDic[ticketData.index];
 
 			GameObject miniMapItem = Instantiate(miniMapItemSample, new Vector3(0,0,1), Quaternion.identity) as GameObject;
 			miniMapItem.transform.parent = grid.transform;
 			miniMapItem.transform.position = new Vector3(0,0,0);
 			miniMapItem.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f );
 
-			MiniMapItemCell miniMapJunk = miniMapItem.GetComponent<MiniMapItemCell>();
+			MiniMapItemCell miniMapItemCell = miniMapItem.GetComponent<MiniMapItemCell>();
 
 			bool unlock = false;
 			// The first ticket is always open; later ones open only when the ticket before them is
 			// unlocked.
-			if (log.index == 0) {
+			if (ticketData.index == 0) {
 				unlock = true;
 			} else {
-				TicketData befLog = GameDataManager.Instance.GetTicketDataWithTicketIndex(log.index-1);
-				if(befLog != null) {
-					if(ProcessSaveManager.sharedManager.isTicketUnlocked(befLog) == true) {
+				TicketData prevTicketData = GameDataManager.Instance.GetTicketDataWithTicketIndex(ticketData.index-1);
+				if(prevTicketData != null) {
+					if(ProcessSaveManager.sharedManager.isTicketUnlocked(prevTicketData) == true) {
 						unlock = true;
 					}
 				}
@@ -148,9 +148,9 @@ public class MiniMapPopup : PopupDrawMove
 			}
 
 
-			miniMapJunk.popup = this.gameObject;
-			miniMapJunk.grid = this.grid;
-			miniMapJunk.initItem (minimap.chapter, log.quote, minimap.current_star_count, minimap.total_star_count, unlock, minimap.min_stage, minimap.max_stage );
+			miniMapItemCell.popup = this.gameObject;
+			miniMapItemCell.grid = this.grid;
+			miniMapItemCell.initItem (minimap.chapter, ticketData.quote, minimap.current_star_count, minimap.total_star_count, unlock, minimap.min_stage, minimap.max_stage );
 		}
 
 
