@@ -216,8 +216,8 @@ public class NetworkHandlerCallback
 
             // Integer division happens before the widening to double, so milliseconds are
             // truncated to whole seconds. For example, 1234567 ms becomes 1234.0.
-            double lifeRecoveryRef2 = (Convert.ToInt64(profile["liferecoverref"]) / 1000);
-            UserDataManager.Instance.setLifeRecoveryRefFromServer(lifeRecoveryRef2);
+            double lifeRecoveryRef = (Convert.ToInt64(profile["liferecoverref"]) / 1000);
+            UserDataManager.Instance.setLifeRecoveryRefFromServer(lifeRecoveryRef);
 
 
             // Server time must be set before the unlimited-life check further down, which
@@ -234,8 +234,8 @@ public class NetworkHandlerCallback
 
             if( _data.ContainsKey("messages"))
             {
-                List<System.Object> messages2 = _data["messages"] as List<System.Object>;
-                SceneSingleton<MessageBoxManager>.Instance.setMessageBoxItemsFromServer(messages2);
+                List<System.Object> messages = _data["messages"] as List<System.Object>;
+                SceneSingleton<MessageBoxManager>.Instance.setMessageBoxItemsFromServer(messages);
             }
 
             // -----------------------------------------------------------------
@@ -478,8 +478,8 @@ public class NetworkHandlerCallback
 
             if( _data.ContainsKey("liferecoverytime"))
             {
-                double lifeRecoveryRef2 = (Convert.ToInt64(_data["liferecoverytime"]) / 1000);
-                UserDataManager.Instance.setLifeRecoveryRefFromServer(lifeRecoveryRef2);
+                double lifeRecoveryRef = (Convert.ToInt64(_data["liferecoverytime"]) / 1000);
+                UserDataManager.Instance.setLifeRecoveryRefFromServer(lifeRecoveryRef);
             }
 
             if (_data.ContainsKey("servertime"))
@@ -522,8 +522,8 @@ public class NetworkHandlerCallback
 
             if (_data.ContainsKey("liferecoverytime"))
             {
-                double lifeRecoveryRef2 = (Convert.ToInt64(_data["liferecoverytime"]) / 1000);
-                UserDataManager.Instance.setLifeRecoveryRefFromServer(lifeRecoveryRef2);
+                double lifeRecoveryRef = (Convert.ToInt64(_data["liferecoverytime"]) / 1000);
+                UserDataManager.Instance.setLifeRecoveryRefFromServer(lifeRecoveryRef);
             }
 
             if (_data.ContainsKey("servertime"))
@@ -678,8 +678,8 @@ public class NetworkHandlerCallback
             {
                 NetworkHandlerEx nhe = SceneSingleton<NetworkHandlerEx>.Instance;
                 nhe.updateAchievement(json, (t2) => {
-                    bool flagALM = onUpdateAchievement(t2);
-                    if (flagALM)
+                    bool success = onUpdateAchievement(t2);
+                    if (success)
                     {
                         Debug.Log("updateAchievement");
                     }
@@ -1111,14 +1111,14 @@ public class NetworkHandlerCallback
             // Unlock data is merged from the server chapter and clearstage. It runs after the
             // local stage numbers are read above.
             UserDataManager.Instance.MergeUnlockTickData(curChapter, clearStage);
-            int lastPlayedStageNumber2 = Math.Max(stage, currentLastPlayedStageNum);
-            int maxReachedStageNumber2 = Math.Max(clearStage, currentMaxReachedStageNumer);
-            GameDataManager.Instance.setUserMapIndexFromServer(lastPlayedStageNumber2, maxReachedStageNumber2);
+            int lastPlayedStageNumber = Math.Max(stage, currentLastPlayedStageNum);
+            int maxReachedStageNumber = Math.Max(clearStage, currentMaxReachedStageNumer);
+            GameDataManager.Instance.setUserMapIndexFromServer(lastPlayedStageNumber, maxReachedStageNumber);
 
             if (_data.ContainsKey("messages"))
             {
-                List<System.Object> messages2 = _data["messages"] as List<System.Object>;
-                SceneSingleton<MessageBoxManager>.Instance.setMessageBoxItemsFromServer(messages2);
+                List<System.Object> messages = _data["messages"] as List<System.Object>;
+                SceneSingleton<MessageBoxManager>.Instance.setMessageBoxItemsFromServer(messages);
             }
 
 
