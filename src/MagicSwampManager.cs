@@ -140,7 +140,7 @@ public class MagicSwampManager : MonoBehaviour {
         // destroyed and cleared.
         foreach (KeyValuePair<StCoordData, UISprite> entry in swampSpriteList)
         {
-            UISprite uiSprite = entry.Value as UISprite;
+            UISprite uiSprite = entry.Value;
             GameObject.Destroy(uiSprite.gameObject);
         }
 

@@ -88,7 +88,7 @@ public class Mirror : MonoBehaviour
 		float duration = 0.6f;
 		
 		Vector3 currentTileSize = gameObject.transform.localPosition;
-		Vector3 windowSize = (Vector3)Utility.WindowSize;
+		Vector3 windowSize = Utility.WindowSize;
 		// Falls a fifth of the screen down with a random sideways drift of up to 7.5% of the
 		// width.
 		float xMoveValue = Random.Range( windowSize.x * -0.075f, windowSize.x * 0.075f );

@@ -219,8 +219,8 @@ public class MoneyAniManager : MonoBehaviour
 			break;
 		}
 		
-		newCoin.width = (int)((float)newCoin.width * scaleValue);
-		newCoin.height = (int)((float)newCoin.height * scaleValue);
+		newCoin.width = (int)(newCoin.width * scaleValue);
+		newCoin.height = (int)(newCoin.height * scaleValue);
 		// The coin's value is stored in its name and parsed back when the coin lands.
 		newCoin.name = _value.ToString();
 		

@@ -183,7 +183,7 @@ public class OutGamePopup : PopupSideAppear {
 		{
 			GameManager.Instance.readyGame( true );
 			
-			GameObject wickedObject = NGUITools.AddChild( UIPanelFinder.Panel.gameObject, gWickedStageStartPopupSample.gameObject ) as GameObject;
+			GameObject wickedObject = NGUITools.AddChild( UIPanelFinder.Panel.gameObject, gWickedStageStartPopupSample.gameObject );
 			WickedStageGameStartPopup wickedStartPopup = wickedObject.GetComponent<WickedStageGameStartPopup>();
 			if( wickedStartPopup != null )
 				wickedStartPopup.setMapData( nowMap );
@@ -192,7 +192,7 @@ public class OutGamePopup : PopupSideAppear {
 		{
 			GameManager.Instance.readyGame( false );
 			
-			GameObject temp = NGUITools.AddChild( UIPanelFinder.Panel.gameObject, gStartPopupSample.gameObject ) as GameObject;
+			GameObject temp = NGUITools.AddChild( UIPanelFinder.Panel.gameObject, gStartPopupSample.gameObject );
 			GameStartPopup popup = temp.GetComponent<GameStartPopup>();
 			if( popup != null )
 				popup.setMapData( GameManager.mapData );
@@ -200,7 +200,7 @@ public class OutGamePopup : PopupSideAppear {
 			// popupMain is set on the prefab before cloning, so the clone is registered as a
 			// sub-popup of the start popup.
 			stageRankPopupSample.popupMain = popup;
-			GameObject stageRankPopupGameObject = NGUITools.AddChild( UIPanelFinder.Panel.gameObject, stageRankPopupSample.gameObject ) as GameObject;
+			GameObject stageRankPopupGameObject = NGUITools.AddChild( UIPanelFinder.Panel.gameObject, stageRankPopupSample.gameObject );
 			StageRankPopup stageRankPopup = stageRankPopupGameObject.GetComponent<StageRankPopup>();
 			if( stageRankPopup != null )
 				stageRankPopup.setStageIndex( GameManager.mapData.GetIndex(), true );

@@ -35,6 +35,6 @@ public class StopMotionManager
 	public StopMotionManager()
 	{
         frame = 15;
-        mFrameTime = 1f / (float)frame;
+        mFrameTime = 1f / frame;
     }
 }
