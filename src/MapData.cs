@@ -1663,8 +1663,7 @@ public class MapData
 			return null;
 		}
 
-		List<StCoordData> returnValue = dicTileAppearIndex[index];
-		return returnValue;
+		return dicTileAppearIndex[index];
 	}
 
 	public List<StCoordData> GetDisappearTileListWithIndex(char index)
@@ -1679,9 +1678,7 @@ public class MapData
 			return null;
 		}
 		
-		List<StCoordData> returnValue = dicTileDisappearIndex[index];
-
-		return returnValue;
+		return dicTileDisappearIndex[index];
 	}
 
 	public int dropObstacleID
