@@ -6,6 +6,7 @@ public class EventStageClearPopup : PopupSmallAppear {
 	private UIButton getBtn;
 	public EventRewardObject rewardObj;
 	private DailyBonusData dbData;
+	private bool rewardTaken;
 	public UILabel getLabel;
 	public UILabel congratulationLabel;
 
@@ -35,7 +36,9 @@ public class EventStageClearPopup : PopupSmallAppear {
 	{
 		DailyBonusData bonusData = rewardObj.dailyBonusData;
 
-		if (bonusData != null) {
+		// A second tap while the popup closes pays nothing more.
+		if (bonusData != null && !rewardTaken) {
+			rewardTaken = true;
 
 			// This purchase runs for every reward type whose item type is set, before and in
 			// addition to the per-count loop below.

@@ -72,6 +72,8 @@ public class EventStageTests
 		Assert.True(host.Click("EventButton"));
 		host.Wait(3);
 		Assert.True(host.Click("EventStageClearPopup(Clone)/PopupObject/GetBtn"));
+		// a second tap while the popup closes pays nothing more
+		host.Click("EventStageClearPopup(Clone)/PopupObject/GetBtn");
 		host.Wait(3);
 		Assert.Equal(coins + 300, UserDataManager.Instance.money);
 		Assert.Empty(Engine.Exceptions);
