@@ -128,7 +128,7 @@ public class MapSelectButton : MapButtonWithoutUIButton
         if (isUnlocked) {
             
             nLabel.text = stageIndex.ToString();
-        
+            grayStarImage.alpha = 1f;
         }
         else {
 		    nLabel.text = string.Empty;
@@ -208,11 +208,15 @@ public class MapSelectButton : MapButtonWithoutUIButton
         }
 
 
-        // The timer is hidden when there is no time limit or the stage is locked; it is never made
-        // visible again here.
+        // The timer is hidden when there is no time limit or the stage is locked, and shown again
+        // when a redraw finds it timed and open.
         if (mData.getTimeLimit() <= 0 || !isUnlocked) 
         {
             timeSprite.alpha = 0f;
+        }
+        else
+        {
+            timeSprite.alpha = 1f;
         }
 	}
 	

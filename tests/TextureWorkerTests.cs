@@ -88,6 +88,7 @@ public class TextureWorkerTests
 		writer.Write(0x01020304);
 		writer.Write(1.5d);
 		writer.Write((short)-2);
+		writer.Write(-12.345m);
 		writer.Flush();
 		Assert.Equal(new byte[] { 1, 2, 3, 4 }, stream.ToArray()[..4]);
 		stream.Position = 0;
@@ -95,5 +96,6 @@ public class TextureWorkerTests
 		Assert.Equal(0x01020304, reader.ReadInt32());
 		Assert.Equal(1.5d, reader.ReadDouble());
 		Assert.Equal((short)-2, reader.ReadInt16());
+		Assert.Equal(-12.345m, reader.ReadDecimal());
 	}
 }

@@ -16,6 +16,21 @@ namespace BRIVIMEX.IO
 		{
 		}
 		
+		/// <summary>
+		/// The decimal's four ints go out as one 16-byte block reversed, the layout
+		/// BinaryReaderBigEndian.ReadDecimal reverses back.
+		/// </summary>
+		public override void Write (decimal value)
+		{
+			byte[] val = new byte[16];
+			int[] bits = decimal.GetBits (value);
+			for (int i = 0; i < bits.Length; i++) {
+				BitConverter.GetBytes (bits [i]).CopyTo (val, i * 4);
+			}
+			Array.Reverse (val);
+			base.Write (val);
+		}
+		
 		public override void Write (double value)
 		{
 			byte[] val = BitConverter.GetBytes (value);
